@@ -1,0 +1,127 @@
+using Canvas.CommonLibrary;
+using System;
+using System.Collections.Generic;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace Canvas.UserControls
+{
+    /// <summary>
+    /// Interaction logic for ucBreadcrumb.xaml
+    /// </summary>
+    public partial class ucBreadcrumb : UserControl
+    {
+        private List<BreadCrumbModel> listOfBreadCrumbs;
+        public object myParentWindow { get; set; }
+        public ucBreadcrumb()
+        {
+            InitializeComponent();
+        }
+
+       
+
+        public void CreateNewItem(BreadCrumbModel model)
+        {
+           
+        }
+
+        public List<BreadCrumbModel> GetBreadCrumbList()
+        {
+            return listOfBreadCrumbs;
+        }
+
+        public void CreateBreadCrumbFromList(List<BreadCrumbModel> items)
+        {
+            // The list is kept by reference and used as ItemsSource, so the trail shows the
+            // caller's list.
+            listOfBreadCrumbs = items;
+            lstBreadCrumb.DataContext = listOfBreadCrumbs;
+            lstBreadCrumb.ItemsSource = listOfBreadCrumbs;
+        }
+
+        private void Hyperlink_Click_1(object sender, RoutedEventArgs e)
+        {
+            // With one step or none there is nowhere to go back to, so clicks are ignored.
+            if (listOfBreadCrumbs != null && listOfBreadCrumbs.Count > 1)
+            {
+                // The template binds each Hyperlink to one BreadCrumbModel, so its DataContext is
+                // the clicked step.
+                BreadCrumbModel obj = ((sender as System.Windows.Documents.Hyperlink).DataContext as BreadCrumbModel);
+                if (!obj.IsLastItem)
+                {
+                    // ID 0 marks the home step: it returns to the app list and focuses the search
+                    // box, while any other ID refreshes the folder view.
+                    if (obj != null && obj.ID == 0)
+                    {
+                        if (myParentWindow != null)
+                        {
+                            // When the current view is the app list itself it stays visible, since
+                            // returning home shows that list.
+                            if (!myParentWindow.GetType().Equals(typeof(ucAppList)))
+                            {
+                                ((UserControl)myParentWindow).Visibility = Visibility.Collapsed;
+                                // Clearing the reference means a later click does not collapse the
+                                // same view again.
+                                myParentWindow = null;
+                            }
+                        }
+                        AppEnvironment.GetMainWindow.txtSearch.Focus();
+                        AppEnvironment.GetMainWindow.ucAppList.BackToMainWindow();
+                    }
+                    else
+                    {
+                        if (myParentWindow != null)
+                        {
+                            ((UserControl)myParentWindow).Visibility = Visibility.Collapsed;
+                            myParentWindow = null;
+                        }
+                        AppEnvironment.GetMainWindow.ucAppList.RefreshFolderView();
+                    }
+                }
+                else
+                    e.Handled = true;
+            }
+        }
+
+        /// <summary>
+        /// This handler fires only on clicks that land on the Run text; clicks elsewhere are marked
+        /// handled.
+        /// </summary>
+        private void ItemClicked(object sender, System.Windows.Input.MouseButtonEventArgs e)
+        {
+            if (e.OriginalSource.GetType() == typeof(System.Windows.Documents.Run))
+            {
+                if (listOfBreadCrumbs != null && listOfBreadCrumbs.Count > 1)
+                {
+                    BreadCrumbModel obj = ((sender as FrameworkElement).DataContext as BreadCrumbModel);
+                    if (!obj.IsLastItem)
+                    {
+                        if (obj != null && obj.ID == 0)
+                        {
+                            ((UserControl)myParentWindow).Visibility = Visibility.Collapsed;
+                            AppEnvironment.GetMainWindow.ucAppList.BackToMainWindow();
+                            myParentWindow = null;
+                            return;
+                        }
+                        else
+                        {
+                            ((UserControl)myParentWindow).Visibility = Visibility.Collapsed;
+                            myParentWindow = null;
+                            AppEnvironment.GetMainWindow.ucAppList.RefreshFolderView();
+                            return;
+                        }
+                    }
+                    else
+                    {
+                        e.Handled = true;
+                        return;
+                    }
+                }
+            }
+            else
+            {
+                e.Handled = true;
+            }
+        }
+    }
+}

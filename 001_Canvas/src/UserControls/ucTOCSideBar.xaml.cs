@@ -1,0 +1,156 @@
+using System;
+using System.Collections.ObjectModel;
+using System.Windows.Controls;
+using Canvas.CommonLibrary;
+using Canvas.BusinessLayer.Model;
+using Canvas.BusinessLayer.Services;
+using Canvas.Common;
+using Canvas.MessageServices;
+using Canvas.ViewModel;
+using Canvas.BusinessLayer.Model.Response;
+
+namespace Canvas.UserControls
+{
+    public partial class ucTOCSideBar : UserControl
+    {
+        public ObservableCollection<VMSheet> SheelList { get; set; }
+        public int SelectedSheetIndex { get; set; }
+        public event EventHandler SelectedSheetChanged;
+        public ucTOCSideBar()
+        {
+            InitializeComponent();
+            lstTOC.ItemsSource = null;
+            lstTOC.SelectionChanged += lstTOC_SelectionChanged;
+            lstTOC.PreviewMouseLeftButtonUp += lstTOC_PreviewMouseLeftButtonUp;
+            SelectedSheetIndex = -1;
+        }
+
+        /// <summary>
+        /// The sidebar closes when the click target is neither a Thumb nor a RepeatButton, so a
+        /// drag on the scrollbar leaves it open.
+        /// </summary>
+        private void lstTOC_PreviewMouseLeftButtonUp(object sender, System.Windows.Input.MouseButtonEventArgs e)
+        {
+            object ctrl = e.OriginalSource;
+            if (ctrl != null && IsScrollBarClicked(ctrl) && AppEnvironment.GetMainWindow.IsTOCScreenOpen())
+            {
+                AppEnvironment.GetMainWindow.SetScreenForTOCOpen(false);
+            }
+
+        }
+
+        private bool IsScrollBarClicked(object obj)
+        {
+            return (obj.GetType() != typeof(System.Windows.Controls.Primitives.Thumb) &&
+                obj.GetType() != typeof(System.Windows.Controls.Primitives.RepeatButton));
+
+        }
+
+        void lstTOC_SelectionChanged(object sender, System.Windows.Controls.SelectionChangedEventArgs e)
+        {
+            // Comparing with SelectedSheetIndex keeps the event from firing again when code sets
+            // the selection that is already current.
+            if (lstTOC.SelectedIndex >= 0 && lstTOC.SelectedIndex != SelectedSheetIndex)
+            {
+                VMSheet selectedSheet = lstTOC.SelectedItem as VMSheet;
+                SelectedSheetIndex = lstTOC.SelectedIndex;
+                // The sheet number passed on is one-based. Example: list index 2 is sent as 3.
+                Canvas.Common.List list = new Common.List(selectedSheet.SectionIndex, lstTOC.SelectedIndex + 1);
+                OnSelectedSheetChange(list);
+                AppEnvironment.GetMainWindow.SetScreenForTOCOpen(false);
+            }
+        }
+
+        /// <summary>
+        /// Selection falls back to index 0 when curentSheet is not in the list. The list must not
+        /// be empty, since the last line indexes it.
+        /// </summary>
+        public void UpdateList(ObservableCollection<VMSheet> list, VMSheet curentSheet)
+        {
+            SheelList = list;
+            lstTOC.ItemsSource = SheelList;
+            lstTOC.DataContext = SheelList;
+            
+            lstTOC.SelectedIndex = 0;
+            SelectedSheetIndex = 0;
+            // After the loop, counter is the index of the match, or the last index when nothing
+            // matched.
+            int counter = -1;
+            foreach (VMSheet sheet in list)
+            {
+                counter++;
+                if (sheet == curentSheet)
+                {
+                    lstTOC.SelectedIndex = counter;
+                    SelectedSheetIndex = counter;
+                    break;
+                }
+            }
+            lstTOC.ScrollIntoView(list[counter]);
+        }
+
+        /// <summary>
+        /// Conditions are evaluated again only from the selected sheet onward. Earlier sheets keep
+        /// their old IsConditionMet.
+        /// </summary>
+        public void ValidateSheetConditions()
+        {
+            if (SelectedSheetIndex >= 0)
+            {
+                for (int index = SelectedSheetIndex; index < SheelList.Count; index++)
+                {
+                    var item = SheelList[index];
+                    item.IsConditionMet = FormUtility.IsConditionsMet(item.ConditionList, null);
+                }
+            }
+        }
+
+
+        protected virtual void OnSelectedSheetChange(Canvas.Common.List e)
+        {
+            if (SelectedSheetChanged != null)
+            {
+                SelectedSheetChanged(this, e);
+            }
+        }
+
+        internal void ResetSheetSelection()
+        {
+            // -1 means no selection, which makes ValidateSheetConditions and ValidateCurrentSheet
+            // do nothing. SheelList must not be empty here.
+            SelectedSheetIndex = -1;
+            lstTOC.SelectedIndex = -1;
+            lstTOC.ScrollIntoView(SheelList[0]);
+        }
+
+        internal void ValidateCurrentSheet(VMForm form)
+        {
+            if (SelectedSheetIndex >= 0 && SheelList.Count > SelectedSheetIndex)
+            {
+                VMSheet curSheet = SheelList[SelectedSheetIndex];
+                string msgs = FormUtility.ValidateSheet(curSheet, form,true);
+                if (msgs.Length > 0)
+                {
+                    MessageService.ShowMessage("Validation", msgs, ExMsgStyling.Default, null, MessageBoxSize.Medium, null);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Without a break, the last sheet with a matching ID wins. An unknown ID leaves the
+        /// selection as it was.
+        /// </summary>
+        public void UpdateSelectedSheet(long sheetID)
+        {
+            for (int i = 0; i < SheelList.Count; i++)
+            {
+                if (SheelList[i].SheetID == sheetID)
+                {
+                    SelectedSheetIndex = i;
+                    lstTOC.SelectedIndex = i;
+                    lstTOC.ScrollIntoView(SheelList[i]);
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,43 @@
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media.Imaging;
+using System.IO;
+
+namespace Canvas.Views
+{
+    /// <summary>
+    /// Interaction logic for wndImageViewer.xaml
+    /// </summary>
+    public partial class wndImageViewer : Window
+    {
+        string path;
+        Window oWindow = null;
+
+        public wndImageViewer(string path)
+        {
+            InitializeComponent();
+            this.path = path;
+            // The grayed background window is shown for the lifetime of this viewer and closed
+            // with it.
+            oWindow = Helper.GetGrayedWindowForBackground();
+            oWindow.Show();
+            Topmost = true;
+
+            // OnLoad reads the whole file now and IgnoreImageCache skips any cached copy, so the
+            // file is not held open and can be deleted on close.
+            imgView.Source = BitmapFrame.Create(new Uri(path), BitmapCreateOptions.IgnoreImageCache, BitmapCacheOption.OnLoad);
+            this.Closing += new System.ComponentModel.CancelEventHandler(wndImageViewer_Closing);
+        }
+
+        void wndImageViewer_Closing(object sender, System.ComponentModel.CancelEventArgs e)
+        {
+            // The image file at path is deleted when the viewer closes, so callers must pass a
+            // copy they no longer need.
+            if(File.Exists(path))
+                File.Delete(path);
+            if (oWindow != null)
+                oWindow.Close();
+        }
+    }// end class
+}// end namespace

@@ -1,4 +1,5 @@
 using System.Data.SQLite;
+using CanvasDAL.BaseRepository;
 using System.Data;
 
 namespace CanvasDAL

@@ -1,5 +1,6 @@
 using System.Linq;
 using System.Data.SQLite;
+using CanvasDAL.BaseRepository;
 using System.Data;
 
 namespace CanvasDAL

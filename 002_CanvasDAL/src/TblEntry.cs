@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Text;
 using System.Data.SQLite;
+using CanvasDAL.BaseRepository;
 using System.Data;
 
 namespace CanvasDAL

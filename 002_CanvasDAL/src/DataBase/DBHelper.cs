@@ -5,7 +5,7 @@ namespace CanvasDAL.DataBase
     using System.Data;
     using System.Data.SQLite;
     using Canvas.Common;
-    using Canvas.Common.ApplicationEnums;
+    using static Canvas.Common.ApplicationEnums;
     using Canvas.Common.Common;
     using CanvasDAL.BaseRepository;
 

@@ -4,6 +4,7 @@ namespace CanvasDAL.DataBase
     using System.Collections;
     using System.Data;
     using System.Data.SQLite;
+    using System.IO;
     using Canvas.Common;
     using static Canvas.Common.ApplicationEnums;
     using Canvas.Common.Common;
@@ -119,6 +120,38 @@ namespace CanvasDAL.DataBase
         }
 
         /// <summary>
+        /// Creates the tables of a new database file from the Schema.sql resource, in the shape that
+        /// UpdateDatabase upgrades from. A database that already has a Settings table is left as it is.
+        /// </summary>
+        private static bool CreateDatabase()
+        {
+            if (IsTableExist("Settings"))
+            {
+                return true;
+            }
+
+            Logging.LogMessage("DBHelper", "createDatabase", "Creating the database tables", LOG_LEVEL.ALL);
+            string sqlString;
+            using (StreamReader reader = new StreamReader(
+                typeof(DBHelper).Assembly.GetManifestResourceStream("CanvasDAL.Schema.sql")))
+            {
+                sqlString = reader.ReadToEnd();
+            }
+
+            using (SQLiteTransaction trans = CanvasDCDatabase.GetConnection().BeginTransaction())
+            {
+                if (!ExecuteSQL(sqlString))
+                {
+                    trans.Rollback();
+                    return false;
+                }
+                trans.Commit();
+            }
+
+            return true;
+        }
+
+        /// <summary>
         /// Checks the database version
         /// </summary>
         public static bool UpdateDatabase()
@@ -127,6 +160,12 @@ namespace CanvasDAL.DataBase
             // and breaks the concept of a generic database version.
             try
             {
+                if (!CreateDatabase())
+                {
+                    Logging.LogMessage("DBHelper", "updateDatabase", "Unable to create the database tables", LOG_LEVEL.OFF);
+                    return false;
+                }
+
                 Hashtable schemaVersion = TblSettings.Fetch("DATABASE_VERSION");
                 string dbVersion = "0.0.0.0";
                 if (schemaVersion.Count > 0)
@@ -362,7 +401,6 @@ namespace CanvasDAL.DataBase
                 cmd.CommandText = string.Format("PRAGMA table_info({0})", table);
 
                 SQLiteDataReader rdr = cmd.ExecuteReader();
-                rdr.GetOrdinal("Name");
                 while (rdr.Read())
                 {
                     return true;

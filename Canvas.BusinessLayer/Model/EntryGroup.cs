@@ -1,0 +1,54 @@
+using System.Collections.Generic;
+using Canvas.Common.Enumeration;
+
+namespace Canvas.BusinessLayer.Model
+{
+    /// <summary>
+    /// A run of address entries (city, state, zip code) that follow each other on a sheet. The
+    /// entries of a run share the id of its first entry as GroupID, and the last of them carries
+    /// the map link (AddressEntryType.MAP_LINK) that opens the whole address.
+    /// </summary>
+    public class EntryGroup
+    {
+        public EntryGroup()
+        {
+            Entries = new List<VMEntry>();
+        }
+
+        public long GroupID { get; set; }
+
+        /// <summary>
+        /// The entries of the group in sheet order
+        /// </summary>
+        public List<VMEntry> Entries { get; private set; }
+
+        /// <summary>
+        /// Sets the group fields of an entry read in sheet order. An address entry directly after
+        /// the last entry of the current group joins it and takes over the map link; another
+        /// address entry starts a new group; any other entry ends the group.
+        /// </summary>
+        public static void SetGroupInfo(VMEntry entry, ref EntryGroup entryGroup)
+        {
+            if (entry.Type != ENTRY_TYPE.City && entry.Type != ENTRY_TYPE.State && entry.Type != ENTRY_TYPE.ZipCode)
+            {
+                entryGroup = new EntryGroup();
+                return;
+            }
+
+            int count = entryGroup.Entries.Count;
+            if (count == 0 || entryGroup.Entries[count - 1].Index != entry.Index - 1)
+            {
+                entryGroup = new EntryGroup() { GroupID = entry.ID };
+            }
+            else
+            {
+                entryGroup.Entries[count - 1].AddressEntryType = AddressEntryType.None;
+            }
+
+            entry.GroupID = entryGroup.GroupID;
+            entry.GroupType = GroupType.Address;
+            entry.AddressEntryType = AddressEntryType.MAP_LINK;
+            entryGroup.Entries.Add(entry);
+        }
+    }
+}

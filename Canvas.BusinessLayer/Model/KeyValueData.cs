@@ -1,0 +1,50 @@
+namespace Canvas.BusinessLayer.Model
+{
+    /// <summary>
+    /// Kind of a remembered or recalled value; the number is the ResponseMisc type it is kept under.
+    /// </summary>
+    public enum ResponseDataType
+    {
+        Remember = 1,
+        Recall = 2,
+    }
+
+    /// <summary>
+    /// State of a sheet's answers as shown in the table of contents.
+    /// </summary>
+    public enum ValidationState
+    {
+        CLEAN = 0,
+        ERROR = 1,
+    }
+
+    /// <summary>
+    /// A field value offered on the remember or recall list, keyed by the entry's remember/recall key.
+    /// </summary>
+    public class KeyValueData
+    {
+        public KeyValueData(string responseKey, string responseData, ResponseDataType dataType, bool isActive)
+        {
+            ResponseKey = responseKey;
+            ResponseData = responseData;
+            DataType = dataType;
+            IsActive = isActive;
+        }
+
+        public string ResponseKey { get; set; }
+
+        public string ResponseData { get; set; }
+
+        public ResponseDataType DataType { get; set; }
+
+        /// <summary>
+        /// Ticked on the list: remember (or recall) this value.
+        /// </summary>
+        public bool IsActive { get; set; }
+
+        /// <summary>
+        /// Position of the field in the viewer's control list, for recalled values.
+        /// </summary>
+        public int FieldIndex { get; set; }
+    }
+}

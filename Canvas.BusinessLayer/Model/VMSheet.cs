@@ -1,5 +1,7 @@
+using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Linq;
 using Canvas.Common.Enumeration;
 using CanvasDAL;
 
@@ -70,6 +72,18 @@ namespace Canvas.BusinessLayer.Model
         public List<VMEntry> EntryList { get; set; }
 
         public List<VMCondition> ConditionList { get; set; }
+
+        /// <summary>
+        /// Records the sheet's validation state in the response's sheet statuses, kept as
+        /// "sheetID:state" pairs joined by commas.
+        /// </summary>
+        public void SetState(ValidationState state, ResponseViewModel response)
+        {
+            List<string> states = response.ResponseSheetStatuses.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries)
+                .Where(s => !s.StartsWith(SheetID + ":")).ToList();
+            states.Add(SheetID + ":" + (int)state);
+            response.ResponseSheetStatuses = string.Join(",", states);
+        }
 
         /// <summary>
         /// Writes the sheet and its conditions.

@@ -144,13 +144,14 @@ namespace Canvas.Common.Enumeration
 
     /// <summary>
     /// Which responses a list shows, and a response's type (Response.ResponseType).
-    /// One list under two names: WEB_FORM = LOCAL (a form's saved responses); PENDINGUPLOAD =
+    /// One list under two names: WEB_FORM = SENT (a form's pending responses: saved, dispatched and
+    /// handed off, as ucExistingSubmissions groups them); PENDINGUPLOAD =
     /// FAILED (completed responses not yet uploaded).
     /// </summary>
     public enum SUBMISSION_TYPE
     {
         LOCAL = 0,
-        WEB_FORM = LOCAL,
+        WEB_FORM = SENT,
         DISPATCH = 1,
         HANDOFF = 2,
         SENT = 3,

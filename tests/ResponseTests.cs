@@ -1,0 +1,174 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Xml.Serialization;
+using Canvas.BusinessLayer.Model;
+using Canvas.BusinessLayer.Services;
+using Canvas.Common.Enumeration;
+using CanvasDAL;
+using Xunit;
+
+namespace Canvas.Tests
+{
+    /// <summary>
+    /// The response jobs over the real database: drafts, submit, dispatches, hand-offs,
+    /// remember/recall, reference lists, form conditions and the XML the server sends.
+    /// </summary>
+    [Collection("Database")]
+    public class ResponseTests
+    {
+        private static long _nextID = 9000;
+
+        /// <summary>
+        /// A stored form with one text entry, and its model.
+        /// </summary>
+        private static VMForm NewForm(out VMEntry entry)
+        {
+            long id = ++_nextID;
+            TblForm.Save(id, 1, "Form" + id, 0, "user", 0, "Active", 1, 1, 0, 0, 0, 1024, 80);
+            TblEntry.Save(id, id, 1, (int)ENTRY_TYPE.TEXT, "Name", 0, "", "", 50, "", 0, "", 0, "", "", 1, 0, 0, "", 0, 0, 0, 0, 0, GroupType.None, AddressEntryType.None);
+            entry = new VMEntry(id, "Name", ENTRY_TYPE.TEXT, "", "", "", 50, false, "", "");
+            return new VMForm(id, "1", "Form" + id, false, "user", 0);
+        }
+
+        /// <summary>
+        /// A response answered "value", built as the sync engine builds received responses.
+        /// </summary>
+        private static ResponseViewModel NewResponse(VMForm form, VMEntry entry, string value)
+        {
+            ResponseManager.InitializeCurrentResponse(form, false);
+            ResponseManager.InitializeResponseData(entry, null).RespDataValue = value;
+            return ResponseManager.CurrentResponse;
+        }
+
+        [Fact]
+        public void DraftIsFilledSavedAndListedBack()
+        {
+            VMEntry entry;
+            VMForm form = NewForm(out entry);
+            ResponseManager.InitializeCurrentResponse(form, true);
+            ResponseViewModel response = ResponseManager.CurrentResponse;
+            response.Save(false, false, false, false, true);
+            ResponseManager.InitializeResponseData(entry, null).RespDataValue = "Ann";
+            response.ResponseName = "Visit";
+            response.ResponseSavedSheetIndex = 2;
+            Assert.Equal(1, ResponseDataViewModel.SaveResponses(response.ResponseDataList));
+            response.UpdateSectionAndSheet();
+
+            ResponseViewModel listed = ResponseManager.GetResponses(SUBMISSION_TYPE.WEB_FORM, false, form.ID, form.Name).Single();
+            Assert.Equal("Visit", listed.ResponseName);
+            Assert.Equal(2, listed.ResponseSavedSheetIndex);
+            Assert.Equal("Ann", ResponseManager.GetResponseByID(response.ResponseID, true).GetResponseValueForEntryID(entry.ID, null, false));
+        }
+
+        [Fact]
+        public void CompletedResponseIsSelectedForUploadWithItsPhotoChunks()
+        {
+            VMEntry entry;
+            VMForm form = NewForm(out entry);
+            ResponseViewModel response = NewResponse(form, entry, "No Change");
+            string photo = new string('A', ImageProcessor.CHUNK_SIZE + 10);
+            ResponseDataViewModel data = response.ResponseDataList[0];
+            data.RespDataContentGUID = Guid.NewGuid().ToString();
+            data.RespDataChunkObj = new PhotoFieldModel { ImageChunks = ImageProcessor.SplitImageToChunks(photo) };
+            response.ResponseStatus = (int)RESPONSE_STATUS.NOT_SYNCED;
+            Assert.True(response.Save(true, true, true, false, true) > 0);
+
+            Assert.Contains(ResponseManager.GetResponses(RESPONSE_STATUS.APPROVED, true), r => r.ResponseID == response.ResponseID);
+            PhotoFieldModel upload = ResponseManager.FetchAllResponseDataChunk()[response.ResponseID].Single();
+            Assert.Equal(new[] { data.RespDataContentGUID, photo }, new[] { upload.ContentGUID, string.Concat(upload.ImageChunks) });
+            Assert.Equal(2, upload.ImageChunks.Count);
+            Assert.True(response.HasContentToUpload());
+        }
+
+        [Fact]
+        public void DispatchIsListedAndWithdrawn()
+        {
+            VMEntry entry;
+            VMForm form = NewForm(out entry);
+            ResponseViewModel response = NewResponse(form, entry, "Site 4");
+            response.ResponseDT = string.Empty;
+            response.ResponseDispatchID = form.ID;
+            response.ResponseStatus = (int)RESPONSE_STATUS.DISPATCH;
+            response.Save(true, false, false, false, true);
+            ResponseViewModel received = ResponseManager.GetResponses(RESPONSE_STATUS.DISPATCH, false).Single(r => r.ResponseID == response.ResponseID);
+            received.ResponseStatus = (int)RESPONSE_STATUS.NEW;
+            received.UpdateStatus();
+
+            Assert.Contains(ResponseManager.GetResponses(SUBMISSION_TYPE.DISPATCH), r => r.ResponseID == response.ResponseID);
+            Assert.Contains(ResponseManager.GetResponses(SUBMISSION_TYPE.WEB_FORM, false, form.ID, form.Name), r => r.ResponseID == response.ResponseID);
+            ResponseViewModel withdrawn = ResponseManager.GetResponseByDispatchID(form.ID);
+            Assert.Equal(0, withdrawn.ResponseDT.Length);
+            Assert.Equal(1, withdrawn.Delete());
+            Assert.Null(ResponseManager.GetResponseByID(response.ResponseID, false));
+        }
+
+        [Fact]
+        public void ReceivedHandOffIsListedAsAssigned()
+        {
+            VMEntry entry;
+            VMForm form = NewForm(out entry);
+            ResponseViewModel response = new ResponseViewModel { ResponseID = Guid.NewGuid().ToString(), ResponseFormID = form.ID, ResponseHandOffID = 3, ResponseWorkFlowID = 8 };
+            response.ResponseMasterGUID = response.ResponseID;
+            response.Save(true, false, false, false, true);
+
+            Assert.Contains(ResponseManager.GetAllAssignedHandOffs().Rows.Cast<System.Data.DataRow>(), r => r["ResponseMasterGUID"].ToString() == response.ResponseID);
+            Assert.Contains(ResponseManager.GetResponses(SUBMISSION_TYPE.WEB_FORM, false, form.ID, form.Name), r => r.ResponseID == response.ResponseID);
+        }
+
+        [Fact]
+        public void RememberedValueComesBackOnRecallUntilForgotten()
+        {
+            ResponseManager.UpdateRememberData(new List<KeyValueData> { new KeyValueData("site", "North", ResponseDataType.Remember, true) });
+            ResponseManager.LoadRememberRecallResponse();
+            Assert.Equal("North", ResponseManager.RecalledResponses["site"]);
+
+            ResponseManager.UpdateRememberData(new List<KeyValueData> { new KeyValueData("site", "North", ResponseDataType.Remember, false) });
+            ResponseManager.LoadRememberRecallResponse();
+            Assert.False(ResponseManager.RecalledResponses.ContainsKey("site"));
+        }
+
+        [Fact]
+        public void ReferenceListRoundTrips()
+        {
+            VMRefDataLists list = new VMRefDataLists(77, "2") { Name = "Colors", ColumnCount = 1 };
+            list.ColumnsNamesAndData.Add(new VMRefDataListsColumn("Color") { Data = "Red\nBlue" });
+            ReferenceDataManager.ReferenceDataList = new List<VMRefDataLists> { list };
+            Assert.True(ReferenceDataManager.SaveLists());
+
+            ReferenceDataManager.SetFormReferenceLists(new List<long> { 77 });
+            VMEntry entry = new VMEntry(1, "Color", ENTRY_TYPE.DROP_DOWN, "", "", "", 0, false, "", "") { ListID = 77, ListColumn = "Color" };
+            Assert.Equal(new[] { "Red", "Blue" }, ReferenceDataManager.GetReferenceDataValues(entry, null, false, "").Select(v => v.Value));
+        }
+
+        [Fact]
+        public void SheetConditionDecidesVisibility()
+        {
+            VMEntry entry;
+            VMForm form = NewForm(out entry);
+            NewResponse(form, entry, "Yes");
+            List<VMCondition> equalsYes = new List<VMCondition> { new VMCondition((CONDITIONS)1, 0, entry.ID, "yes") };
+            List<VMCondition> equalsNo = new List<VMCondition> { new VMCondition((CONDITIONS)1, 0, entry.ID, "No") };
+
+            Assert.True(FormUtility.IsConditionsMet(equalsYes));
+            Assert.False(FormUtility.IsConditionsMet(equalsNo));
+        }
+
+        [Fact]
+        public void WorkflowHistoryAndFreemiumXmlParse()
+        {
+            WorkflowHistory history = (WorkflowHistory)new XmlSerializer(typeof(WorkflowHistory)).Deserialize(new StringReader(
+                "<WorkflowHistory CurrentPage=\"1\" TotalPages=\"3\"><Workflow GUID=\"g1\" FormID=\"5\" CompletedDate=\"\">" +
+                "<Handoffs><Handoff id=\"7\" Name=\"Review\" SubmittedDate=\"1700000000\" Rejected=\"true\"/></Handoffs></Workflow></WorkflowHistory>"));
+            FreemiumModel freemium = (FreemiumModel)new XmlSerializer(typeof(FreemiumModel)).Deserialize(new StringReader(
+                "<Freemium IsAdmin=\"1\" LosingUsers=\"0\" LosingFeatures=\"1\"><Features><Feature Description=\"Workflows\"/></Features></Freemium>"));
+
+            Assert.Equal(3, history.TotalPages);
+            Handoff handoff = history.ListOfWorkflows.Single().Handoffs.Single();
+            Assert.Equal(new object[] { "7", 1700000000d, "true" }, new object[] { handoff.id, handoff.SubmittedDate, handoff.Rejected });
+            Assert.Equal(new[] { 1, 0, 1 }, new[] { freemium.IsAdmin, freemium.LosingUsers, freemium.LosingFeatures });
+            Assert.Equal("Workflows", freemium.Features.Single().Description);
+        }
+    }
+}

@@ -132,7 +132,7 @@ namespace CanvasDAL
             using (var cmd = new SQLiteCommand(conn))
             {
                 // Removes only the Section row; sheets that point at it are not touched here.
-                cmd.CommandText = "DELETE FROM Section WHERE SecID = @secid";
+                cmd.CommandText = "DELETE FROM Section WHERE SecID = @SecID";
                 cmd.Prepare();
                 cmd.Parameters.AddWithValue("@SecID", secid);
                 try

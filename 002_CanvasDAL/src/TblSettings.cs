@@ -70,7 +70,7 @@ namespace CanvasDAL
             SQLiteConnection conn = CanvasDCDatabase.GetConnection();
             using (var cmd = new SQLiteCommand(conn))
             {
-                cmd.CommandText = "UPDATE Settings SET SettingValue = @settingvalue WHERE SettingKey = @settingkey";
+                cmd.CommandText = "UPDATE Settings SET SettingValue = @SettingValue WHERE SettingKey = @SettingKey";
                 cmd.Prepare();
                 cmd.Parameters.AddWithValue("@SettingValue", settingvalue);
                 cmd.Parameters.AddWithValue("@SettingKey", settingkey);
@@ -82,7 +82,7 @@ namespace CanvasDAL
                     status = cmd.ExecuteNonQuery();
                     if (status == 0)
                     {
-                        cmd.CommandText = "INSERT INTO Settings (SettingKey, SettingValue) VALUES (@settingkey, @settingvalue)";
+                        cmd.CommandText = "INSERT INTO Settings (SettingKey, SettingValue) VALUES (@SettingKey, @SettingValue)";
                         cmd.Prepare();
                         // The parameters are added again with the same names on a command that
                         // already holds them.

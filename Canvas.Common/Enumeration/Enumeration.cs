@@ -301,6 +301,7 @@ namespace Canvas.Common.Enumeration
     public enum GroupType
     {
         None = 0,
+        Address = 1,
     }
 
     /// <summary>

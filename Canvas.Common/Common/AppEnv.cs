@@ -6,5 +6,17 @@ namespace Canvas.Common.Common
     public class AppEnv
     {
         public static string DBFilePath { get; set; }
+
+        public static string UserName { get; set; }
+
+        public static string UserID { get; set; }
+
+        public static string FirstName { get; set; }
+
+        public static string LastName { get; set; }
+
+        public static string CompanyName { get; set; }
+
+        public static string CurrentBrowsePathForImage { get; set; }
     }
 }

@@ -1,0 +1,49 @@
+namespace Canvas.Common
+{
+    using System;
+    using System.Globalization;
+    using System.IO;
+    using System.Xml.Serialization;
+
+    /// <summary>
+    /// Conversions of the sync service's XML and times.
+    /// </summary>
+    public static class Helpers
+    {
+        /// <summary>
+        /// Reads xml into a T by XmlSerializer.
+        /// </summary>
+        public static T ConvertXMLToObject<T>(string xml)
+        {
+            XmlSerializer serializer = new XmlSerializer(typeof(T));
+            using (StringReader reader = new StringReader(xml))
+            {
+                return (T)serializer.Deserialize(reader);
+            }
+        }
+
+        /// <summary>
+        /// The local time of a Unix time in seconds.
+        /// </summary>
+        public static DateTime ConvertFromUnixTimestamp(double timestamp)
+        {
+            return new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).AddSeconds(timestamp).ToLocalTime();
+        }
+
+        /// <summary>
+        /// The time from a time, written in one of ci's patterns, until now.
+        /// </summary>
+        public static TimeSpan GetDurationFromNow(string timeString, CultureInfo ci)
+        {
+            return DateTime.Now - DateTime.ParseExact(timeString, ci.DateTimeFormat.GetAllDateTimePatterns(), ci, DateTimeStyles.None);
+        }
+
+        /// <summary>
+        /// The number of calendar days from a time's date until today.
+        /// </summary>
+        public static TimeSpan GetDurationInDays(string timeString, CultureInfo ci)
+        {
+            return DateTime.Today - DateTime.ParseExact(timeString, ci.DateTimeFormat.GetAllDateTimePatterns(), ci, DateTimeStyles.None).Date;
+        }
+    }
+}

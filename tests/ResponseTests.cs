@@ -1,10 +1,9 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Xml.Serialization;
 using Canvas.BusinessLayer.Model;
 using Canvas.BusinessLayer.Services;
+using Canvas.Common;
 using Canvas.Common.Enumeration;
 using CanvasDAL;
 using Xunit;
@@ -158,11 +157,11 @@ namespace Canvas.Tests
         [Fact]
         public void WorkflowHistoryAndFreemiumXmlParse()
         {
-            WorkflowHistory history = (WorkflowHistory)new XmlSerializer(typeof(WorkflowHistory)).Deserialize(new StringReader(
+            WorkflowHistory history = Helpers.ConvertXMLToObject<WorkflowHistory>(
                 "<WorkflowHistory CurrentPage=\"1\" TotalPages=\"3\"><Workflow GUID=\"g1\" FormID=\"5\" CompletedDate=\"\">" +
-                "<Handoffs><Handoff id=\"7\" Name=\"Review\" SubmittedDate=\"1700000000\" Rejected=\"true\"/></Handoffs></Workflow></WorkflowHistory>"));
-            FreemiumModel freemium = (FreemiumModel)new XmlSerializer(typeof(FreemiumModel)).Deserialize(new StringReader(
-                "<Freemium IsAdmin=\"1\" LosingUsers=\"0\" LosingFeatures=\"1\"><Features><Feature Description=\"Workflows\"/></Features></Freemium>"));
+                "<Handoffs><Handoff id=\"7\" Name=\"Review\" SubmittedDate=\"1700000000\" Rejected=\"true\"/></Handoffs></Workflow></WorkflowHistory>");
+            FreemiumModel freemium = Helpers.ConvertXMLToObject<FreemiumModel>(
+                "<Freemium IsAdmin=\"1\" LosingUsers=\"0\" LosingFeatures=\"1\"><Features><Feature Description=\"Workflows\"/></Features></Freemium>");
 
             Assert.Equal(3, history.TotalPages);
             Handoff handoff = history.ListOfWorkflows.Single().Handoffs.Single();

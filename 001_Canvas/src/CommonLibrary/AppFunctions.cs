@@ -3729,7 +3729,7 @@ namespace Canvas.CommonLibrary
                         }
                         break;
                     case REQUEST_TYPE.DOWNLOAD_REF_LIST:
-                        DataTable RefDataLists = CanvasDAL.TblReferenceList.Fetch();
+                        DataTable RefDataLists = CanvasDAL.TblReferenceList.Fetch(null);
 
                         foreach (DataRow RefDataList in RefDataLists.Rows)
                         {

@@ -220,7 +220,7 @@ namespace Canvas.UserControls
                 oSubmissionListModel.ScheduleDateTime = scheduledDateTime;
 
                 // Apply scheduled At label value
-                oSubmissionListModel.ScheduleAt = scheduledDateTime.ToString().GetTimeLabel(whenFormat);
+                oSubmissionListModel.ScheduleAt = UI_Common.GetTimeLabel(scheduledDateTime.ToString(), whenFormat);
 
                 // Get are all @Future Date@ readible
                 if (scheduledDateTime.Date > DateTime.Today)

@@ -253,7 +253,7 @@ namespace Canvas.UserControls
         {
             Hashtable hashTableLogin = new Hashtable();
             hashTableLogin.Add("USERNAME", AppEnvironment.User.CurrentUser);
-            hashTableLogin.Add("PASSWORD", Helper.Encryption.Encrypt(AppEnvironment.User.CurrentPassword.Trim(), "USER_ENCRYPTION_KEY_PLACEHOLDER"));
+            hashTableLogin.Add("PASSWORD", Helper.Encryption.Encrypt(AppEnvironment.User.CurrentPassword.Trim(), "<password-encryption-key>"));
             Canvas.BusinessLayer.Model.VMSettings settings = new BusinessLayer.Model.VMSettings();
             int result = settings.Save(hashTableLogin);
             // The in-memory user is replaced only when Save returns -1 or lower.

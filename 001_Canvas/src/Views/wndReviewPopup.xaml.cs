@@ -99,7 +99,7 @@ namespace Canvas.Views
 
                             // Each qualifying sheet gets a fresh list, so answers never carry
                             // across sheets; no control is added when the returned model is null.
-                            List<ReviewContentModel> reviewContentObject = responseAL.CreateReviewContentObject(vmSheet);
+                            List<ReviewContentModel> reviewContentObject = UI_Common.CreateReviewContentObject(responseAL, vmSheet);
                             if (reviewContentObject != null)
                             {
                                 ucReviewContent review = new ucReviewContent(reviewContentObject, vmSheet,0,currentFormObject);

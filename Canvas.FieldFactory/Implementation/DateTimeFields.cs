@@ -93,7 +93,8 @@ namespace Canvas.FieldFactory.Implementation
 
         protected override string ValidateValue(string value)
         {
-            return picker.SelectedTime.HasValue ? null : "Enter a time.";
+            DateTime time;
+            return DateTime.TryParse(value, CultureInfo.InvariantCulture, DateTimeStyles.NoCurrentDateDefault, out time) ? null : "Enter a time.";
         }
     }
 }

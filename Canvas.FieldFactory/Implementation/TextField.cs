@@ -9,8 +9,8 @@ namespace Canvas.FieldFactory.Implementation
 {
     /// <summary>
     /// A text or numeric entry in an ExTextBoxBase. A numeric value must lie between the entry's
-    /// Minimum and Maximum (when given), a text no longer than its Length (when above 0), and a
-    /// text of the e-mail style must be an e-mail address.
+    /// Minimum and Maximum (when given), a text no longer than its Length (when above 0), and an
+    /// e-mail entry (or a text of the e-mail style) must be an e-mail address.
     /// </summary>
     public class TextField : CanvasFieldBase
     {
@@ -51,7 +51,8 @@ namespace Canvas.FieldFactory.Implementation
             }
             if (Entry.Length > 0 && value.Length > Entry.Length)
                 return "Enter at most " + Entry.Length + " characters.";
-            if (Entry.Style == Convert.ToInt32(TEXT_STYLE.EMAIL) && !Validations.EmailAddressCheck(value.Trim()))
+            bool isEmail = Entry.Type == ENTRY_TYPE.EMAIL || Entry.Style == Convert.ToInt32(TEXT_STYLE.EMAIL);
+            if (isEmail && !Validations.EmailAddressCheck(value.Trim()))
                 return "Enter a valid e-mail address.";
             return null;
         }

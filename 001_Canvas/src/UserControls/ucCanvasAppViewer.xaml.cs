@@ -1567,6 +1567,74 @@ namespace Canvas.UserControls
         }
 
         #region Sheet Operations
+        /// <summary>
+        /// Shows a sheet: its name and a control for each entry (for a multi-entry sheet its list
+        /// control), wired to this viewer's handlers, with a map link beside address fields.
+        /// </summary>
+        private void LoadData(VMSheet sheet)
+        {
+            if (sheet == null)
+                return;
+            tbSheetName.Text = sheet.Name;
+            // Row 0 keeps the sheet name; the rows below it are rebuilt.
+            for (int i = grdSheet.Children.Count - 1; i >= 0; i--)
+            {
+                if (grdSheet.Children[i] != tbSheetName)
+                    grdSheet.Children.RemoveAt(i);
+            }
+            grdSheet.RowDefinitions.Clear();
+            grdSheet.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+
+            if (sheet.Type == SHEET_TYPE.MULTIENTRY)
+            {
+                ucSimpleListControl listControl = GetMultipleEntryControl(sheet, KeyFieldResponseData, ResponseManager.CurrentResponse.SheetEditable(sheet.SheetID));
+                listControl.AddKeyRow += item_AddKeyRow;
+                listControl.AddNewClick += AddNewClickEvent;
+                listControl.GridColumnClick += Item_GridColumnClick;
+                listControl.PrepareListControl();
+                allControlList = new List<CanvasFieldBase> { listControl };
+            }
+            else
+            {
+                allControlList = FormManager.LoadControlCollection(sheet, KeyFieldResponseData);
+            }
+
+            int row = 1;
+            foreach (CanvasFieldBase control in allControlList)
+            {
+                grdSheet.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+                Grid.SetRow(control, row);
+                grdSheet.Children.Add(control);
+                control.FieldChangedAction = Control_FieldChanged;
+                control.KeyDown += item_KeyDown;
+                control.GotFocus += FieldControl_GotFocus;
+                control.LostFocus += FieldControl_LostFocus;
+                control.ImageDownload += item_ImageDownload;
+
+                ExTextBoxBase textBox = control.FieldControl as ExTextBoxBase;
+                if (textBox != null && control.Entry.AddressEntryType == AddressEntryType.MAP_LINK)
+                {
+                    Image mapImage = GetMapImage(ref row);
+                    mapImage.Tag = control.ResponseData;
+                    mapImage.PreviewMouseLeftButtonDown += img_PreviewMouseLeftButtonDown;
+                    textBox.Tag = mapImage;
+                    textBox.TextChange += ctrl_textChange;
+                    grdSheet.Children.Add(mapImage);
+                    EnableDisableMapLink(mapImage, !string.IsNullOrWhiteSpace(control.ResponseData.RespDataValue));
+                }
+                row++;
+            }
+
+            CanUserEditPreviousData(sheet);
+
+            CanvasFieldBase focusControl = allControlList.FirstOrDefault(x => SetFocustoEntryId > 0 && x.Entry != null && x.Entry.ID == SetFocustoEntryId);
+            if (focusControl != null)
+            {
+                focusControl.SetFocus();
+                focusControl.BringIntoView();
+            }
+        }
+
         public VMSheet ShowSheet()
         {
             // Resolves CurrentSheetIndex against the current section. An index past the end moves

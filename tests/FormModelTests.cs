@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Data.SQLite;
 using System.Linq;
 using Canvas.BusinessLayer.Model;
+using Canvas.BusinessLayer.Services;
 using Canvas.Common;
 using Canvas.Common.Enumeration;
 using CanvasDAL.BaseRepository;
@@ -112,6 +113,10 @@ namespace Canvas.Tests
             Assert.Equal(new[] { 8121L, 8121L }, sheet.EntryList.Skip(1).Select(e => e.GroupID));
             Assert.Equal(new[] { AddressEntryType.None, AddressEntryType.MAP_LINK }, sheet.EntryList.Skip(1).Select(e => e.AddressEntryType).ToArray());
             Assert.Equal(ENTRY_TYPE.State, VMEntry.GetFormEntryTypeHash(8100)[8122].EntryType);
+            ResponseManager.CurrentForm = form;
+            var city = new ResponseDataViewModel() { RespDataEntryID = 8121, RespDataValue = "Austin" };
+            var state = new ResponseDataViewModel() { RespDataEntryID = 8122, RespDataValue = "TX" };
+            Assert.Equal("Austin, TX", EntryGroup.GetAddressString(state, new List<ResponseDataViewModel>() { state, city }));
 
             VMForm.Delete(8100);
             Assert.Null(VMForm.GetFormData(8100));

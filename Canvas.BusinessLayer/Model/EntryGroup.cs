@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using System.Linq;
+using Canvas.BusinessLayer.Services;
 using Canvas.Common.Enumeration;
 
 namespace Canvas.BusinessLayer.Model
@@ -49,6 +51,34 @@ namespace Canvas.BusinessLayer.Model
             entry.GroupType = GroupType.Address;
             entry.AddressEntryType = AddressEntryType.MAP_LINK;
             entryGroup.Entries.Add(entry);
+        }
+
+        /// <summary>
+        /// The address the map link of a group opens: the values the response holds for the
+        /// entries of the group of the given value (in the same row), in sheet order, joined by
+        /// ", ". A value of an entry outside any group is returned as it is.
+        /// </summary>
+        public static string GetAddressString(ResponseDataViewModel data, List<ResponseDataViewModel> responseData)
+        {
+            VMEntry entry = ResponseManager.CurrentForm.GetEntry(data.RespDataEntryID);
+            if (entry == null || entry.GroupID == 0)
+            {
+                return data.RespDataValue;
+            }
+
+            IEnumerable<VMEntry> group = ResponseManager.CurrentForm.SectionList.SelectMany(s => s.SheetList)
+                .SelectMany(s => s.EntryList).Where(e => e.GroupID == entry.GroupID).OrderBy(e => e.Index);
+            List<string> parts = new List<string>();
+            foreach (VMEntry part in group)
+            {
+                ResponseDataViewModel value = responseData.FirstOrDefault(r => r.RespDataEntryID == part.ID &&
+                                                                              r.RespDataParentDataID == data.RespDataParentDataID);
+                if (value != null && !string.IsNullOrEmpty(value.RespDataValue))
+                {
+                    parts.Add(value.RespDataValue);
+                }
+            }
+            return string.Join(", ", parts);
         }
     }
 }

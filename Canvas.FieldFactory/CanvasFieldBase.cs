@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
@@ -217,14 +218,17 @@ namespace Canvas.FieldFactory
         }
 
         /// <summary>
-        /// Keeps a remembered field's remembered value at the field's current value.
+        /// Keeps a remembered field's remembered value (ResponseMisc) at the field's current value.
         /// </summary>
         public void SaveRecallValue()
         {
             if (IsRememberSupported() && Displayed && ResponseData != null
                 && ResponseManager.RememberedResponses.ContainsKey(Entry.RemRecallKey))
             {
-                ResponseManager.RememberedResponses[Entry.RemRecallKey] = ResponseData.RespDataValue;
+                ResponseManager.UpdateRememberData(new List<KeyValueData>
+                {
+                    new KeyValueData(Entry.RemRecallKey, ResponseData.RespDataValue, ResponseDataType.Remember, true)
+                });
             }
         }
 

@@ -1,5 +1,4 @@
 using Canvas.BusinessLayer.Model;
-using Canvas.Common.ApplicationEnums;
 using Canvas.Common.Enumeration;
 using Canvas.FieldFactory.Implementation;
 
@@ -13,7 +12,7 @@ namespace Canvas.FieldFactory
         /// <summary>
         /// The field that shows the entry with its response; isEditable false shows it read-only.
         /// </summary>
-        public static CanvasFieldBase GetControl(LayoutStyle sheetStyle, VMEntry entry, ResponseDataViewModel response, bool isEditable)
+        public static CanvasFieldBase GetControl(Canvas.Common.ApplicationEnums.LayoutStyle sheetStyle, VMEntry entry, ResponseDataViewModel response, bool isEditable)
         {
             ENTRY_TYPE type = entry.Type;
             if (type == ENTRY_TYPE.DATE)

@@ -53,6 +53,45 @@ namespace Canvas.BusinessLayer.Model
         public ENTRY_TYPE Type { get; set; }
 
         /// <summary>
+        /// Whether the entry's value is typed or chosen, so that it can be remembered and recalled
+        /// </summary>
+        public bool IsRemRecallSupported
+        {
+            get
+            {
+                switch (Type)
+                {
+                    case ENTRY_TYPE.TEXT:
+                    case ENTRY_TYPE.NUMERIC:
+                    case ENTRY_TYPE.DATE:
+                    case ENTRY_TYPE.TIME:
+                    case ENTRY_TYPE.DROP_DOWN:
+                    case ENTRY_TYPE.SingleSelect:
+                    case ENTRY_TYPE.MultipleSelect:
+                    case ENTRY_TYPE.LIST:
+                    case ENTRY_TYPE.Barcode:
+                    case ENTRY_TYPE.SWITCH:
+                    case ENTRY_TYPE.EMAIL:
+                    case ENTRY_TYPE.HTML_SELECT:
+                    case ENTRY_TYPE.City:
+                    case ENTRY_TYPE.State:
+                    case ENTRY_TYPE.ZipCode:
+                        return true;
+                    default:
+                        return false;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Key under which the entry's remembered value is kept (ResponseMisc)
+        /// </summary>
+        public string RemRecallKey
+        {
+            get { return ID.ToString(); }
+        }
+
+        /// <summary>
         /// The default value as the form defines it
         /// </summary>
         public string DefaultValue

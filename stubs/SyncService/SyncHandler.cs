@@ -474,7 +474,8 @@ namespace SyncService
         /// </summary>
         private static void NumberValues(XElement resultForm, XElement form, List<XElement> all)
         {
-            long next = all.SelectMany(s => s.Descendants("Response")).Select(r => Long(Attr(r, "ValueID"))).DefaultIfEmpty(0).Max() + 1;
+            long next = all.SelectMany(s => s.Descendants("Response")).Concat(resultForm.Elements("Response"))
+                .Select(r => Long(Attr(r, "ValueID"))).DefaultIfEmpty(0).Max() + 1;
             SHEET_TYPE type;
             HashSet<string> multiEntries = new HashSet<string>((form == null ? Enumerable.Empty<XElement>() : form.Elements("Section").Elements())
                 .Where(sheet => Enum.TryParse(Attr(sheet, "Type"), out type) && type == SHEET_TYPE.Multiple)
@@ -575,7 +576,7 @@ namespace SyncService
             XElement item = new XElement("DI",
                 new XAttribute("GUID", Attr(submission, "GUID")),
                 new XAttribute("FormID", Attr(submission, "FormID")),
-                new XAttribute("DepartmentID", Attr(resultForm, "DepartmentID")),
+                resultForm.Attribute("DepartmentID"),
                 new XAttribute("WorkflowId", Attr(resultForm, "WorkflowId")),
                 new XAttribute("Description", Attr(submission, "Name")));
             if (asHandoff)
@@ -701,7 +702,9 @@ namespace SyncService
                 foreach (XElement value in submission.Element("ResultForm").Elements("Response").Where(r => Attr(r, "Displayed") != "False"))
                 {
                     XElement entry = form?.Descendants("Entry").FirstOrDefault(e => Attr(e, "ID") == Attr(value, "EntryID"));
-                    bool captured = Attr(value, "ContentGUID").Length > 0 || value.Descendants("Extra").Any();
+                    ENTRY_TYPE type;
+                    bool captured = Attr(value, "ContentGUID").Length > 0 || value.Descendants("Extra").Any()
+                        || (Enum.TryParse(Attr(entry, "Type"), out type) && type == ENTRY_TYPE.SIGNATURE);
                     lines.Add((Long(Attr(value, "ParentID")) == 0 ? "" : "    ") + (entry == null ? Attr(value, "EntryID") : Attr(entry, "Label")) + ": " + (captured ? "(captured)" : Attr(value, "Value")));
                 }
                 return SubmissionPdfWriter.Write(lines);

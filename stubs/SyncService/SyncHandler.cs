@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Xml.Linq;
+using System.Xml.Serialization;
+using Canvas.BusinessLayer.Model;
 using Canvas.Common.Enumeration;
 
 namespace SyncService
@@ -117,7 +119,7 @@ namespace SyncService
                             (string)content.Attribute("ContentLast") == "true", (string)content.Attribute("Value"));
                         break;
                     case REQUEST_TYPE.SUBMISSION_HISTORY: payload = SubmissionHistory(user, request); break;
-                    case REQUEST_TYPE.WORKFLOW_HISTORY: payload = WorkflowHistory(user, request); break;
+                    case REQUEST_TYPE.WORKFLOW_HISTORY: payload = WorkflowHistoryPage(user, request); break;
                     case REQUEST_TYPE.SHOW_USER_FEEDBACK:
                         _store.Keep("feedback", Attr(user, "Email"), (string)data.Element("Feedback")?.Attribute("Text") ?? "");
                         break;
@@ -182,12 +184,14 @@ namespace SyncService
                 return null;
 
             XElement admin = users.FirstOrDefault(IsAdmin);
-            return new XElement("Freemium",
-                new XAttribute("IsAdmin", IsAdmin(user) ? 1 : 0),
-                new XAttribute("LosingUsers", losingUsers ? 1 : 0),
-                new XAttribute("LosingFeatures", losingFeatures.Count > 0 ? 1 : 0),
-                new XAttribute("AdminName", admin == null ? "" : FullName(admin)),
-                new XElement("Features", losingFeatures.Select(f => new XElement("Feature", new XAttribute("Description", f)))));
+            return Serialized(new FreemiumModel
+            {
+                IsAdmin = IsAdmin(user) ? 1 : 0,
+                LosingUsers = losingUsers ? 1 : 0,
+                LosingFeatures = losingFeatures.Count > 0 ? 1 : 0,
+                AdminName = admin == null ? "" : FullName(admin),
+                Features = losingFeatures.Select(f => new Feature { Description = f }).ToList(),
+            });
         }
 
         private static bool IsAdmin(XElement user)
@@ -621,7 +625,10 @@ namespace SyncService
                 .Where(s => Submitted(s).Date >= from && Submitted(s).Date <= to)
                 .Where(s => text.Length == 0 || Matches(s, FormName(user, s), text))
                 .OrderByDescending(s => Long(Attr(s, "Date"))).ToList();
-            return OnePage("Subs", request, found, s => new XElement("Sub",
+            return new XElement("Subs",
+                new XAttribute("CurrentPage", PageNumber(request)),
+                new XAttribute("TotalPages", PageCount(found)),
+                PageItems(request, found).Select(s => new XElement("Sub",
                     s.Attribute("GUID"), s.Attribute("FormID"),
                     new XAttribute("FormName", FormName(user, s)),
                     s.Attribute("Num"), s.Attribute("Name"),
@@ -629,55 +636,79 @@ namespace SyncService
                     new XAttribute("CanView", "True"),
                     new XAttribute("CanEdit", CanEdit(user, s) ? "True" : "False"),
                     s.Attribute("Version"),
-                    new XAttribute("UserFullName", NameOf(user, Attr(s, "User")))));
+                    new XAttribute("UserFullName", NameOf(user, Attr(s, "User"))))));
         }
 
         /// <summary>
-        /// The request's Page (from 1) of the items found, PageSize a page, with CurrentPage and
-        /// TotalPages.
+        /// The request's Page, counted from 1; PageSize items a page.
         /// </summary>
-        private static XElement OnePage(string name, XElement request, List<XElement> found, Func<XElement, XElement> item)
+        private static int PageNumber(XElement request)
         {
-            int page = Math.Max(1, (int)Long(Attr(request, "Page")));
-            return new XElement(name,
-                new XAttribute("CurrentPage", page),
-                new XAttribute("TotalPages", (found.Count + PageSize - 1) / PageSize),
-                found.Skip((page - 1) * PageSize).Take(PageSize).Select(item));
+            return Math.Max(1, (int)Long(Attr(request, "Page")));
+        }
+
+        private static int PageCount(List<XElement> found)
+        {
+            return (found.Count + PageSize - 1) / PageSize;
+        }
+
+        private static IEnumerable<XElement> PageItems(XElement request, List<XElement> found)
+        {
+            return found.Skip((PageNumber(request) - 1) * PageSize).Take(PageSize);
         }
 
         /// <summary>
-        /// One page of the workflows the user started or took part in, as the client's WorkflowHistory
-        /// class reads it, filtered by text and most recently moved first. Each hand-off step is one
-        /// Handoff, dated when it was handed to its user.
+        /// One page of the workflows the user started or took part in, filtered by text and most
+        /// recently moved first. Each hand-off step is one Handoff, dated when it was handed on.
         /// </summary>
-        private XElement WorkflowHistory(XElement user, XElement request)
+        private XElement WorkflowHistoryPage(XElement user, XElement request)
         {
             string filter = Attr(request, "Filter");
             List<XElement> found = _store.Submissions(user)
                 .Where(s => Attr(s, "StartedBy").Length > 0 && TookPart(user, s))
                 .Where(s => filter.Length == 0 || Matches(s, FormName(user, s), filter))
                 .OrderByDescending(s => Long(Attr(s, "Updated"))).ToList();
-            return OnePage("WorkflowHistory", request, found, s => new XElement("Workflow",
-                    new XAttribute("GUID", Attr(s, "GUID")),
-                    new XAttribute("Name", Attr(s, "Name")),
-                    new XAttribute("Num", Attr(s, "Num")),
-                    new XAttribute("FormID", Attr(s, "FormID")),
-                    new XAttribute("FormName", FormName(user, s)),
-                    new XAttribute("Version", Attr(s, "Version")),
-                    new XAttribute("StartedBy", NameOf(user, Attr(s, "StartedBy"))),
-                    new XAttribute("StartedInitial", Initials(NameOf(user, Attr(s, "StartedBy")))),
-                    new XAttribute("CompletedBy", Attr(s, "CompletedBy").Length > 0 ? NameOf(user, Attr(s, "CompletedBy")) : ""),
-                    new XAttribute("CompletedDate", Attr(s, "Completed")),
-                    new XAttribute("LastWorkflowUser", NameOf(user, Attr(s, "LastUser"))),
-                    new XElement("Handoffs", s.Elements("Step").Select(st => new XElement("Handoff",
-                        new XAttribute("id", Attr(st, "HandoffId")),
-                        new XAttribute("Name", Attr(st, "Name")),
-                        new XAttribute("AssignedTo", NameOf(user, Attr(st, "AssignedTo"))),
-                        new XAttribute("AssignedToInitials", Initials(NameOf(user, Attr(st, "AssignedTo")))),
-                        new XAttribute("AssignedDate", Attr(st, "Date")),
-                        new XAttribute("SubmittedDate", Attr(st, "Date")),
-                        new XAttribute("Rejected", Attr(st, "Rejected")),
-                        new XAttribute("WorkflowRejectionNote", Attr(st, "Note")))))));
+            return Serialized(new WorkflowHistory
+            {
+                CurrentPage = PageNumber(request),
+                TotalPages = PageCount(found),
+                ListOfWorkflows = PageItems(request, found).Select(s => new Workflow
+                {
+                    GUID = Attr(s, "GUID"),
+                    Name = Attr(s, "Name"),
+                    Num = Attr(s, "Num"),
+                    FormID = Long(Attr(s, "FormID")),
+                    FormName = FormName(user, s),
+                    Version = Attr(s, "Version"),
+                    StartedBy = NameOf(user, Attr(s, "StartedBy")),
+                    StartedInitial = Initials(NameOf(user, Attr(s, "StartedBy"))),
+                    CompletedBy = Attr(s, "CompletedBy").Length > 0 ? NameOf(user, Attr(s, "CompletedBy")) : "",
+                    CompletedDate = Attr(s, "Completed"),
+                    LastWorkflowUser = NameOf(user, Attr(s, "LastUser")),
+                    Handoffs = s.Elements("Step").Select(st => new Handoff
+                    {
+                        id = Attr(st, "HandoffId"),
+                        Name = Attr(st, "Name"),
+                        AssignedTo = NameOf(user, Attr(st, "AssignedTo")),
+                        AssignedToInitials = Initials(NameOf(user, Attr(st, "AssignedTo"))),
+                        AssignedDate = Long(Attr(st, "Date")),
+                        SubmittedDate = Long(Attr(st, "Date")),
+                        Rejected = Attr(st, "Rejected"),
+                        WorkflowRejectionNote = Attr(st, "Note"),
+                    }).ToList(),
+                }).ToList(),
+            });
+        }
+
+        /// <summary>
+        /// An object of the client's as XmlSerializer writes it, which is how the client reads it.
+        /// </summary>
+        private static XElement Serialized<T>(T value)
+        {
+            XDocument document = new XDocument();
+            using (System.Xml.XmlWriter writer = document.CreateWriter())
+                new XmlSerializer(typeof(T)).Serialize(writer, value, new XmlSerializerNamespaces(new[] { System.Xml.XmlQualifiedName.Empty }));
+            return document.Root;
         }
 
         /// <summary>

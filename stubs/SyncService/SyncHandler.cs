@@ -384,21 +384,22 @@ namespace SyncService
 
         /// <summary>
         /// The hand-offs now assigned to the user that the client does not hold at that hand-off, and
-        /// HandoffsId -1 for those it holds that have moved on.
+        /// HandoffsId -1 for stored ones it holds that have moved on (not those it has yet to upload).
         /// </summary>
         private XElement WorkflowItems(XElement user, XElement data)
         {
             Dictionary<string, string> held = Held(data.Descendants("Sub"), "GUID", "HandoffsId");
 
             XElement subs = new XElement("Subs");
-            foreach (XElement submission in _store.Submissions(user).Where(s => Attr(s, "AssignedUserId") == Attr(user, "ID")))
+            List<XElement> all = _store.Submissions(user);
+            foreach (XElement submission in all.Where(s => Attr(s, "AssignedUserId") == Attr(user, "ID")))
             {
                 string handoff;
                 if (!held.TryGetValue(Attr(submission, "GUID"), out handoff) || handoff != Attr(submission, "HandoffId"))
                     subs.Add(new XElement("Sub", submission.Attribute("GUID"), new XAttribute("HandoffsId", Attr(submission, "HandoffId")), new XAttribute("Name", Attr(submission, "Name"))));
                 held.Remove(Attr(submission, "GUID"));
             }
-            foreach (string guid in held.Keys)
+            foreach (string guid in held.Keys.Where(g => all.Any(s => Attr(s, "GUID") == g)))
                 subs.Add(new XElement("Sub", new XAttribute("GUID", guid), new XAttribute("HandoffsId", "-1"), new XAttribute("Name", "")));
             return subs;
         }

@@ -30,6 +30,16 @@ namespace SyncService
                 .FirstOrDefault(u => string.Equals((string)u.Attribute("Email"), email, StringComparison.OrdinalIgnoreCase));
         }
 
+        /// <summary>
+        /// The SSO token of a single sign-on user whose password is the given one, else null.
+        /// </summary>
+        public string SingleSignOnToken(string email, string password)
+        {
+            XElement user = FindUser(email);
+            string token = user == null ? null : (string)user.Attribute("SSOToken");
+            return !string.IsNullOrEmpty(token) && password == (string)user.Attribute("Password") ? token : null;
+        }
+
         public string CompanyFolder(XElement user, string name)
         {
             string folder = Path.Combine(_root, "company-" + (string)user.Parent.Attribute("ID"), name);

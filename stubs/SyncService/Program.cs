@@ -36,7 +36,8 @@ namespace SyncService
                 CopyFolder(Path.Combine(AppContext.BaseDirectory, "SampleData"), dataDir);
 
             X509Certificate2 certificate = LoadOrCreateCertificate(dataDir);
-            SyncHandler handler = new SyncHandler(new DataStore(dataDir));
+            DataStore store = new DataStore(dataDir);
+            SyncHandler handler = new SyncHandler(store);
 
             WebApplicationBuilder builder = WebApplication.CreateBuilder();
             builder.WebHost.ConfigureKestrel(options =>
@@ -56,6 +57,20 @@ namespace SyncService
             {
                 byte[] pdf = handler.SubmissionPdf(context.Request.Query["email"], context.Request.Query["guid"]);
                 return pdf == null ? Results.NotFound() : Results.File(pdf, "application/pdf", context.Request.Query["guid"] + ".pdf");
+            });
+
+            // A plain stand-in for the single sign-on page that the client's sign-in dialog opens
+            // (GET /sso/signin?email=...): the user's password here sends the browser on to an
+            // address carrying the user's SSO token, which the dialog takes as the credential.
+            app.MapGet("/sso/signin", (HttpContext context) => Results.Content(
+                "<html><body><form method=\"post\">Password for " + WebUtility.HtmlEncode(context.Request.Query["email"]) +
+                " <input type=\"password\" name=\"password\"/><input type=\"submit\" value=\"Sign in\"/></form></body></html>",
+                "text/html"));
+            app.MapPost("/sso/signin", async (HttpContext context) =>
+            {
+                IFormCollection form = await context.Request.ReadFormAsync();
+                string token = store.SingleSignOnToken(context.Request.Query["email"], form["password"]);
+                return token == null ? Results.Unauthorized() : Results.Redirect("/sso/done?token=" + Uri.EscapeDataString(token));
             });
 
             Console.WriteLine("Sync service on https://127.0.0.1:" + port + "/sync/sync");

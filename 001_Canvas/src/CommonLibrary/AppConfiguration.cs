@@ -4,7 +4,7 @@ using System.Globalization;
 using System.Windows;
 using Canvas.BusinessLayer.Model;
 using Canvas.Common;
-using Canvas.Common.ApplicationEnums;
+using static Canvas.Common.ApplicationEnums;
 using Canvas.FieldFactory.Implementation;
 using Canvas.MessageServices;
 

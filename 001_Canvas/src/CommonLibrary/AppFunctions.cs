@@ -21,10 +21,10 @@ using CanvasDAL;
 using Canvas.BusinessLayer.Model;
 using Canvas.BusinessLayer.Services;
 using Canvas.Common;
+using Canvas.Common.Model;
 using Canvas.ViewModel;
-using Canvas.Common.ApplicationEnums;
+using static Canvas.Common.ApplicationEnums;
 using Canvas.Common.Enumeration;
-using Canvas.Controls;
 using Canvas.DataTypes;
 using Canvas.Extensions;
 using Canvas.FieldFactory;
@@ -562,7 +562,7 @@ namespace Canvas.CommonLibrary
             {
                 // All forms save in one transaction, so a failure rolls back every form from this
                 // update.
-                using (SQLiteTransaction tr = BaseRepository.CanvasDCDatabase.GetConnection().BeginTransaction())
+                using (SQLiteTransaction tr = CanvasDAL.BaseRepository.CanvasDCDatabase.GetConnection().BeginTransaction())
                 {
                     try
                     {
@@ -787,7 +787,7 @@ namespace Canvas.CommonLibrary
             /// <param name="vmWorkFlow"></param>
             public static void SaveCompleteWorkFlow(VMWorkFlow vmWorkFlow)
             {
-                using (SQLiteTransaction tr = BaseRepository.CanvasDCDatabase.GetConnection().BeginTransaction())
+                using (SQLiteTransaction tr = CanvasDAL.BaseRepository.CanvasDCDatabase.GetConnection().BeginTransaction())
                 {
                     try
                     {
@@ -1482,7 +1482,7 @@ namespace Canvas.CommonLibrary
             /// <param name="responseData"></param>
             public static void ProcessWorkflowHistory(string responseData)
             {
-                var objWFH = Helpers.ConvertXMLToObject<WorkflowHistory>(responseData);
+                var objWFH = Common.Helpers.ConvertXMLToObject<WorkflowHistory>(responseData);
                 if (objWFH != null)
                 {
                     UI_WorkflowHistory.ParseWorkFlowResponse(objWFH);
@@ -2125,7 +2125,7 @@ namespace Canvas.CommonLibrary
 
             public static void ProcessFreemium(string responseData)
             {
-                var objFreemium = Helpers.ConvertXMLToObject<FreemiumModel>(responseData);
+                var objFreemium = Common.Helpers.ConvertXMLToObject<FreemiumModel>(responseData);
                 if (objFreemium != null)
                 {
                     #region Admin user

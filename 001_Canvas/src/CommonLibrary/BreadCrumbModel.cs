@@ -1,5 +1,5 @@
 using System;
-using Canvas.Common.ApplicationEnums;
+using static Canvas.Common.ApplicationEnums;
 
 namespace Canvas.CommonLibrary
 {

@@ -2,8 +2,7 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 
-using Canvas.Controls;
-using Canvas.Common.ApplicationEnums;
+using static Canvas.Common.ApplicationEnums;
 using Canvas.Common.Enumeration;
 using Canvas.BusinessLayer.Model;
 

@@ -1,9 +1,8 @@
 using Canvas.BusinessLayer.Model;
 using Canvas.BusinessLayer.Services;
 using Canvas.Common;
-using Canvas.Common.ApplicationEnums;
+using static Canvas.Common.ApplicationEnums;
 using Canvas.Common.Enumeration;
-using Canvas.Controls;
 using Canvas.Extensions;
 using Canvas.FieldFactory;
 using Canvas.FieldFactory.Common;
@@ -17,9 +16,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Threading;
-using AppFunctions;
-using XmlHelper;
-using Canvas.CoreCommon;
+using static Canvas.CommonLibrary.AppFunctions;
 using System.Windows.Input;
 
 namespace Canvas.CommonLibrary

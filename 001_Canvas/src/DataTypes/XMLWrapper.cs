@@ -1,6 +1,5 @@
 using System.Xml;
 using Canvas.Common;
-using DALEncryptionHelper;
 namespace Canvas.DataTypes
 {
     /// <summary>

@@ -62,7 +62,7 @@ namespace Canvas.DataTypes
         /// <param name="Name">Name of the Attribute.</param>
         /// <param name="Value">Value of teh </param>
         /// <returns></returns>
-        public static XmlAttribute NewAtribute(XmlDocument XMLDom, string Name, string Value)
+        public static XmlAttribute NewAtribute(this XmlDocument XMLDom, string Name, string Value)
         {
             // valueOnly is false here, so an attribute named TYPE gets its value converted.
             return NewAtribute(XMLDom, Name, Value, false);
@@ -73,7 +73,7 @@ namespace Canvas.DataTypes
         /// (case-sensitive) or a numeric string; otherwise Enum.Parse throws ArgumentException. For
         /// example, "FORMS" is written as the integer value of REQUEST_TYPE.FORMS.
         /// </summary>
-        public static XmlAttribute NewAtribute(XmlDocument XMLDom, string Name, string Value, bool valueOnly)
+        public static XmlAttribute NewAtribute(this XmlDocument XMLDom, string Name, string Value, bool valueOnly)
         {
             // Created with an empty namespace URI.
             XmlAttribute attr = (XmlAttribute)XMLDom.CreateNode(XmlNodeType.Attribute, Name, "");

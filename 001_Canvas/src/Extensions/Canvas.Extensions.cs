@@ -4,8 +4,7 @@ using System.Windows.Threading;
 using Canvas.Common;
 using Canvas.Common.Enumeration;
 using Canvas.CommonLibrary;
-using Canvas.CommonLibrary.AppFunctions;
-using Canvas.SqlCE;
+using static Canvas.CommonLibrary.AppFunctions;
 using Canvas.UserControls;
 
 namespace Canvas.Extensions

@@ -1,9 +1,8 @@
 using System.Collections;
 using Canvas.Common;
 using Canvas.Common.Enumeration;
-using Canvas.CommonLibrary.AppFunctions;
+using static Canvas.CommonLibrary.AppFunctions;
 using Canvas.DataTypes;
-using Canvas.DAL.DBHelper;
 using Canvas.UserControls;
 
 namespace Canvas.Extensions

@@ -8,15 +8,13 @@ using System.Globalization;
 using System.Collections.ObjectModel;
 using Canvas.BusinessLayer.Model;
 using Canvas.CommonLibrary;
-using Canvas.CommonUILib;
 using CanvasDAL;
-using Canvas.CommonLibrary.AppFunctions;
+using static Canvas.CommonLibrary.AppFunctions;
 using Canvas.UserControls;
 using System.Windows;
 using Canvas.MessageServices;
-using Canvas.Common.ApplicationEnums;
+using static Canvas.Common.ApplicationEnums;
 using Canvas.Common.Enumeration;
-using Canvas.Common.FreemiumManager;
 using Canvas.Views;
 
 namespace Canvas.Extensions
@@ -85,7 +83,7 @@ namespace Canvas.Extensions
 								switch (format)
 								{
 										case 0:
-												TimeSpan ts = Helpers.GetDurationFromNow(timeString, ci);
+												TimeSpan ts = Common.Helpers.GetDurationFromNow(timeString, ci);
 												// Every component of a negative span is zero or
 												// below, so a time in the future also ends up as
 												// "just now".
@@ -93,7 +91,7 @@ namespace Canvas.Extensions
 												{
 														// The day count comes from a separate helper, not
 														// from the span computed above.
-														ts = Helpers.GetDurationInDays(timeString, ci);
+														ts = Common.Helpers.GetDurationInDays(timeString, ci);
 														sbValue.Append(ts.Days.ToString()).Append(" days ago");
 												}
 												else if (ts.Hours > 0)

@@ -1,4 +1,4 @@
-using Canvas.CommonLibrary.AppFunctions;
+using static Canvas.CommonLibrary.AppFunctions;
 using Canvas.Common ;
 using Canvas.Common.Enumeration;
 using System;

@@ -10,7 +10,7 @@ using Canvas.BusinessLayer.Model;
 using Canvas.BusinessLayer.Net ;
 using Canvas.BusinessLayer.Services;
 using Canvas.Common;
-using Canvas.CommonLibrary.AppFunctions;
+using static Canvas.CommonLibrary.AppFunctions;
 using Canvas.Common.Enumeration;
 using System.Data;
 using Canvas.ViewModel ;

@@ -7,7 +7,7 @@ using System.Windows;
 using System.Windows.Threading;
 using Canvas.CommonLibrary;
 using Canvas.Common;
-using Canvas.Common.ApplicationEnums;
+using static Canvas.Common.ApplicationEnums;
 
 namespace Canvas.Services
 {

@@ -336,7 +336,7 @@ namespace Canvas.UserControls
             var formData = VMForm.GetFormData(listBoxItem.ItemID);
             // This lookup runs again in the background worker, which overwrites savedSubms; this
             // first result only feeds the retired-form check above.
-            savedSubms = ResponseManager.GetResponses(Enumeration.SUBMISSION_TYPE.WEB_FORM, false, listBoxItem.ParentFormID, listBoxItem.AppName);
+            savedSubms = ResponseManager.GetResponses(Common.Enumeration.SUBMISSION_TYPE.WEB_FORM, false, listBoxItem.ParentFormID, listBoxItem.AppName);
             if (savedSubms.Count == 0)
             {
                 // With no saved submissions, a retired form or one whose version parses to zero or
@@ -397,7 +397,7 @@ namespace Canvas.UserControls
             // listBoxItem and savedSubms are fields written on the worker thread and read by the
             // completed handler, so a second OpenApp before this one finishes would replace them.
             listBoxItem = e.Argument as UI_AppListModel;
-            savedSubms = ResponseManager.GetResponses(Enumeration.SUBMISSION_TYPE.WEB_FORM, false, listBoxItem.ParentFormID, listBoxItem.AppName);
+            savedSubms = ResponseManager.GetResponses(Common.Enumeration.SUBMISSION_TYPE.WEB_FORM, false, listBoxItem.ParentFormID, listBoxItem.AppName);
         }
 
 
@@ -591,7 +591,7 @@ namespace Canvas.UserControls
             {
                 int appCount = 0;
                 appCount = lvAppList.Items.Count;
-                AppEnvironment.GetMainWindow.SetCompleteSubmissionCount = ResponseManager.GetResponeseCount(Enumeration.RESPONSE_STATUS.COMPLETED);
+                AppEnvironment.GetMainWindow.SetCompleteSubmissionCount = ResponseManager.GetResponeseCount(Common.Enumeration.RESPONSE_STATUS.COMPLETED);
                 // The filter is attached only when the list has at least the configured number of
                 // items.
                 if (appCount >= maxAppCountForSearching)

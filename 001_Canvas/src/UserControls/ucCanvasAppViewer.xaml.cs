@@ -1,10 +1,9 @@
 using Canvas.BusinessLayer.Model;
 using Canvas.BusinessLayer.Services;
 using Canvas.Common;
-using Canvas.Common.ApplicationEnums;
+using static Canvas.Common.ApplicationEnums;
 using Canvas.Common.Enumeration;
 using Canvas.CommonLibrary;
-using Canvas.ControlFactory.Common;
 using Canvas.Extensions;
 using Canvas.FieldFactory;
 using Canvas.FieldFactory.Common;
@@ -1348,7 +1347,7 @@ namespace Canvas.UserControls
 
 
                 }
-                CommonLibrary.AppEnvironment.GetMainWindow.WorkflowHandoffCount = Extensions.UI_WorkflowHistory.GetAllAssignedHandoffs();
+                CommonLibrary.AppEnvironment.GetMainWindow.WorkflowHandoffCount = Canvas.Extensions.UI_WorkflowHistory.GetAllAssignedHandoffs();
             }
 
             CommonLibrary.AppEnvironment.GetMainWindow.SetCompleteSubmissionCount = ResponseManager.GetResponeseCount(RESPONSE_STATUS.NOT_SYNCED);

@@ -8,6 +8,7 @@ using System.Collections.ObjectModel;
 using Canvas.CommonLibrary;
 using Common = Canvas.Common;
 using Canvas.Common;
+using Canvas.Common.Enumeration;
 using Canvas.BusinessLayer.Model;
 using Canvas.BusinessLayer;
 using Canvas.BusinessLayer.Services;

@@ -14,7 +14,6 @@ using Canvas.FieldFactory.Common;
 using Canvas.MessageServices;
 using Canvas.Views;
 using System.Timers;
-using Canvas.Common.AppMessage;
 using Canvas.BusinessLayer.Services.ActionEngine;
 
 namespace Canvas.UserControls
@@ -214,7 +213,7 @@ namespace Canvas.UserControls
                 var whenFormat = AppEnvironment.WhenFormat == 2 ? 2 : 1;
 
                 // Convert from Unix
-                DateTime scheduledDateTime = Helpers.ConvertFromUnixTimestamp((double)response.ResponseScheduledAt);
+                DateTime scheduledDateTime = Common.Helpers.ConvertFromUnixTimestamp((double)response.ResponseScheduledAt);
 
                 // Apply scheduled date time value
                 oSubmissionListModel.ScheduleDateTime = scheduledDateTime;

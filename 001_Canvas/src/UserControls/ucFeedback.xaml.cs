@@ -2,12 +2,10 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using Canvas.CommonLibrary;
-using Canvas.CommonUILib;
-using Canvas.CommonLibrary.AppFunctions;
+using static Canvas.CommonLibrary.AppFunctions;
 using Canvas.MessageServices;
 using Canvas.Extensions;
-using Canvas.Common.ApplicationEnums;
-using Canvas.Common.Util;
+using static Canvas.Common.ApplicationEnums;
 using Canvas.Views;
 
 namespace Canvas.UserControls

@@ -10,17 +10,14 @@ using System.Windows.Resources;
 
 using CanvasDAL;
 using Canvas.BusinessLayer;
-using Canvas.WebServices;
 using Canvas.FieldFactory;
 using Canvas.Common.Enumeration;
 using Canvas.CommonLibrary;
 
 using Canvas.BusinessLayer.Common.Communications;
 using Canvas.BusinessLayer.Services;
-using Canvas.Common.ApplicationEnums;
+using static Canvas.Common.ApplicationEnums;
 using Canvas.Views;
-using Canvas.ViewModels;
-using Canvas.WebCommon.Extensions;
 
 namespace Canvas.UserControls
 {

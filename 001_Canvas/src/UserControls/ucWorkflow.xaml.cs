@@ -31,7 +31,7 @@ namespace Canvas.UserControls
 		/// </summary>
 		///
 		//Handle Event To OwnerControl
-		public static RoutedEvent AppOpeningEvent = EventManager.RegisterRoutedEvent("AppOpening", RoutingStrategy.Bubble, typeof(Extensions.ApplistEventArgs), typeof(ucWorkflow));
+		public static RoutedEvent AppOpeningEvent = EventManager.RegisterRoutedEvent("AppOpening", RoutingStrategy.Bubble, typeof(Canvas.Extensions.ApplistEventArgs), typeof(ucWorkflow));
 		public event RoutedEventHandler AppOpening
 		{
 			add { AddHandler(AppOpeningEvent, value); }

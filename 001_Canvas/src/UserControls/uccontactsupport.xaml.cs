@@ -9,8 +9,8 @@ using System.Windows.Controls;
 using AdornedControl;
 using Canvas.CommonLibrary;
 using Canvas.Common;
-using Canvas.Common.ApplicationEnums;
-using Canvas.CommonLibrary.AppFunctions;
+using static Canvas.Common.ApplicationEnums;
+using static Canvas.CommonLibrary.AppFunctions;
 using Canvas.MessageServices;
 
 namespace Canvas.UserControls

@@ -8,7 +8,7 @@ using System.Windows.Input;
 using Canvas.CommonLibrary;
 using Canvas.BusinessLayer.Model;
 using Canvas.MessageServices;
-using Canvas.Common.ApplicationEnums;
+using static Canvas.Common.ApplicationEnums;
 using Canvas.Common;
 using Canvas.ViewModel;
 

@@ -145,7 +145,7 @@ namespace Canvas.UserControls
                                 }
                             }
 
-                            var r = Extensions.UI_Common.CreateReviewContentObject(loopResponseData, sheet);
+                            var r = Canvas.Extensions.UI_Common.CreateReviewContentObject(loopResponseData, sheet);
                             // Each nested control sits one level deeper and gets the same form, so
                             // deeper lookups do not fall back to FormManager.UserForm.
                             var ctrl = new ucReviewContent(r,sheet,level+1,currentForm);

@@ -3,7 +3,6 @@ using System.Windows.Media;
 
 using Canvas.Common;
 using Canvas.CommonLibrary;
-using Canvas.DataAccessLayer;
 using Canvas.Extensions;
 
 namespace Canvas.ViewModel

@@ -2,7 +2,6 @@ using System;
 using System.Windows.Media;
 
 using Canvas.Common;
-using Canvas.DataAccessLayer;
 
 namespace Canvas.ViewModel
 {

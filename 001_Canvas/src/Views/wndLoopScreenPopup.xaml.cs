@@ -5,7 +5,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Input;
-using Canvas.ControlFactory.Common;
 using Canvas.BusinessLayer.Model;
 using Canvas.FieldFactory;
 using Canvas.CommonLibrary;
@@ -14,7 +13,7 @@ using Canvas.UserControls;
 using Canvas.Common.Enumeration;
 using Canvas.MessageServices;
 using Canvas.BusinessLayer.Core;
-using Canvas.Common.ApplicationEnums;
+using static Canvas.Common.ApplicationEnums;
 
 namespace Canvas.Views
 {
@@ -434,7 +433,7 @@ namespace Canvas.Views
         /// <param name="sheet">The sheet.</param>
         public void ToolBarButtonsState(VMSheet sheet)
         {
-            Enumeration.SHEET_TYPE sheetType = sheet.Type;
+            Common.Enumeration.SHEET_TYPE sheetType = sheet.Type;
 
             ucToolBar.IsRemRecallEnabled = FormManager.UserForm.RememberRecallEnabled;
             ucToolBar.IsWorkFlowEnabled = (ResponseManager.CurrentResponse != null) && ((ResponseManager.CurrentResponse.ResponseHandOffID > 0) || ResponseManager.CurrentResponse.ResponseHandOffRejected == 1);
@@ -444,7 +443,7 @@ namespace Canvas.Views
 
             // Image sheets use the image toolbar layout, and their delete rule is not taken from
             // backdoors.
-            if (sheetType != Enumeration.SHEET_TYPE.IMAGE)
+            if (sheetType != Common.Enumeration.SHEET_TYPE.IMAGE)
             {
                 bool doesBackdoorAllowsDelete = true;
 

@@ -157,10 +157,10 @@ namespace Canvas.Tests
         [Fact]
         public void WorkflowHistoryAndFreemiumXmlParse()
         {
-            WorkflowHistory history = Helpers.ConvertXMLToObject<WorkflowHistory>(
+            WorkflowHistory history = Common.Helpers.ConvertXMLToObject<WorkflowHistory>(
                 "<WorkflowHistory CurrentPage=\"1\" TotalPages=\"3\"><Workflow GUID=\"g1\" FormID=\"5\" CompletedDate=\"\">" +
                 "<Handoffs><Handoff id=\"7\" Name=\"Review\" SubmittedDate=\"1700000000\" Rejected=\"true\"/></Handoffs></Workflow></WorkflowHistory>");
-            FreemiumModel freemium = Helpers.ConvertXMLToObject<FreemiumModel>(
+            FreemiumModel freemium = Common.Helpers.ConvertXMLToObject<FreemiumModel>(
                 "<Freemium IsAdmin=\"1\" LosingUsers=\"0\" LosingFeatures=\"1\"><Features><Feature Description=\"Workflows\"/></Features></Freemium>");
 
             Assert.Equal(3, history.TotalPages);

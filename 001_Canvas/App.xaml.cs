@@ -25,11 +25,7 @@ namespace Canvas
             AppEnv.DBFilePath = AppEnvironment.UserDirectory + @"\Canvas.db";
             Logging.LogDirectory = AppEnvironment.LogDirectory;
 
-            // A new database gets its tables before the upgrades run on it.
-            if (!File.Exists(AppEnv.DBFilePath))
-            {
-                DBHelper.CreateDatabase();
-            }
+            // Creates the tables of a new database, then brings it up to date.
             DBHelper.UpdateDatabase();
             AppConfiguration.LoadSettings();
 

@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows;
@@ -10,6 +11,7 @@ using Canvas.Common;
 using Canvas.Common.Enumeration;
 using Canvas.CommonLibrary;
 using Canvas.Extensions;
+using Canvas.FieldFactory;
 using Canvas.FieldFactory.Common;
 using Canvas.UserControls;
 using Canvas.ViewModel;
@@ -208,7 +210,9 @@ namespace Canvas
             ucSP.SyncProgressCompleted += LoginSync_Completed;
             grdLogin.Children.Clear();
             grdLogin.Children.Add(ucSP);
-            ucSP.StartProcess();
+            ArrayList requests = CreateRequests(REQUEST_TYPE.USER);
+            requests.AddRange(CreateRequests(DownloadRequests));
+            AppFunctions.Sync.SyncReq(requests, false, ucSP);
         }
 
         private void LoginSync_Completed(object sender, RoutedEventArgs e)
@@ -287,6 +291,26 @@ namespace Canvas
             LogOutTimerStart();
         }
 
+        /// <summary>
+        /// What the login and the full sync download: workflows, forms and their icons, reference
+        /// lists, dispatches and the hand-offs assigned to the user.
+        /// </summary>
+        private static readonly REQUEST_TYPE[] DownloadRequests =
+        {
+            REQUEST_TYPE.GET_WORK_FLOW, REQUEST_TYPE.GET_FORM_LIST, REQUEST_TYPE.DOWNLOAD_IMAGE,
+            REQUEST_TYPE.DOWNLOAD_REF_LIST, REQUEST_TYPE.GET_DISPATCH_ITEM, REQUEST_TYPE.WORKFLOW_ITEMS
+        };
+
+        private static ArrayList CreateRequests(params REQUEST_TYPE[] types)
+        {
+            ArrayList requests = new ArrayList();
+            foreach (REQUEST_TYPE type in types)
+            {
+                requests.Add(AppFunctions.Sync.CreateReq(type));
+            }
+            return requests;
+        }
+
         private void RefreshApps()
         {
             UI_Common.ReloadApps();
@@ -305,7 +329,15 @@ namespace Canvas
             grdSyncProgress.Children.Add(ucSP);
             grdSyncProgress.Visibility = Visibility.Visible;
             SetTabsEnableDisable(false, string.Empty);
-            ucSP.SyncSubmission();
+            ArrayList requests = CreateRequests(REQUEST_TYPE.SUBMISSION, REQUEST_TYPE.UPLOAD_CONTENT, REQUEST_TYPE.UPDATE_DISPATCH_STATUS);
+            // The quick sync of the settings only uploads.
+            if (!AppEnvironment.ReStartApp)
+            {
+                requests.AddRange(CreateRequests(DownloadRequests));
+            }
+            // No login step leads this list, so the progress control sends it from the first request.
+            ucSP.IsRefreshCall = true;
+            AppFunctions.Sync.SyncReq(requests, false, ucSP);
         }
 
         private void FullSync_Completed(object sender, RoutedEventArgs e)
@@ -409,9 +441,11 @@ namespace Canvas
             {
                 return;
             }
-            VMSheet sheet = oUcTOCSidePanel.SheelList[oUcTOCSidePanel.SelectedSheetIndex];
-            oUcViewer.UpdateCurrentSectionSheet(sheet.SectionIndex, FormManager.UserForm.SectionList[sheet.SectionIndex].SheetList.IndexOf(sheet));
-            oUcViewer.LoadNextSheetData(oUcTOCSidePanel.SelectedSheetIndex + 1);
+            // The sheet number counts the whole list from 1; the viewer wants the index in the section.
+            Canvas.Common.List selected = (Canvas.Common.List)e;
+            VMSheet sheet = oUcTOCSidePanel.SheelList[selected.SheetNumber - 1];
+            oUcViewer.UpdateCurrentSectionSheet(selected.SectionIndex, FormManager.UserForm.SectionList[selected.SectionIndex].SheetList.IndexOf(sheet));
+            oUcViewer.LoadNextSheetData(selected.SheetNumber);
             UpdateFormBar(oUcViewer.currentSheet, oUcViewer.currentHandoff);
         }
 

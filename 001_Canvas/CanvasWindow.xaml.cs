@@ -202,8 +202,10 @@ namespace Canvas
 
         private void ucLogin_SyncClick(object sender, RoutedEventArgs e)
         {
+            // The login screen raises this even when the e-mail or password fails its check.
             if (!AppEnvironment.IsUserLoginValid && CanvasSSO.GetSSO() != CanvasSSO.SSO_CANVAS)
             {
+                oUcLogin.tbError.Visibility = Visibility.Visible;
                 return;
             }
             ucSynchronizeProgress ucSP = new ucSynchronizeProgress();
@@ -225,7 +227,8 @@ namespace Canvas
                 if (AppEnvironment.IsOnboardingScreenShow)
                 {
                     AppEnvironment.IsOnboardingScreenShow = false;
-                    new wndCarouselPopup(AppEnvironment.User.FirstName) { Owner = this }.ShowDialog();
+                    // Shown once the sync has finished its own notices.
+                    Dispatcher.BeginInvoke(new Action(() => new wndCarouselPopup(AppEnvironment.User.FirstName) { Owner = this }.ShowDialog()));
                 }
             }
             else

@@ -31,6 +31,14 @@ namespace Canvas.Common
         }
 
         /// <summary>
+        /// The local time of a Unix time in seconds written as text; empty text is the epoch.
+        /// </summary>
+        public static DateTime ConvertFromUnixTimestamp(string timestamp)
+        {
+            return ConvertFromUnixTimestamp(string.IsNullOrWhiteSpace(timestamp) ? 0 : double.Parse(timestamp, CultureInfo.InvariantCulture));
+        }
+
+        /// <summary>
         /// The time from a time, written in one of ci's patterns, until now.
         /// </summary>
         public static TimeSpan GetDurationFromNow(string timeString, CultureInfo ci)

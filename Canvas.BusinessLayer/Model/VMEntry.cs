@@ -170,6 +170,15 @@ namespace Canvas.BusinessLayer.Model
         /// <summary>
         /// True when the drop-down offers the choice to type another value.
         /// </summary>
+        /// <summary>
+        /// Whether the entry's mask carries the keyword (e.g. NO_DELETE) with which a form definition
+        /// switches a behaviour off for the entry
+        /// </summary>
+        public bool HasBackdoor(string keyword)
+        {
+            return !string.IsNullOrEmpty(Mask) && Array.IndexOf(Mask.Split(',', ';', ' '), keyword) >= 0;
+        }
+
         public bool IsAllowOther()
         {
             return ValueList.Exists(v => string.Equals(v.Value, OTHER_VALUE, StringComparison.OrdinalIgnoreCase));

@@ -117,7 +117,7 @@ namespace Canvas.CommonLibrary
                 // than the entry list.
                 foreach (VMEntry entry in sheet.EntryList)
                 {
-                    control = LoadControl(sheet, sheet.Type, entry, parentResponse);
+                    control = LoadControl(sheet, (Canvas.Common.ApplicationEnums.LayoutStyle)sheet.SheetStyle, entry, parentResponse);
                     if (control != null)
                     {
                         controlCollection.Add(control);

@@ -5,16 +5,13 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using Canvas.BusinessLayer.DataBase;
 using Canvas.BusinessLayer.Model;
-using Canvas.BusinessLayer.Net ;
 using Canvas.BusinessLayer.Services;
 using Canvas.Common;
 using static Canvas.CommonLibrary.AppFunctions;
 using Canvas.Common.Enumeration;
 using System.Data;
 using Canvas.ViewModel ;
-using Canvas.CommonLibrary.Workflow;
 using Canvas.UserControls;
 
 namespace Canvas.Extensions

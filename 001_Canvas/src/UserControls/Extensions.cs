@@ -14,7 +14,6 @@ using Canvas.MessageServices;
 using System.Xml.Serialization;
 using Canvas.BusinessLayer.Services;
 using Canvas.Common;
-using Canvas.BusinessLayer.Model.Response;
 
 namespace Canvas.UserControls
 {

@@ -3,6 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using Canvas.FieldFactory;
 using Canvas.Common;
+using Canvas.ControlFactory.Common;
 using Canvas.BusinessLayer.Services;
 using Canvas.BusinessLayer.Model;
 using Canvas.FieldFactory.ExDateControl;

@@ -4,6 +4,7 @@ using Canvas.Common;
 using static Canvas.Common.ApplicationEnums;
 using Canvas.Common.Enumeration;
 using Canvas.CommonLibrary;
+using Canvas.ControlFactory.Common;
 using Canvas.Extensions;
 using Canvas.FieldFactory;
 using Canvas.FieldFactory.Common;

@@ -14,7 +14,6 @@ using Canvas.FieldFactory.Common;
 using Canvas.MessageServices;
 using Canvas.Views;
 using System.Timers;
-using Canvas.BusinessLayer.Services.ActionEngine;
 
 namespace Canvas.UserControls
 {
@@ -240,9 +239,8 @@ namespace Canvas.UserControls
             // culture-specific date string can throw here.
             if (response.ResponseDT.Length > 0)
             {
-                oSubmissionListModel.WhenSubmitted = "Saved at: " + (Convert.ToDateTime(response.ResponseDT, System.Globalization.CultureInfo.InvariantCulture)
-                                                            .ToString()
-                                                            .GetTimeLabel(AppEnvironment.WhenFormat));
+                oSubmissionListModel.WhenSubmitted = "Saved at: " + UI_Common.GetTimeLabel(Convert.ToDateTime(response.ResponseDT, System.Globalization.CultureInfo.InvariantCulture)
+                                                            .ToString(), AppEnvironment.WhenFormat);
             }
             else
             {

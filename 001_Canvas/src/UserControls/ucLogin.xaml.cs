@@ -14,7 +14,6 @@ using Canvas.FieldFactory;
 using Canvas.Common.Enumeration;
 using Canvas.CommonLibrary;
 
-using Canvas.BusinessLayer.Common.Communications;
 using Canvas.BusinessLayer.Services;
 using static Canvas.Common.ApplicationEnums;
 using Canvas.Views;

@@ -7,7 +7,6 @@ using Canvas.BusinessLayer.Services;
 using Canvas.Common;
 using Canvas.MessageServices;
 using Canvas.ViewModel;
-using Canvas.BusinessLayer.Model.Response;
 
 namespace Canvas.UserControls
 {

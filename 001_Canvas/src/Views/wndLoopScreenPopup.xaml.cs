@@ -5,6 +5,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Input;
+using Canvas.ControlFactory.Common;
 using Canvas.BusinessLayer.Model;
 using Canvas.FieldFactory;
 using Canvas.CommonLibrary;
@@ -12,7 +13,6 @@ using Canvas.BusinessLayer.Services;
 using Canvas.UserControls;
 using Canvas.Common.Enumeration;
 using Canvas.MessageServices;
-using Canvas.BusinessLayer.Core;
 using static Canvas.Common.ApplicationEnums;
 
 namespace Canvas.Views

@@ -6,8 +6,6 @@ using Canvas.BusinessLayer.Services;
 using Canvas.BusinessLayer.Model;
 using System.Globalization;
 using Canvas.Common.Enumeration;
-using Canvas.BusinessLayer.Helpers;
-using Canvas.BusinessLayer.Cache;
 using Canvas.CommonLibrary;
 
 namespace Canvas.Views

@@ -8,8 +8,6 @@ using Canvas.Common.Enumeration;
 using Canvas.UserControls;
 using Canvas.Common;
 using Canvas.BusinessLayer.Services;
-using Canvas.BusinessLayer.Helpers;
-using Canvas.BusinessLayer.Cache;
 
 namespace Canvas.Views
 {

@@ -3,13 +3,11 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
-using Canvas.BusinessLayer.Helpers;
 using Canvas.BusinessLayer.Model;
 using Canvas.Common.Enumeration;
 using Canvas.UserControls;
 using Canvas.Common;
 using Canvas.BusinessLayer.Services;
-using Canvas.BusinessLayer.Cache;
 using Canvas.Extensions;
 
 namespace Canvas.Views

@@ -147,8 +147,8 @@ namespace Canvas.Tests
             VMEntry entry;
             VMForm form = NewForm(out entry);
             NewResponse(form, entry, "Yes");
-            List<VMCondition> equalsYes = new List<VMCondition> { new VMCondition((CONDITIONS)1, 0, entry.ID, "yes") };
-            List<VMCondition> equalsNo = new List<VMCondition> { new VMCondition((CONDITIONS)1, 0, entry.ID, "No") };
+            List<VMCondition> equalsYes = new List<VMCondition> { new VMCondition(CONDITIONS.EQUAL, 0, entry.ID, "yes") };
+            List<VMCondition> equalsNo = new List<VMCondition> { new VMCondition(CONDITIONS.EQUAL, 0, entry.ID, "No") };
 
             Assert.True(FormUtility.IsConditionsMet(equalsYes));
             Assert.False(FormUtility.IsConditionsMet(equalsNo));

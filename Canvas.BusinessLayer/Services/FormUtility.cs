@@ -12,16 +12,11 @@ namespace Canvas.BusinessLayer.Services
     /// Form rules over the current response: the conditions that show sheets and entries, sheet
     /// validation and the position of a section in the form.
     /// A condition compares the answer to its ConditionEntryID with its Value by its Condition
-    /// number: 1 equal, 2 not equal, 3 greater than, 4 less than, 5 contains, 6 empty, 7 not empty
     /// (numbers compare as numbers, other text without case). Its Operator joins it to the
-    /// conditions before it: 2 or, any other and.
+    /// conditions before it: OR, any other and.
     /// </summary>
     public class FormUtility
     {
-        private const int EQUAL = 1, NOT_EQUAL = 2, GREATER_THAN = 3, LESS_THAN = 4, CONTAINS = 5, EMPTY = 6, NOT_EMPTY = 7;
-
-        private const int OR = 2;
-
         /// <summary>
         /// Whether the conditions hold for the current response (answers under parentData first,
         /// then top-level ones). No conditions hold.
@@ -36,7 +31,7 @@ namespace Canvas.BusinessLayer.Services
             for (int i = 0; i < conditions.Count; i++)
             {
                 bool met = IsConditionMet(conditions[i], parentData);
-                result = i == 0 ? met : ((int)conditions[i].Operator == OR ? result || met : result && met);
+                result = i == 0 ? met : (conditions[i].Operator == CONDITION_OPERATORS.OR ? result || met : result && met);
             }
             return result;
         }
@@ -60,15 +55,15 @@ namespace Canvas.BusinessLayer.Services
                            && double.TryParse(value, NumberStyles.Any, CultureInfo.InvariantCulture, out valueNumber);
             int compare = numeric ? answerNumber.CompareTo(double.Parse(value, NumberStyles.Any, CultureInfo.InvariantCulture))
                                   : string.Compare(answer, value, StringComparison.OrdinalIgnoreCase);
-            switch ((int)condition.Condition)
+            switch (condition.Condition)
             {
-                case EQUAL: return compare == 0;
-                case NOT_EQUAL: return compare != 0;
-                case GREATER_THAN: return compare > 0;
-                case LESS_THAN: return compare < 0;
-                case CONTAINS: return answer.IndexOf(value, StringComparison.OrdinalIgnoreCase) >= 0;
-                case EMPTY: return answer.Trim().Length == 0;
-                case NOT_EMPTY: return answer.Trim().Length > 0;
+                case CONDITIONS.EQUAL: return compare == 0;
+                case CONDITIONS.NOT_EQUAL: return compare != 0;
+                case CONDITIONS.GREATER_THAN: return compare > 0;
+                case CONDITIONS.LESS_THAN: return compare < 0;
+                case CONDITIONS.CONTAINS: return answer.IndexOf(value, StringComparison.OrdinalIgnoreCase) >= 0;
+                case CONDITIONS.EMPTY: return answer.Trim().Length == 0;
+                case CONDITIONS.NOT_EMPTY: return answer.Trim().Length > 0;
                 default: return true;
             }
         }

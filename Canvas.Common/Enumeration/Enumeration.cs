@@ -280,6 +280,13 @@ namespace Canvas.Common.Enumeration
     /// </summary>
     public enum CONDITIONS
     {
+        EQUAL = 1,
+        NOT_EQUAL = 2,
+        GREATER_THAN = 3,
+        LESS_THAN = 4,
+        CONTAINS = 5,
+        EMPTY = 6,
+        NOT_EMPTY = 7,
     }
 
     /// <summary>
@@ -287,6 +294,8 @@ namespace Canvas.Common.Enumeration
     /// </summary>
     public enum CONDITION_OPERATORS
     {
+        AND = 1,
+        OR = 2,
     }
 
     /// <summary>

@@ -407,15 +407,20 @@ namespace Canvas
             }
             ResponseManager.CurrentResponse = null;
             AppEnvironment.AutoSaved = string.Empty;
+            CloseViewer();
+            ucSync.Visibility = Visibility.Visible;
+            ucAppList.BackToMainWindow();
+            WorkflowHandoffCount = UI_WorkflowHistory.GetAllAssignedHandoffs();
+        }
+
+        private void CloseViewer()
+        {
             oUcViewer.UnsubscribeResponseDataChangeEvent();
             grdApps.Children.Remove(oUcViewer);
             oUcViewer = null;
             brdRemRecall.Visibility = Visibility.Collapsed;
             HideToolBar();
-            ucSync.Visibility = Visibility.Visible;
             ucAppList.Visibility = Visibility.Visible;
-            ucAppList.BackToMainWindow();
-            WorkflowHandoffCount = UI_WorkflowHistory.GetAllAssignedHandoffs();
         }
 
         private void oUcViewer_SelectedSheetChanged(object sender, EventArgs e)
@@ -665,13 +670,10 @@ namespace Canvas
                 || DateTime.Now - AppEnvironment.LastLogin >= TimeSpan.FromHours(AppEnvironment.LoginHours))
             {
                 logOutTimer.Stop();
+                // The open form keeps what was saved on its last sheet change.
                 if (oUcViewer != null)
                 {
-                    oUcViewer.UnsubscribeResponseDataChangeEvent();
-                    grdApps.Children.Remove(oUcViewer);
-                    oUcViewer = null;
-                    HideToolBar();
-                    ucAppList.Visibility = Visibility.Visible;
+                    CloseViewer();
                 }
                 AppEnvironment.IsLoggedIn = false;
                 AppEnvironment.IsUserLoginValid = false;

@@ -346,14 +346,15 @@ namespace Canvas.UserControls
         }
 
         /// <summary>
-        /// Index 0 of the request list is skipped by default because Sync() already sent it through
-        /// the user verification worker. A refresh call has no login step in front, so it starts at
-        /// 0. Example: with requests [USER, FORM, DB] the loop runs indices 1 and 2.
+        /// Index 0 of the request list is skipped when it is the USER request, because Sync() already
+        /// sent it through the user verification worker. A refresh call, or a list with any other
+        /// first request, has no login step in front, so it starts at 0. Example: with requests
+        /// [USER, FORM, DB] the loop runs indices 1 and 2.
         /// </summary>
         private void BGWOtherTasks_DoWork(object sender, DoWorkEventArgs e)
         {
             int counter = 1;            
-            if (IsRefreshCall)
+            if (IsRefreshCall || ((SyncRequest)((ArrayList)e.Argument)[0]).Type != REQUEST_TYPE.USER)
             {
                 counter = 0;
             }

@@ -296,12 +296,14 @@ namespace Canvas
 
         /// <summary>
         /// What the login and the full sync download: workflows, forms and their icons, reference
-        /// lists, dispatches and the hand-offs assigned to the user.
+        /// lists, dispatches and the hand-offs assigned to the user; then the dispatches received
+        /// are reported, which moves them into the app's list.
         /// </summary>
         private static readonly REQUEST_TYPE[] DownloadRequests =
         {
             REQUEST_TYPE.GET_WORK_FLOW, REQUEST_TYPE.GET_FORM_LIST, REQUEST_TYPE.DOWNLOAD_IMAGE,
-            REQUEST_TYPE.DOWNLOAD_REF_LIST, REQUEST_TYPE.GET_DISPATCH_ITEM, REQUEST_TYPE.WORKFLOW_ITEMS
+            REQUEST_TYPE.DOWNLOAD_REF_LIST, REQUEST_TYPE.GET_DISPATCH_ITEM, REQUEST_TYPE.WORKFLOW_ITEMS,
+            REQUEST_TYPE.UPDATE_DISPATCH_STATUS
         };
 
         private static ArrayList CreateRequests(params REQUEST_TYPE[] types)
@@ -332,7 +334,7 @@ namespace Canvas
             grdSyncProgress.Children.Add(ucSP);
             grdSyncProgress.Visibility = Visibility.Visible;
             SetTabsEnableDisable(false, string.Empty);
-            ArrayList requests = CreateRequests(REQUEST_TYPE.SUBMISSION, REQUEST_TYPE.UPLOAD_CONTENT, REQUEST_TYPE.UPDATE_DISPATCH_STATUS);
+            ArrayList requests = CreateRequests(REQUEST_TYPE.SUBMISSION, REQUEST_TYPE.UPLOAD_CONTENT);
             // The quick sync of the settings only uploads.
             if (!AppEnvironment.ReStartApp)
             {

@@ -139,6 +139,25 @@ namespace Canvas.Tests
         }
 
         [Fact]
+        public void ResponseIsListedUnderItsOwnAppAndReadWithItsOwnForm()
+        {
+            SaveFormList(BuildForm(8400, "Gamma", null), BuildForm(8500, "Delta", null));
+            foreach (long id in new[] { 8400L, 8500L })
+            {
+                new ResponseViewModel { ResponseID = "draft" + id, ResponseFormID = id, ResponseName = "Draft" }.Save(false, true, false, false, true);
+            }
+            // ucAppList.OpenApp lists an app's saved submissions by its ParentFormID.
+            UI_AppListModel app = VMForm.GetLocalAppList().Single(a => a.ItemID == 8400);
+            Assert.Equal(new[] { "draft8400" }, ResponseManager.GetResponses(SUBMISSION_TYPE.WEB_FORM, false, app.ParentFormID, app.AppName).Select(r => r.ResponseID));
+
+            // ProcessDispatch/ProcessEditSubmission set the response and read its entries through CurrentForm.
+            ResponseManager.CurrentForm = VMForm.GetFormData(8500);
+            ResponseManager.CurrentResponse = ResponseManager.GetResponseByID("draft8400", false);
+            Assert.NotNull(ResponseManager.CurrentForm.GetEntry(8420));
+            ResponseManager.CurrentResponse = null;
+        }
+
+        [Fact]
         public void SettingSavedReadsBackAsLoadSettingsExpects()
         {
             VMSettings settings = new VMSettings();

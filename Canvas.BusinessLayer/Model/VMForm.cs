@@ -316,7 +316,8 @@ namespace Canvas.BusinessLayer.Model
                 ShowMenu = RowValue.Int(row, "FormShowMenu"),
                 RemRecall = RowValue.Int(row, "FormRemRecall"),
                 Editable = RowValue.Str(row, "FormEditable"),
-                ParentFormID = RowValue.Long(row, "FormParentID"),
+                // A first version has no parent (0): it heads its own versions.
+                ParentFormID = RowValue.Long(row, "FormParentID") > 0 ? RowValue.Long(row, "FormParentID") : RowValue.Long(row, "FormID"),
                 WorkflowID = RowValue.Long(row, "FormWorkFlowID"),
                 CompressionQuality = RowValue.Str(row, "FormImageQuality"),
                 CompressionDimension = RowValue.Str(row, "FormImageSizeMax"),

@@ -17,10 +17,26 @@ namespace Canvas.BusinessLayer.Services
     {
         private static Dictionary<string, string> _rememberedResponses = new Dictionary<string, string>();
 
+        private static ResponseViewModel _currentResponse;
+
         /// <summary>
-        /// The response open in the viewer (or being built by the sync engine).
+        /// The response open in the viewer (or being built by the sync engine). A response of
+        /// another form makes that form the current form, as the sync engine reads it through
+        /// CurrentForm and VMForm.RefListIDs.
         /// </summary>
-        public static ResponseViewModel CurrentResponse { get; set; }
+        public static ResponseViewModel CurrentResponse
+        {
+            get { return _currentResponse; }
+            set
+            {
+                _currentResponse = value;
+                if (value != null && (CurrentForm == null || CurrentForm.ID != value.ResponseFormID))
+                {
+                    VMForm.RefListIDs.Clear();
+                    CurrentForm = VMForm.GetFormData(value.ResponseFormID);
+                }
+            }
+        }
 
         /// <summary>
         /// The form of the current response.

@@ -2450,10 +2450,9 @@ namespace Canvas.CommonLibrary
                                             AppFunctions.ProcessResponse.ProcessWorkFlowItemDetail(requestID, responseData);
                                             break;
                                         case REQUEST_TYPE.EDIT_ALL_SUBMISSION_DATA:
-                                            // An edit submission is treated as "edit as new" when
-                                            // the current submission type is Edit. Signature and
-                                            // photo values are then cleared.
-                                            AppFunctions.ProcessResponse.ProcessEditSubmission(responseData, (AppEnvironment.SubmissionType == SubmissionTypes.Edit));
+                                            // A copy as new (SubmissionType New) is "edit as new":
+                                            // its signature and photo values are cleared.
+                                            AppFunctions.ProcessResponse.ProcessEditSubmission(responseData, (AppEnvironment.SubmissionType == SubmissionTypes.New));
                                             break;
                                         case REQUEST_TYPE.DOWNLOAD_TEMP_IMAGE:
                                             AppFunctions.ProcessResponse.DownloadAndSaveImage(responseData);

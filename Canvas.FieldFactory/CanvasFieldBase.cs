@@ -182,7 +182,7 @@ namespace Canvas.FieldFactory
             }
             else
             {
-                error = ValidateValue(ResponseData.RespDataValue);
+                error = ValidateValue(ResponseData != null ? ResponseData.RespDataValue : null);
                 IsValidationFailedButNOTDueRequiredField = error != null;
             }
             ErrorLabel.Content = error ?? string.Empty;

@@ -62,6 +62,19 @@ namespace Canvas.Tests
         }
 
         [Fact]
+        public void AnswerOnScreenAfterADraftSaveGoesIntoTheSavedCopy()
+        {
+            VMEntry entry;
+            ResponseViewModel response = NewResponse(NewForm(out entry), entry, "Ann");
+            response.Save(true, true, false, false, true);
+            ResponseDataViewModel onScreen = response.ResponseDataList[0];
+            ResponseViewModel copy = ResponseManager.CopyResponse(response, DateTime.UtcNow.ToString(System.Globalization.CultureInfo.InvariantCulture));
+            onScreen.RespDataValue = "Bob";
+            copy.Save(true, true, true, false, true);
+            Assert.Equal("Bob", ResponseManager.GetResponseByID(copy.ResponseID, true).ResponseDataList.Single().RespDataValue);
+        }
+
+        [Fact]
         public void CompletedResponseIsSelectedForUploadWithItsPhotoChunks()
         {
             VMEntry entry;

@@ -157,11 +157,6 @@ namespace Canvas.BusinessLayer.Model
             }
         }
 
-        internal object ShallowCopy()
-        {
-            return MemberwiseClone();
-        }
-
         /// <summary>
         /// Builds an answer from a ResponseData row.
         /// </summary>

@@ -112,7 +112,8 @@ namespace Canvas.BusinessLayer.Services
 
         /// <summary>
         /// A working copy of a saved response (new ID, same answers), saved as a version of it and
-        /// stamped with the given time.
+        /// stamped with the given time. The answer objects move to the copy under new IDs, so the
+        /// fields on screen that hold them go on writing into the current response.
         /// </summary>
         public static ResponseViewModel CopyResponse(ResponseViewModel response, string responseDT)
         {
@@ -126,7 +127,7 @@ namespace Canvas.BusinessLayer.Services
             Dictionary<string, string> newIDs = response.ResponseDataList.ToDictionary(d => d.RespDataID, d => Guid.NewGuid().ToString());
             foreach (ResponseDataViewModel data in response.ResponseDataList)
             {
-                ResponseDataViewModel dataCopy = (ResponseDataViewModel)data.ShallowCopy();
+                ResponseDataViewModel dataCopy = data;
                 dataCopy.RespDataID = newIDs[data.RespDataID];
                 dataCopy.RespDataResponseGUID = copy.ResponseID;
                 if (!string.IsNullOrEmpty(data.RespDataParentDataID) && newIDs.ContainsKey(data.RespDataParentDataID))

@@ -16,6 +16,7 @@ namespace Canvas.FieldFactory.ExDropDownControl
         public ExComboBox()
         {
             DisplayMemberPath = "Value";
+            ValueListItemCollection = new ObservableCollection<ReferenceDataManager.IndexedDataValue>();
         }
 
         /// <summary>

@@ -30,7 +30,7 @@ namespace Canvas.FieldFactory.ExTextBoxesControl
         {
             if (IsNumeric)
             {
-                string separator = CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator;
+                string separator = CultureInfo.InvariantCulture.NumberFormat.NumberDecimalSeparator;
                 foreach (char c in e.Text)
                 {
                     if (!char.IsDigit(c) && c != '-' && separator.IndexOf(c) < 0)

@@ -66,8 +66,8 @@ namespace Canvas.FieldFactory.Implementation
                 ContentGUID = contentGUID
             };
             ResponseData.RespDataValue = Captured;
-            ResponseDataViewModel.SaveResponses(new List<ResponseDataViewModel> { ResponseData });
             RefreshControl();
+            ResponseDataViewModel.SaveResponses(new List<ResponseDataViewModel> { ResponseData });
             OnFieldChanged();
         }
 
@@ -93,8 +93,8 @@ namespace Canvas.FieldFactory.Implementation
         {
             string value = ResponseData != null ? ResponseData.RespDataValue : string.Empty;
             bool hasLocal = ResponseData != null && ResponseData.RespDataChunkObj != null;
-            status.Text = hasLocal || value == NoChange ? Captured : string.Empty;
-            downloadButton.Visibility = isPhoto && !hasLocal && value == NoChange ? Visibility.Visible : Visibility.Collapsed;
+            status.Text = value == Captured || value == NoChange ? Captured : string.Empty;
+            downloadButton.Visibility = isPhoto && value == NoChange ? Visibility.Visible : Visibility.Collapsed;
             if (isPhoto && hasLocal)
                 preview.Source = ToImage(ResponseData.RespDataChunkObj.ImageBase64String);
         }

@@ -41,7 +41,7 @@ namespace Canvas.FieldFactory.Implementation
             if (textBox.IsNumeric)
             {
                 double number, limit;
-                if (!double.TryParse(value, NumberStyles.Float, CultureInfo.CurrentCulture, out number))
+                if (!double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out number))
                     return "Enter a number.";
                 if (double.TryParse(Entry.Minimum, NumberStyles.Float, CultureInfo.InvariantCulture, out limit) && number < limit)
                     return "The value must be at least " + Entry.Minimum + ".";

@@ -52,7 +52,7 @@ namespace Canvas.UserControls
         {
             InitializeComponent();
             this.oCanvasControlBase = keyControl;
-            // For list, date and time keys the value is picked rather than typed, so the Next/Done
+            // For list, drop-down, date and time keys the value is picked rather than typed, so the Next/Done
             // bar is hidden and the field opens the detail screen itself through
             // OpenDetailScreenAction.
             if (this.IsKeyFieldSelectiveType(keyControl))
@@ -135,6 +135,7 @@ namespace Canvas.UserControls
         public bool IsKeyFieldSelectiveType(CanvasFieldBase keyControl)
         {
             return keyControl.Entry.Type == ENTRY_TYPE.LIST
+                  || keyControl.Entry.Type == ENTRY_TYPE.DROP_DOWN
                   || keyControl.Entry.Type == ENTRY_TYPE.DATE
                   || keyControl.Entry.Type == ENTRY_TYPE.TIME;
         }

@@ -1625,6 +1625,7 @@ namespace Canvas.UserControls
                 row++;
             }
 
+            UpdateControls(0);
             CanUserEditPreviousData(sheet);
 
             CanvasFieldBase focusControl = allControlList.FirstOrDefault(x => SetFocustoEntryId > 0 && x.Entry != null && x.Entry.ID == SetFocustoEntryId);

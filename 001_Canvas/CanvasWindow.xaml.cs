@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.ObjectModel;
+using System.Data;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
@@ -52,6 +53,7 @@ namespace Canvas
             ucToolBar.SaveEvent += ucToolBar_SaveEvent;
             ucToolBar.btnRememb.Click += btnRememb_Click;
             ucToolBar.btnRecall.Click += btnRecall_Click;
+            ucToolBar.btnReview.Click += btnReview_Click;
             ucToolBar.btnReject.Click += btnReject_Click;
             ucToolBar.btnClose.Click += btnClose_Click;
             oUcTOCSidePanel.SelectedSheetChanged += oUcTOCSidePanel_SelectedSheetChanged;
@@ -192,12 +194,27 @@ namespace Canvas
                 oUcLogin.ResetPasswordClick += ucLogin_ResetPasswordClick;
                 oUcLogin.SSOVerifyClick += ucLogin_SSOVerifyClick;
             }
-            tabMain.Visibility = Visibility.Collapsed;
+            ShowTabItems(false);
             spnlSearch.Visibility = Visibility.Collapsed;
             ucSync.Visibility = Visibility.Collapsed;
             grdLogin.Children.Clear();
             grdLogin.Children.Add(oUcLogin);
-            grdLogin.Visibility = Visibility.Visible;
+            tbitmLogin.IsSelected = true;
+        }
+
+        /// <summary>
+        /// Logged out, the login and settings tabs show (the web service address and Clear Data can
+        /// be changed only then); logged in, every tab but the login. A sync or a form may have
+        /// left tabs disabled. Settings reads the login state when it is made, so it is made again.
+        /// </summary>
+        private void ShowTabItems(bool isLoggedIn)
+        {
+            foreach (TabItem tab in tabMain.Items)
+            {
+                tab.IsEnabled = true;
+                tab.Visibility = (tab == tbitmLogin) != isLoggedIn || tab == tbitmSettings ? Visibility.Visible : Visibility.Collapsed;
+            }
+            tbitmSettings.Content = new UCSettings();
         }
 
         private void ucLogin_SyncClick(object sender, RoutedEventArgs e)
@@ -244,7 +261,12 @@ namespace Canvas
         private void ucLogin_ResetPasswordClick(object sender, RoutedEventArgs e)
         {
             ucResetPassword oUcResetPassword = new ucResetPassword(oUcLogin.Username);
-            oUcResetPassword.Closing += (s, args) => ShowLogin(false);
+            oUcResetPassword.Closing += (s, args) =>
+            {
+                ShowLogin(false);
+                // A user-name error in the reset switches the sign-on mode.
+                oUcLogin.Update();
+            };
             grdLogin.Children.Clear();
             grdLogin.Children.Add(oUcResetPassword);
         }
@@ -281,12 +303,10 @@ namespace Canvas
                 CreateHistory();
                 CreateWorkflow();
                 tbitmFeedback.Content = new ucFeedback();
-                tbitmSettings.Content = new UCSettings();
             }
+            ShowTabItems(true);
             tbitmWorkflow.Visibility = AppEnvironment.User.IsShowWorkflowHistoryEnable ? Visibility.Visible : Visibility.Collapsed;
             grdLogin.Children.Clear();
-            grdLogin.Visibility = Visibility.Collapsed;
-            tabMain.Visibility = Visibility.Visible;
             ucSync.Visibility = Visibility.Visible;
             tbitmMyApps.IsSelected = true;
             ucSync.SetSyncStatus();
@@ -374,6 +394,9 @@ namespace Canvas
             oUcViewer.SelectedSheetChanged += oUcViewer_SelectedSheetChanged;
             oUcViewer.LoopResponseCompleted += oUcViewer_SelectedSheetChanged;
             IsClickAllowed = false;
+            // Another tab could open a second form over this one.
+            SetTabsEnableDisable(false, tbitmMyApps.Name);
+            ucToolBar.IsRemRecallEnabled = FormManager.UserForm.RememberRecallEnabled;
             ucAppList.Visibility = Visibility.Collapsed;
             grdApps.Children.Add(oUcViewer);
             spnlSearch.Visibility = Visibility.Collapsed;
@@ -395,6 +418,8 @@ namespace Canvas
 
         private void ucAppList_OpenSavedSubmUI(object sender, RoutedEventArgs e)
         {
+            // The app list showed progress while it looked for saved submissions.
+            IsShowProgress(false);
             grdApps.Children.Add((UIElement)((ApplistEventArgs)e).AppData);
         }
 
@@ -421,6 +446,7 @@ namespace Canvas
             brdRemRecall.Visibility = Visibility.Collapsed;
             HideToolBar();
             ucAppList.Visibility = Visibility.Visible;
+            SetTabsEnableDisable(true, string.Empty);
         }
 
         private void oUcViewer_SelectedSheetChanged(object sender, EventArgs e)
@@ -478,14 +504,28 @@ namespace Canvas
         }
 
         /// <summary>
-        /// A rejected hand-off goes back on the next sync, so the form is closed after it.
+        /// Reviews the open response up to the sheet shown.
+        /// </summary>
+        private void btnReview_Click(object sender, RoutedEventArgs e)
+        {
+            ShowOverLayWindowOnMainWindow(true);
+            new wndReviewPopup(oUcViewer.CurrentSectionIndex, oUcViewer.CurrentSheetIndex) { Owner = this }.ShowDialog();
+            ShowOverLayWindowOnMainWindow(false);
+        }
+
+        /// <summary>
+        /// A rejected hand-off goes back on the next sync, so the form is closed after it. OK
+        /// stamps the response's time and makes its parent, which it saves, the current response;
+        /// Cancel changes neither.
         /// </summary>
         private void btnReject_Click(object sender, RoutedEventArgs e)
         {
+            ResponseViewModel response = ResponseManager.CurrentResponse;
+            string responseDT = response.ResponseDT;
             ShowOverLayWindowOnMainWindow(true);
             new wndRejectHandoff { Owner = this }.ShowDialog();
             ShowOverLayWindowOnMainWindow(false);
-            if (ResponseManager.CurrentResponse != null && ResponseManager.CurrentResponse.ResponseHandOffRejected == 1)
+            if (ResponseManager.CurrentResponse != response || response.ResponseDT != responseDT)
             {
                 oUcViewer.RaiseEvent(new AppClosingEventArga(ucCanvasAppViewer.AppClosingEvent));
             }
@@ -615,7 +655,9 @@ namespace Canvas
         {
             IDInformation info = (IDInformation)((RoutedCustomEventArgs)e).Data;
             IsShowProgress(false);
-            OpenResponse(info.GUID, info.FormID, false);
+            // The GUID is the hand-off's master GUID; a saved hand-off is a copy under a new ID.
+            DataRow handoff = ResponseManager.GetAllAssignedHandOffs().Rows.Cast<DataRow>().FirstOrDefault(row => row["ResponseMasterGUID"].ToString() == info.GUID);
+            OpenResponse(handoff != null ? handoff["ResponseID"].ToString() : info.GUID, info.FormID, false);
         }
 
         private void ucWorkflow_ShowTheFlowClick(object sender, RoutedEventArgs e)
@@ -669,12 +711,13 @@ namespace Canvas
             if (DateTime.Now - lastActivity >= TimeSpan.FromMinutes(AppSettings.AUTO_LOGOUT_MINUTES)
                 || DateTime.Now - AppEnvironment.LastLogin >= TimeSpan.FromHours(AppEnvironment.LoginHours))
             {
-                logOutTimer.Stop();
                 // The open form keeps what was saved on its last sheet change.
                 if (oUcViewer != null)
                 {
                     CloseViewer();
+                    ucAppList.BackToMainWindow();
                 }
+                logOutTimer.Stop();
                 AppEnvironment.IsLoggedIn = false;
                 AppEnvironment.IsUserLoginValid = false;
                 AppEnvironment.IsSyncSuccess = true;

@@ -111,6 +111,7 @@ namespace Canvas.UserControls
             }
             else
             {
+                _isDoubleClicked = false;
                 RefreshScreen(0);
             }
 
@@ -272,7 +273,6 @@ namespace Canvas.UserControls
                     // Image or an unnamed Border opens folders too.
                     if (e.OriginalSource is TextBlock && model.ItemType.ToString().ToUpper().Equals("APP") || e.OriginalSource is Image || e.OriginalSource is Border && ((Border)e.OriginalSource).Name == "")
                     {
-                        _isDoubleClicked = true;
                         // The breadcrumb is rebuilt from scratch each click: root, the open folder
                         // if any, then the clicked item as last.
                         lstBreadCrumbModel = new List<BreadCrumbModel>();
@@ -311,6 +311,7 @@ namespace Canvas.UserControls
                         }
                         else
                         {
+                            _isDoubleClicked = true;
                             // Remembered so the list can scroll back to this form after returning.
                             _selectedAppIndex = model.ItemIndex;
                             OpenApp(model);

@@ -52,10 +52,13 @@ namespace SyncService
                 await context.Response.WriteAsync(reply.Body, Encoding.UTF8);
             });
 
-            // The PDF of a stored submission: GET /sync/pdf?email={user}&guid={submission GUID}.
+            // The PDF of a stored submission: GET /sync/pdf?email={user}&guid={submission GUID}, with
+            // the user's password (or SSO token) as Basic authorization.
             app.MapGet("/sync/pdf", (HttpContext context) =>
             {
-                byte[] pdf = handler.SubmissionPdf(context.Request.Query["email"], context.Request.Query["guid"]);
+                string basic = context.Request.Headers.Authorization.ToString();
+                string credentials = basic.StartsWith("Basic ") ? Encoding.UTF8.GetString(Convert.FromBase64String(basic.Substring(6))) : "";
+                byte[] pdf = handler.SubmissionPdf(context.Request.Query["email"], credentials.Substring(credentials.IndexOf(':') + 1), context.Request.Query["guid"]);
                 return pdf == null ? Results.NotFound() : Results.File(pdf, "application/pdf", context.Request.Query["guid"] + ".pdf");
             });
 

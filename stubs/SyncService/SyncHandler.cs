@@ -66,8 +66,11 @@ namespace SyncService
             string description = "";
             XElement payload = null;
 
-            if (type != REQUEST_TYPE.FORGOT_PASSWORD && type != REQUEST_TYPE.REQUEST_CONTACT_SUPPORT)
+            // VERIFY_SSO comes before the single sign-on page, so it carries no token yet.
+            if (type != REQUEST_TYPE.FORGOT_PASSWORD && type != REQUEST_TYPE.REQUEST_CONTACT_SUPPORT && type != REQUEST_TYPE.VERIFY_SSO)
                 error = CredentialError(requests, user);
+            else if (type == REQUEST_TYPE.VERIFY_SSO && Attr(user, "SSOToken").Length == 0)
+                error = (int)REQUEST_RESULT_CODE.INVALID_CREDENTIALS;
 
             if (error == (int)REQUEST_RESULT_CODE.INVALID_CREDENTIALS)
                 description = "Invalid username or password.";
@@ -110,7 +113,7 @@ namespace SyncService
                             .Where(s => s != null && CanSee(user, s)).Select(s => SubmissionItem(user, s, type == REQUEST_TYPE.WF_ITEMDETAIL)));
                         break;
                     case REQUEST_TYPE.GET_DISPATCH_ITEM: payload = Dispatches(user, data); break;
-                    case REQUEST_TYPE.UPDATE_DISPATCH_STATUS: SetDispatchStatus(user, data.Elements("DI").Select(d => (string)d.Attribute("ID")), "open", "received"); break;
+                    case REQUEST_TYPE.UPDATE_DISPATCH_STATUS: SetDispatchStatus(user, data.Elements("DI").Select(d => (string)d.Attribute("ID")), "sent", "received"); break;
                     case REQUEST_TYPE.UPLOAD_RESPONSE:
                     case REQUEST_TYPE.EDIT_UPLOAD_RESPONSE: StoreResponse(user, data.Element("ResultForm")); break;
                     case REQUEST_TYPE.UPLOAD_CONTENT:
@@ -405,8 +408,9 @@ namespace SyncService
         }
 
         /// <summary>
-        /// Dispatches assigned to the user that are open or received and that the client does not
-        /// hold; those it holds that were withdrawn or given to someone else with FormID -1.
+        /// Dispatches assigned to the user that are open, each sent once (then "sent": the client
+        /// does not list a dispatch it has yet to confirm); those it holds that were withdrawn or
+        /// given to someone else with FormID -1.
         /// </summary>
         private XElement Dispatches(XElement user, XElement data)
         {
@@ -415,7 +419,7 @@ namespace SyncService
                 .Where(d => string.Equals(Attr(d, "AssignedTo"), Attr(user, "Email"), StringComparison.OrdinalIgnoreCase)).ToList();
 
             XElement items = new XElement("DIs");
-            foreach (XElement dispatch in mine.Where(d => !held.Contains(Attr(d, "ID")) && (Attr(d, "Status") == "open" || Attr(d, "Status") == "received")))
+            foreach (XElement dispatch in mine.Where(d => !held.Contains(Attr(d, "ID")) && Attr(d, "Status") == "open"))
             {
                 XElement copy = new XElement(dispatch);
                 copy.Attribute("AssignedTo").Remove();
@@ -424,6 +428,7 @@ namespace SyncService
             }
             foreach (string id in held.Distinct().Where(id => !mine.Any(d => Attr(d, "ID") == id && Attr(d, "Status") != "withdrawn")))
                 items.Add(new XElement("DI", new XAttribute("ID", id), new XAttribute("FormID", "-1")));
+            SetDispatchStatus(user, items.Elements("DI").Select(d => Attr(d, "ID")).ToList(), "open", "sent");
             return items;
         }
 
@@ -713,13 +718,16 @@ namespace SyncService
         }
 
         /// <summary>
-        /// The PDF of a stored submission that the user may see, or null.
+        /// The PDF of a stored submission that the user may see, or null; the password is the
+        /// user's SSO token when the user has one.
         /// </summary>
-        public byte[] SubmissionPdf(string email, string guid)
+        public byte[] SubmissionPdf(string email, string password, string guid)
         {
             lock (_lock)
             {
                 XElement user = _store.FindUser(email);
+                if (user != null && password != (Attr(user, "SSOToken").Length > 0 ? Attr(user, "SSOToken") : Attr(user, "Password")))
+                    user = null;
                 XElement submission = user == null ? null : _store.Submission(user, guid);
                 if (submission == null || !CanSee(user, submission))
                     return null;

@@ -1,7 +1,7 @@
 -- The tables of a new database, in the shape before the 8.3.0.1 step of DBHelper.UpdateDatabase,
 -- which adds the later columns and tables and sets DATABASE_VERSION.
 CREATE TABLE Settings (SettingKey TEXT PRIMARY KEY, SettingValue TEXT);
-CREATE TABLE Images (ImageID INTEGER, ImageVersion INTEGER, ImageString TEXT);
+CREATE TABLE Images (ImageID INTEGER PRIMARY KEY, ImageVersion INTEGER, ImageString TEXT);
 CREATE TABLE Form (FormID INTEGER, FormVersion INTEGER, FormName TEXT, FormAllowEmail INTEGER, FormUsername TEXT,
     ImageID INTEGER, Status TEXT, FormShowMenu INTEGER, FormEditable INTEGER, FormParentID INTEGER,
     FormWorkFlowID INTEGER, FormRemRecall INTEGER, FormImageSizeMax INTEGER, FormImageQuality INTEGER);

@@ -23,15 +23,16 @@ namespace Canvas.Common
         }
 
         /// <summary>
-        /// The local time of a Unix time in seconds.
+        /// The UTC time of a Unix time in seconds (the time labels and the dispatch timer turn it
+        /// into local time).
         /// </summary>
         public static DateTime ConvertFromUnixTimestamp(double timestamp)
         {
-            return new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).AddSeconds(timestamp).ToLocalTime();
+            return new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).AddSeconds(timestamp);
         }
 
         /// <summary>
-        /// The local time of a Unix time in seconds written as text; empty text is the epoch.
+        /// The UTC time of a Unix time in seconds written as text; empty text is the epoch.
         /// </summary>
         public static DateTime ConvertFromUnixTimestamp(string timestamp)
         {
@@ -39,19 +40,19 @@ namespace Canvas.Common
         }
 
         /// <summary>
-        /// The time from a time, written in one of ci's patterns, until now.
+        /// The time from a UTC time, written in one of ci's patterns, until now.
         /// </summary>
         public static TimeSpan GetDurationFromNow(string timeString, CultureInfo ci)
         {
-            return DateTime.Now - DateTime.ParseExact(timeString, ci.DateTimeFormat.GetAllDateTimePatterns(), ci, DateTimeStyles.None);
+            return DateTime.UtcNow - DateTime.ParseExact(timeString, ci.DateTimeFormat.GetAllDateTimePatterns(), ci, DateTimeStyles.None);
         }
 
         /// <summary>
-        /// The number of calendar days from a time's date until today.
+        /// The number of calendar days from a UTC time's local date until today.
         /// </summary>
         public static TimeSpan GetDurationInDays(string timeString, CultureInfo ci)
         {
-            return DateTime.Today - DateTime.ParseExact(timeString, ci.DateTimeFormat.GetAllDateTimePatterns(), ci, DateTimeStyles.None).Date;
+            return DateTime.Today - DateTime.ParseExact(timeString, ci.DateTimeFormat.GetAllDateTimePatterns(), ci, DateTimeStyles.None).ToLocalTime().Date;
         }
     }
 }

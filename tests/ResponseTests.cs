@@ -88,6 +88,8 @@ namespace Canvas.Tests
             Assert.True(response.Save(true, true, true, false, true) > 0);
 
             Assert.Contains(ResponseManager.GetResponses(RESPONSE_STATUS.APPROVED, true), r => r.ResponseID == response.ResponseID);
+            // The pending list (ucPendingSubmisisons) reviews the answers of the responses it reads.
+            Assert.Equal("No Change", ResponseManager.GetResponses(SUBMISSION_TYPE.PENDINGUPLOAD).Single(r => r.ResponseID == response.ResponseID).GetResponseValueForEntryID(entry.ID, null, false));
             PhotoFieldModel upload = ResponseManager.FetchAllResponseDataChunk()[response.ResponseID].Single();
             Assert.Equal(new[] { data.RespDataContentGUID, photo }, new[] { upload.ContentGUID, string.Concat(upload.ImageChunks) });
             Assert.Equal(2, upload.ImageChunks.Count);

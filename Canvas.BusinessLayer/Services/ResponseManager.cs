@@ -179,10 +179,10 @@ namespace Canvas.BusinessLayer.Services
         #region Reads
 
         /// <summary>
-        /// Responses of a submission type (optionally of one form), without their answers unless
-        /// loadData.
+        /// Responses of a submission type (optionally of one form), with their answers unless
+        /// loadData is false (the pending list reviews the answers of the responses it reads).
         /// </summary>
-        public static List<ResponseViewModel> GetResponses(SUBMISSION_TYPE subType, bool loadData = false, long formId = 0, string formName = "")
+        public static List<ResponseViewModel> GetResponses(SUBMISSION_TYPE subType, bool loadData = true, long formId = 0, string formName = "")
         {
             return ToResponses(TblResponse.Fetch(subType, formId, formName), loadData);
         }

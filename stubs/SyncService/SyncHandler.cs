@@ -468,6 +468,7 @@ namespace SyncService
             submission.SetAttributeValue("Date", Attr(resultForm, "DateTime"));
             submission.SetAttributeValue("Updated", now);
             submission.SetAttributeValue("Name", DisplayName(resultForm, form));
+            KeepUnchangedContent(resultForm, submission.Element("ResultForm"));
             submission.Elements("ResultForm").Remove();
             submission.AddFirst(resultForm);
 
@@ -476,6 +477,27 @@ namespace SyncService
             if (Attr(resultForm, "DispatchItemID").Length > 0)
                 SetDispatchStatus(user, new[] { Attr(resultForm, "DispatchItemID") }, null, "completed");
             _store.SaveSubmission(user, submission);
+        }
+
+        /// <summary>
+        /// An edit sends a photo it kept (EDIT_ALL_SUBMISSION_DATA gave it as "Captured") as
+        /// "No Change" without its content: it keeps the content of the stored value of that ValueID.
+        /// </summary>
+        private static void KeepUnchangedContent(XElement resultForm, XElement stored)
+        {
+            foreach (XElement value in resultForm.Elements("Response"))
+            {
+                XElement before = stored?.Elements("Response").FirstOrDefault(r => Attr(r, "ValueID") == Attr(value, "ValueID"));
+                if (before == null)
+                    continue;
+                if (Attr(value, "Value") == "No Change")
+                {
+                    value.SetAttributeValue("Value", Attr(before, "Value"));
+                    value.SetAttributeValue("ContentGUID", (string)before.Attribute("ContentGUID"));
+                }
+                foreach (XElement extra in value.Descendants("Extra").Where(x => Attr(x, "ContentGUID").Length == 0))
+                    extra.SetAttributeValue("ContentGUID", Attr(before.Descendants("Extra").FirstOrDefault(x => Attr(x, "index") == Attr(extra, "index")), "ContentGUID"));
+            }
         }
 
         /// <summary>
@@ -764,7 +786,7 @@ namespace SyncService
         }
 
         /// <summary>
-        /// The time the client gave (seconds from 1970 of its local time, unconverted).
+        /// The time the client gave (seconds from 1970 of its UTC save time), as UTC.
         /// </summary>
         private static DateTime Submitted(XElement submission)
         {

@@ -65,10 +65,9 @@ namespace Canvas.Views
                         {
                             responseAL = new List<List<ResponseDataViewModel>>();
                             vmSheet = sheet;
-                            // Sheets past the current sheet index are still passed on, but with no
-                            // answers; the index is compared the same way in every section, not
-                            // only the current one.
-                            if (sheet.SheetIndex <= _currentSheetIndex)
+                            // Sheets past the current sheet of the current section are still passed
+                            // on, but with no answers; earlier sections show all their answers.
+                            if (section.SecIndex < _currentSectionIndex || sheet.SheetIndex <= _currentSheetIndex)
                             {
                                 foreach (VMEntry entry in sheet.EntryList)
                                 {

@@ -10,7 +10,8 @@ namespace Canvas.Common
     public static class Parser
     {
         /// <summary>
-        /// The value as an int (enums and booleans by their numbers); 0 if it does not parse.
+        /// The value as an int (enums and booleans, also "true"/"false", by their numbers); 0 if it
+        /// does not parse.
         /// </summary>
         public static int GetInt(this object value)
         {
@@ -20,7 +21,8 @@ namespace Canvas.Common
             }
 
             int result;
-            return int.TryParse(GetStr(value), out result) ? result : 0;
+            bool flag;
+            return int.TryParse(GetStr(value), out result) ? result : (bool.TryParse(GetStr(value), out flag) && flag ? 1 : 0);
         }
 
         /// <summary>

@@ -508,7 +508,9 @@ namespace SyncService
 
         /// <summary>
         /// Records a workflow step: with a HandoffId the submission is assigned to the hand-off's user
-        /// (HandoffUserId, else HandoffEmail); without one the workflow is complete.
+        /// (HandoffUserId, else HandoffEmail); a rejected one goes back to the user who handed it on,
+        /// at the hand-off by which that user had it (0: from the start); without one the workflow
+        /// is complete.
         /// </summary>
         private void PassOn(XElement user, XElement submission, XElement resultForm, string now)
         {
@@ -516,7 +518,9 @@ namespace SyncService
                 submission.SetAttributeValue("StartedBy", Attr(user, "Email"));
             submission.SetAttributeValue("LastUser", Attr(user, "Email"));
             string handoff = Attr(resultForm, "HandoffId");
-            if (handoff.Length == 0)
+            List<XElement> steps = submission.Elements("Step").ToList();
+            bool rejected = Attr(resultForm, "HandoffRejected") == "true" && steps.Count > 0;
+            if (handoff.Length == 0 && !rejected)
             {
                 submission.SetAttributeValue("HandoffId", "");
                 submission.SetAttributeValue("AssignedUserId", "");
@@ -527,17 +531,24 @@ namespace SyncService
 
             XElement to = user.Parent.Elements("User").FirstOrDefault(u => Attr(u, "ID") == Attr(resultForm, "HandoffUserId"))
                 ?? UserByEmail(user, Attr(resultForm, "HandoffEmail"));
-            XElement step = _store.Load(user, "workflows.xml", "Workflows").Descendants("Handoff").FirstOrDefault(h => Attr(h, "ID") == handoff);
+            string name = Attr(_store.Load(user, "workflows.xml", "Workflows").Descendants("Handoff").FirstOrDefault(h => Attr(h, "ID") == handoff), "StateName");
+            if (rejected)
+            {
+                name = Attr(steps.Last(), "Name");
+                to = UserByEmail(user, Attr(steps.Last(), "By"));
+                handoff = Attr(steps.Take(steps.Count - 1).LastOrDefault(s => Attr(s, "AssignedTo") == Attr(to, "Email")), "HandoffId");
+                handoff = handoff.Length > 0 ? handoff : "0";
+            }
             submission.SetAttributeValue("HandoffId", handoff);
             submission.SetAttributeValue("AssignedUserId", Attr(to, "ID"));
             submission.SetAttributeValue("Completed", null);
             submission.SetAttributeValue("CompletedBy", null);
             submission.Add(new XElement("Step",
                 new XAttribute("HandoffId", handoff),
-                new XAttribute("Name", Attr(step, "StateName")),
+                new XAttribute("Name", name),
                 new XAttribute("AssignedTo", to == null ? Attr(resultForm, "HandoffEmail") : Attr(to, "Email")),
                 new XAttribute("Date", now),
-                new XAttribute("Rejected", Attr(resultForm, "HandoffRejected") == "true" ? "true" : "false"),
+                new XAttribute("Rejected", rejected ? "true" : "false"),
                 new XAttribute("Note", Attr(resultForm, "HandoffRejectedNote")),
                 new XAttribute("By", Attr(user, "Email"))));
         }
@@ -664,15 +675,21 @@ namespace SyncService
         }
 
         /// <summary>
-        /// One page of the workflows the user started or took part in, filtered by text and most
-        /// recently moved first. Each hand-off step is one Handoff, dated when it was handed on.
+        /// One page of the workflows the user started or took part in, filtered as ucFilterWorkflowHistory
+        /// names it (AssignedToMe, AssignedToSomeoneElse, Completed) or by text, and most recently
+        /// moved first. Each hand-off step is one Handoff, dated when it was handed on, newest first.
         /// </summary>
         private XElement WorkflowHistoryPage(XElement user, XElement request)
         {
             string filter = Attr(request, "Filter");
+            Func<XElement, bool> open = s => Attr(s, "Completed").Length == 0;
+            Func<XElement, bool> filtered = filter == "AssignedToMe" ? s => open(s) && Attr(s, "AssignedUserId") == Attr(user, "ID")
+                : filter == "AssignedToSomeoneElse" ? s => open(s) && Attr(s, "AssignedUserId") != Attr(user, "ID")
+                : filter == "Completed" ? s => !open(s)
+                : s => filter.Length == 0 || Matches(s, FormName(user, s), filter);
             List<XElement> found = _store.Submissions(user)
                 .Where(s => Attr(s, "StartedBy").Length > 0 && TookPart(user, s))
-                .Where(s => filter.Length == 0 || Matches(s, FormName(user, s), filter))
+                .Where(filtered)
                 .OrderByDescending(s => Long(Attr(s, "Updated"))).ToList();
             return Serialized(new WorkflowHistory
             {
@@ -691,7 +708,7 @@ namespace SyncService
                     CompletedBy = Attr(s, "CompletedBy").Length > 0 ? NameOf(user, Attr(s, "CompletedBy")) : "",
                     CompletedDate = Attr(s, "Completed"),
                     LastWorkflowUser = NameOf(user, Attr(s, "LastUser")),
-                    Handoffs = s.Elements("Step").Select(st => new Handoff
+                    Handoffs = s.Elements("Step").Reverse().Select(st => new Handoff
                     {
                         id = Attr(st, "HandoffId"),
                         Name = Attr(st, "Name"),

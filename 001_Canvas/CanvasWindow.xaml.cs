@@ -183,10 +183,12 @@ namespace Canvas
         #region Login
 
         /// <summary>
-        /// Shows ucLogin; a new one reads the outcome of the last sync in its constructor.
+        /// Shows ucLogin; a new one reads the outcome of the last sync in its constructor. The sync
+        /// marks the user logged in as soon as the service answers, even with a refusal.
         /// </summary>
         private void ShowLogin(bool isNew)
         {
+            AppEnvironment.IsLoggedIn = false;
             if (isNew || oUcLogin == null)
             {
                 oUcLogin = new ucLogin();
@@ -720,7 +722,6 @@ namespace Canvas
                     ucAppList.BackToMainWindow();
                 }
                 logOutTimer.Stop();
-                AppEnvironment.IsLoggedIn = false;
                 AppEnvironment.IsUserLoginValid = false;
                 AppEnvironment.IsSyncSuccess = true;
                 AppEnvironment.User.CurrentPassword = string.Empty;

@@ -103,11 +103,13 @@ namespace Canvas.Common
 
         /// <summary>
         /// Moves the log written so far to a new file for upload, so that the next upload sends it.
+        /// The upload lists LogDirectory, which nothing has made yet while no line was written.
         /// </summary>
         public static void SaveForUpload()
         {
             lock (_lock)
             {
+                Directory.CreateDirectory(LogDirectory);
                 if (File.Exists(LogFilePath))
                 {
                     File.Move(LogFilePath, Path.Combine(LogDirectory, string.Format("Canvas_{0:yyyyMMddHHmmssfff}.{1}", DateTime.Now, EXT_LOG_FILE_UPLOAD)));

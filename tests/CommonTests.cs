@@ -67,6 +67,10 @@ namespace Canvas.Tests
             Logging.LogDirectory = dir;
             try
             {
+                // Contact support lists the folder after saving, also before any line was logged.
+                Logging.SaveForUpload();
+                Assert.Empty(Directory.GetFiles(dir, "*." + Logging.EXT_LOG_FILE_UPLOAD));
+
                 Logging.UpdateLogLevel(Logging.GetLogLevelText("Warning"));
                 Logging.LogMessage("T", "M", "kept", LOG_LEVEL.ERROR);
                 Logging.LogMessage("T", "M", "dropped", LOG_LEVEL.INFO);

@@ -146,7 +146,7 @@ namespace Canvas.Services
 						request.Proxy = WebRequest.DefaultWebProxy;
 						if (AppEnvironment.User.ProxyURL.Trim().Length > 0)
 						{
-								if (Convert.ToInt32(AppEnvironment.User.ProxyPort) > 0)
+								if (Parser.GetInt(AppEnvironment.User.ProxyPort) > 0)
 										request.Proxy = new WebProxy(AppEnvironment.User.ProxyURL, Convert.ToInt32(AppEnvironment.User.ProxyPort));
 								else
 										request.Proxy = new WebProxy(AppEnvironment.User.ProxyURL);

@@ -210,6 +210,8 @@ namespace Canvas.UserControls
             VMSettings settingsVM = new VMSettings();
 
             AppEnvironment.WebServicesURL = tbWebservicesURL.Text;
+            // The login checks the address under this name, as LoadSettings sets both.
+            AppSettings.APP_WEBSERVICE_URL = AppEnvironment.WebServicesURL;
             Hashtable hash = new Hashtable();
             hash.Add("WEBSERVICE_URL", AppEnvironment.WebServicesURL);
             settingsVM.Save(hash);

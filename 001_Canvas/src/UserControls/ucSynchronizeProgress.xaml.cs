@@ -405,6 +405,8 @@ namespace Canvas.UserControls
                             {
                                 CanvasSSO.SetSSO(CanvasSSO.SSO_DISABLED);
                             }
+                            // The screens offer the plan panel after a request refused for the plan.
+                            AppEnvironment.IsSyncFailedDueToFreemium = _eSyncStatus.Equals(SYNC_STATUS._FAIL_BECAUSE_PAYWALL);
                             // Result stays unset on the exception path, and the completion handler
                             // then does nothing at all.
                             e.Result = false;

@@ -43,13 +43,27 @@ namespace Canvas.Views
 
         private void wbSignIn_Navigating(object sender, NavigatingCancelEventArgs e)
         {
-            string token = e.Uri == null ? null : HttpUtility.ParseQueryString(e.Uri.Query)["token"];
-            if (!string.IsNullOrEmpty(token))
+            e.Cancel = TakeToken(e.Uri);
+        }
+
+        /// <summary>
+        /// A redirect sent by the server raises no Navigating; the address it ends on comes here.
+        /// </summary>
+        private void wbSignIn_Navigated(object sender, NavigationEventArgs e)
+        {
+            TakeToken(e.Uri);
+        }
+
+        private bool TakeToken(Uri uri)
+        {
+            string token = uri == null ? null : HttpUtility.ParseQueryString(uri.Query)["token"];
+            if (string.IsNullOrEmpty(token))
             {
-                e.Cancel = true;
-                AppEnvironment.User.CurrentPassword = token;
-                DialogResult = true;
+                return false;
             }
+            AppEnvironment.User.CurrentPassword = token;
+            DialogResult = true;
+            return true;
         }
     }
 }

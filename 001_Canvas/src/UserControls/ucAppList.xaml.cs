@@ -297,6 +297,7 @@ namespace Canvas.UserControls
 
                                 if (appListBrowse != null && appListBrowse.Count > 0)
                                 {
+                                    lvAppList.ItemsSource = appListBrowse;
                                     lvFolderList.Visibility = Visibility.Collapsed;
                                     ucbrdCrumb.CreateBreadCrumbFromList(AppEnvironment.BreadCrumbPath);
                                     ucbrdCrumb.myParentWindow = this;

@@ -499,7 +499,7 @@ namespace Canvas
 
         private void btnRememb_Click(object sender, RoutedEventArgs e)
         {
-            oUcRemRecallList.UpdateList(oUcViewer.FieldsToRemember(), oUcViewer, ApplicationEnums.ToolBarTabType.Responses, brdRemRecall, ucToolBar);
+            oUcRemRecallList.UpdateList(oUcViewer.FieldsToRemember(), oUcViewer, ApplicationEnums.ToolBarTabType.Remember, brdRemRecall, ucToolBar);
         }
 
         private void btnRecall_Click(object sender, RoutedEventArgs e)

@@ -67,11 +67,13 @@ namespace Canvas.Common
 
         /// <summary>
         /// Which buttons the form toolbar shows.
+        /// One mode under two names: None (what UpdateToolBar sets for a form's sheets) = Edit
+        /// (what SetTabBarButtonVisibility shows the form buttons for).
         /// </summary>
         public enum ToolBarButtonsVisibility
         {
             None = 0,
-            Edit = 1,
+            Edit = None,
             Review = 2,
             New = 3,
             ReadOnly = 4,

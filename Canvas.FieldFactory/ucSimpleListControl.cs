@@ -54,7 +54,7 @@ namespace Canvas.FieldFactory
         }
 
         /// <summary>
-        /// RefreshList of the list built last, for callers that have no hold of it.
+        /// RefreshList of the list built or clicked last, for callers that have no hold of it.
         /// </summary>
         public static Action<ResponseDataViewModel, bool> RefreshListAction { get; set; }
 
@@ -163,6 +163,9 @@ namespace Canvas.FieldFactory
 
         private void CellClick(ResponseDataViewModel key, VMEntry entry, ResponseDataViewModel cellData, bool isKey)
         {
+            // The row clicked is refreshed through RefreshListAction after its edit, so it is this
+            // list's, not that of a child list built since.
+            RefreshListAction = RefreshList;
             if (!isKey && cellData != null && cellData.RespDataValue == "No Change" && imageDownLoadAction != null)
             {
                 imageDownLoadAction(this, new ImageDownloadEventArgs(ImageDownloadEvent)

@@ -114,7 +114,8 @@ namespace Canvas.Tests
             Assert.Equal(new[] { AddressEntryType.None, AddressEntryType.MAP_LINK }, sheet.EntryList.Skip(1).Select(e => e.AddressEntryType).ToArray());
             Assert.Equal(ENTRY_TYPE.State, VMEntry.GetFormEntryTypeHash(8100)[8122].EntryType);
             ResponseManager.CurrentForm = form;
-            var city = new ResponseDataViewModel() { RespDataEntryID = 8121, RespDataValue = "Austin" };
+            // A dispatch writes a top-level answer's parent as "", a field the user fills leaves it unset.
+            var city = new ResponseDataViewModel() { RespDataEntryID = 8121, RespDataValue = "Austin", RespDataParentDataID = "" };
             var state = new ResponseDataViewModel() { RespDataEntryID = 8122, RespDataValue = "TX" };
             Assert.Equal("Austin, TX", EntryGroup.GetAddressString(state, new List<ResponseDataViewModel>() { state, city }));
 

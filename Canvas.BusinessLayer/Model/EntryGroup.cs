@@ -55,8 +55,9 @@ namespace Canvas.BusinessLayer.Model
 
         /// <summary>
         /// The address the map link of a group opens: the values the response holds for the
-        /// entries of the group of the given value (in the same row), in sheet order, joined by
-        /// ", ". A value of an entry outside any group is returned as it is.
+        /// entries of the group of the given value (in the same row; top level whether a dispatch
+        /// wrote its parent as empty or the form left it unset), in sheet order, joined by ", ".
+        /// A value of an entry outside any group is returned as it is.
         /// </summary>
         public static string GetAddressString(ResponseDataViewModel data, List<ResponseDataViewModel> responseData)
         {
@@ -72,7 +73,7 @@ namespace Canvas.BusinessLayer.Model
             foreach (VMEntry part in group)
             {
                 ResponseDataViewModel value = responseData.FirstOrDefault(r => r.RespDataEntryID == part.ID &&
-                                                                              r.RespDataParentDataID == data.RespDataParentDataID);
+                                                                              (r.RespDataParentDataID ?? string.Empty) == (data.RespDataParentDataID ?? string.Empty));
                 if (value != null && !string.IsNullOrEmpty(value.RespDataValue))
                 {
                     parts.Add(value.RespDataValue);

@@ -506,6 +506,8 @@ namespace Canvas.CommonLibrary
             {
                 _imageDownloadRequestRoutedEvent = imageDownloadRequestCallBack;
                 _imageArgs = args;
+                // A failed download hands the callback no images, not those of the last one.
+                AppEnvironment.TempImagesBase64 = null;
 
                 ucSynchronizeProgress ucSync = new ucSynchronizeProgress();
 

@@ -70,9 +70,9 @@ namespace Canvas.UserControls
                 scroller.Visibility = Visibility.Collapsed;
                 grdMsg.Visibility = Visibility.Visible;
 
-                // Only the Responses tab shows the remember message; every other tab type, None
+                // Only the Remember tab shows the remember message; every other tab type, None
                 // included, shows the recall message.
-                if (toolbartype == ApplicationEnums.ToolBarTabType.Responses)
+                if (toolbartype == ApplicationEnums.ToolBarTabType.Remember)
                 {
                     tbNoValueHeader.Text = noValuesToRememberHeader;
                     tbNoValueMsg.Text = noValuesToRememberDetails;
@@ -93,9 +93,9 @@ namespace Canvas.UserControls
         {
           
 
-            // The Responses tab saves ticks as remembered values; any other tab type recalls
+            // The Remember tab saves ticks as remembered values; any other tab type recalls
             // values into the owner control, which must then have been passed to UpdateList.
-            if (this.toolbarType == ApplicationEnums.ToolBarTabType.Responses)
+            if (this.toolbarType == ApplicationEnums.ToolBarTabType.Remember)
             {
                 ResponseManager.UpdateRememberData(this.ListData);
             }

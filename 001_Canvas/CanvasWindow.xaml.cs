@@ -722,6 +722,8 @@ namespace Canvas
                     ucAppList.BackToMainWindow();
                 }
                 logOutTimer.Stop();
+                // A plan panel left open would retry the session's request from the login screen.
+                grdFreemium.Visibility = Visibility.Collapsed;
                 AppEnvironment.IsUserLoginValid = false;
                 AppEnvironment.IsSyncSuccess = true;
                 AppEnvironment.User.CurrentPassword = string.Empty;

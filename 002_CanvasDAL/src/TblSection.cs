@@ -132,9 +132,9 @@ namespace CanvasDAL
             using (var cmd = new SQLiteCommand(conn))
             {
                 // Removes only the Section row; sheets that point at it are not touched here.
-                cmd.CommandText = "DELETE FROM Section WHERE SecID = @SecID";
+                cmd.CommandText = "DELETE FROM Section WHERE SecID = @secid";
                 cmd.Prepare();
-                cmd.Parameters.AddWithValue("@SecID", secid);
+                cmd.Parameters.AddWithValue("@secid", secid);
                 try
                 {
                     status = cmd.ExecuteNonQuery();

@@ -70,10 +70,10 @@ namespace CanvasDAL
             SQLiteConnection conn = CanvasDCDatabase.GetConnection();
             using (var cmd = new SQLiteCommand(conn))
             {
-                cmd.CommandText = "UPDATE Settings SET SettingValue = @SettingValue WHERE SettingKey = @SettingKey";
+                cmd.CommandText = "UPDATE Settings SET SettingValue = @settingvalue WHERE SettingKey = @settingkey";
                 cmd.Prepare();
-                cmd.Parameters.AddWithValue("@SettingValue", settingvalue);
-                cmd.Parameters.AddWithValue("@SettingKey", settingkey);
+                cmd.Parameters.AddWithValue("@settingvalue", settingvalue);
+                cmd.Parameters.AddWithValue("@settingkey", settingkey);
                 try
                 {
                     // Update is tried first; when no row matched, the same command is rebuilt as
@@ -82,12 +82,12 @@ namespace CanvasDAL
                     status = cmd.ExecuteNonQuery();
                     if (status == 0)
                     {
-                        cmd.CommandText = "INSERT INTO Settings (SettingKey, SettingValue) VALUES (@SettingKey, @SettingValue)";
+                        cmd.CommandText = "INSERT INTO Settings (SettingKey, SettingValue) VALUES (@settingkey, @settingvalue)";
                         cmd.Prepare();
                         // The parameters are added again with the same names on a command that
                         // already holds them.
-                        cmd.Parameters.AddWithValue("@SettingValue", settingvalue);
-                        cmd.Parameters.AddWithValue("@SettingKey", settingkey);
+                        cmd.Parameters.AddWithValue("@settingvalue", settingvalue);
+                        cmd.Parameters.AddWithValue("@settingkey", settingkey);
                     }
                     status = cmd.ExecuteNonQuery();
                 }

@@ -27,15 +27,12 @@ namespace Canvas.BusinessLayer.Model
         {
             ResponseKey = responseKey;
             ResponseData = responseData;
-            DataType = dataType;
             IsActive = isActive;
         }
 
         public string ResponseKey { get; set; }
 
         public string ResponseData { get; set; }
-
-        public ResponseDataType DataType { get; set; }
 
         /// <summary>
         /// Ticked on the list: remember (or recall) this value.

@@ -1,3 +1,4 @@
+// Part of the sync service replacement (see Program.cs), a stand-in for the vendor's sync web service.
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -66,7 +66,7 @@ namespace SyncService
             // (GET /sso/signin?email=...): the user's password here sends the browser on to an
             // address carrying the user's SSO token, which the dialog takes as the credential.
             app.MapGet("/sso/signin", (HttpContext context) => Results.Content(
-                "<html><body><form method=\"post\">Password for " + WebUtility.HtmlEncode(context.Request.Query["email"]) +
+                "<html><body><p>Stand-in sign-on page of the sync service replacement, not a real identity provider.</p><form method=\"post\">Password for " + WebUtility.HtmlEncode(context.Request.Query["email"]) +
                 " <input type=\"password\" name=\"password\"/><input type=\"submit\" value=\"Sign in\"/></form></body></html>",
                 "text/html"));
             app.MapPost("/sso/signin", async (HttpContext context) =>

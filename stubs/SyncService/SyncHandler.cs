@@ -1,3 +1,4 @@
+// Part of the sync service replacement (see Program.cs), a stand-in for the vendor's sync web service.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -76,7 +77,7 @@ namespace SyncService
                 description = "Invalid username or password.";
             else if (error == (int)REQUEST_RESULT_CODE.REQUIRES_FULL_REDOWNLOAD)
                 description = "This account signs in through single sign-on.";
-            else if (PaywalledTypes.Contains(type) && (payload = FreemiumPayload(user)) != null)
+            else if (PaywalledTypes.Contains(type) && (payload = FreemiumPayload(user, type == REQUEST_TYPE.UPDATE_INDIVIDUAL_PLAN)) != null)
             {
                 error = (int)REQUEST_RESULT_CODE.USER_FREEMIUM;
                 description = "Your company's plan does not cover this.";
@@ -175,15 +176,15 @@ namespace SyncService
 
         /// <summary>
         /// The FreemiumModel the client reads with a 5100 reply, or null while the user's company stays
-        /// within the free plan.
+        /// within the free plan. A plan purchase (billing) always gets it: no plan is ever paid for.
         /// </summary>
-        private static XElement FreemiumPayload(XElement user)
+        private static XElement FreemiumPayload(XElement user, bool billing)
         {
             List<XElement> users = user.Parent.Elements("User").ToList();
             List<string> losingFeatures = Attr(user.Parent, "Features").Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries)
                 .Where(f => !FreePlanFeatures.Contains(f)).ToList();
             bool losingUsers = users.Count > FreePlanUsers;
-            if (!losingUsers && losingFeatures.Count == 0)
+            if (!losingUsers && losingFeatures.Count == 0 && !billing)
                 return null;
 
             XElement admin = users.FirstOrDefault(IsAdmin);

@@ -17,6 +17,7 @@ namespace Canvas.FieldFactory
         private const int DefaultTimeoutSeconds = 30;
         private static readonly HiddenGPSLocation instance = new HiddenGPSLocation();
         private readonly List<ResponseDataViewModel> pending = new List<ResponseDataViewModel>();
+        private EventHandler allCaptured;
 
         private HiddenGPSLocation()
         {
@@ -28,9 +29,28 @@ namespace Canvas.FieldFactory
         }
 
         /// <summary>
-        /// Raised when the last pending hidden location was captured (or timed out).
+        /// Raised when the last pending hidden location was captured (or timed out). A handler added
+        /// when nothing is pending (the last capture ended after the caller checked
+        /// IsAllHiddenGPSCaptured) is raised at once on another thread, so the caller still resumes.
         /// </summary>
-        public event EventHandler AllHiddenGPSCaptureEvent;
+        public event EventHandler AllHiddenGPSCaptureEvent
+        {
+            add
+            {
+                lock (pending)
+                {
+                    allCaptured += value;
+                    if (pending.Count > 0)
+                        return;
+                }
+                ThreadPool.QueueUserWorkItem(_ => value(this, EventArgs.Empty));
+            }
+            remove
+            {
+                lock (pending)
+                    allCaptured -= value;
+            }
+        }
 
         public bool IsAllHiddenGPSCaptured
         {
@@ -60,14 +80,15 @@ namespace Canvas.FieldFactory
                     response.RespDataValue = value;
                     ResponseDataViewModel.SaveResponses(new List<ResponseDataViewModel> { response });
                 }
-                bool allDone;
+                EventHandler handler = null;
                 lock (pending)
                 {
                     pending.Remove(response);
-                    allDone = pending.Count == 0;
+                    if (pending.Count == 0)
+                        handler = allCaptured;
                 }
-                if (allDone && AllHiddenGPSCaptureEvent != null)
-                    AllHiddenGPSCaptureEvent(this, EventArgs.Empty);
+                if (handler != null)
+                    handler(this, EventArgs.Empty);
             });
         }
 

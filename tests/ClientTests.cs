@@ -1,3 +1,6 @@
+using System;
+using System.Threading;
+using Canvas.FieldFactory;
 using Xunit;
 
 namespace Canvas.Tests
@@ -16,6 +19,20 @@ namespace Canvas.Tests
 
             Assert.NotEqual("s3cret pass", saved);
             Assert.Equal("s3cret pass", Helper.Encryption.Decrypt(saved, "<password-encryption-key>"));
+        }
+
+        [Fact]
+        public void SubmitWaitingForHiddenGPSResumesWhenTheLastCaptureEndedBeforeItSubscribed()
+        {
+            // ucCanvasAppViewer.ProcessSubmit checks IsAllHiddenGPSCaptured and then subscribes; a
+            // capture ending between the two must not leave the submit waiting behind the overlay.
+            ManualResetEvent resumed = new ManualResetEvent(false);
+            EventHandler handler = (s, e) => resumed.Set();
+            Assert.True(HiddenGPSLocation.GetInstance.IsAllHiddenGPSCaptured);
+            HiddenGPSLocation.GetInstance.AllHiddenGPSCaptureEvent += handler;
+
+            Assert.True(resumed.WaitOne(5000));
+            HiddenGPSLocation.GetInstance.AllHiddenGPSCaptureEvent -= handler;
         }
     }
 }

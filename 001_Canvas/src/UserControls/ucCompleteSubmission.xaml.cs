@@ -135,7 +135,7 @@ namespace Canvas.UserControls
 			FormManager.IsShowPDF = (chkShowPDF.Visibility == Visibility.Visible ? (bool)chkShowPDF.IsChecked : false);
 			// Sync counts only while its panel is visible; when the app will restart, the panel is
 			// collapsed, so the saved preference is ignored and the submission is not synced.
-			FormManager.IsSyncSubmission = (chkSync.Visibility == Visibility.Visible ? (bool)chkSync.IsChecked : false);
+			FormManager.IsSyncSubmission = (spnlSync.Visibility == Visibility.Visible ? (bool)chkSync.IsChecked : false);
 			// The email copy is gated on spnlEmail rather than chkEmail. The panel is the element
 			// that is switched on only for non-HIPAA, non-handoff forms that allow email.
 			FormManager.IsEmailCopy = (spnlEmail.Visibility == Visibility.Visible && (bool)chkEmail.IsChecked);

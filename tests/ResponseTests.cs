@@ -146,14 +146,35 @@ namespace Canvas.Tests
         [Fact]
         public void ReferenceListRoundTrips()
         {
-            VMRefDataLists list = new VMRefDataLists(77, "2") { Name = "Colors", ColumnCount = 1 };
-            list.ColumnsNamesAndData.Add(new VMRefDataListsColumn("Color") { Data = "Red\nBlue" });
+            VMRefDataLists list = new VMRefDataLists(77, "2") { Name = "Colors", ColumnCount = 2 };
+            list.ColumnsNamesAndData.Add(new VMRefDataListsColumn("Color") { Data = "Red\nBlue\nBlue" });
+            list.ColumnsNamesAndData.Add(new VMRefDataListsColumn("Shade") { Data = "Crimson\nNavy\nSky" });
             ReferenceDataManager.ReferenceDataList = new List<VMRefDataLists> { list };
             Assert.True(ReferenceDataManager.SaveLists());
 
             ReferenceDataManager.SetFormReferenceLists(new List<long> { 77 });
             VMEntry entry = new VMEntry(1, "Color", ENTRY_TYPE.DROP_DOWN, "", "", "", 0, false, "", "") { ListID = 77, ListColumn = "Color" };
-            Assert.Equal(new[] { "Red", "Blue" }, ReferenceDataManager.GetReferenceDataValues(entry, null, false, "").Select(v => v.Value));
+            Assert.Equal(new[] { "Red", "Blue" }, ReferenceDataManager.GetReferenceDataValues(entry, null, true, "").Select(v => v.Value));
+
+            // A cascading entry offers the rows of its parent entry's answer.
+            VMEntry shade = new VMEntry(2, "Shade", ENTRY_TYPE.DROP_DOWN, "", "", "", 0, false, "", "") { ListID = 77, ListColumn = "1", ParentEntryID = 1 };
+            VMForm form = new VMForm(8877, "1", "Colors", false, "", 0);
+            form.SectionList.Add(new VMSection(1, form.ID, 0, SECTION_TYPE.Main, "Main"));
+            form.SectionList[0].SheetList.Add(new VMSheet(1, form.ID, 1, 0, 0, SHEET_TYPE.NULL, 0, "Sheet") { EntryList = { entry, shade } });
+            ResponseManager.InitializeCurrentResponse(form, false);
+            ResponseManager.InitializeResponseData(entry, null).RespDataValue = "Blue";
+            Assert.Equal(new[] { "Navy", "Sky" }, ReferenceDataManager.GetReferenceDataValues(shade, null, true, "").Select(v => v.Value));
+        }
+
+        [Fact]
+        public void DispatchedValueOfAValueListIsCheckedUnlessItAllowsOther()
+        {
+            VMEntry entry = new VMEntry(1, "Choice", ENTRY_TYPE.DropDown, "", "", "", 0, false, "", "");
+            entry.ValueList.AddRange(new[] { new VMEntryValue("A"), new VMEntryValue("B") });
+            ResponseDataViewModel typed = new ResponseDataViewModel { RespDataValue = "Typed" };
+            Assert.False(typed.IsValid(entry, false));
+            entry.ValueList.Add(new VMEntryValue("Other"));
+            Assert.True(typed.IsValid(entry, false));
         }
 
         [Fact]

@@ -77,11 +77,12 @@ namespace Canvas.BusinessLayer.Model
 
         /// <summary>
         /// Whether the value is one the entry accepts: an entry with a value list takes only its
-        /// values (each of a comma list for a multiple select). Key entries and empty values pass.
+        /// values (each of a comma list for a multiple select), unless it offers "Other" (a typed
+        /// value). Key entries and empty values pass.
         /// </summary>
         public bool IsValid(VMEntry entry, bool isMultiEntry)
         {
-            if (isMultiEntry || string.IsNullOrEmpty(RespDataValue) || entry.ValueList == null || entry.ValueList.Count == 0)
+            if (isMultiEntry || string.IsNullOrEmpty(RespDataValue) || entry.ValueList == null || entry.ValueList.Count == 0 || entry.IsAllowOther())
             {
                 return true;
             }
@@ -110,7 +111,8 @@ namespace Canvas.BusinessLayer.Model
             {
                 return;
             }
-            ReferenceDataManager.IndexedDataValue match = ReferenceDataManager.GetReferenceDataValues(entry, null, false, string.Empty)
+            ResponseDataViewModel key = ResponseManager.CurrentResponse != null ? ResponseManager.CurrentResponse.GetResponseObject(RespDataParentDataID) : null;
+            ReferenceDataManager.IndexedDataValue match = ReferenceDataManager.GetReferenceDataValues(entry, key, false, string.Empty)
                 .FirstOrDefault(v => v.Value == RespDataValue);
             RespDataIndex = match != null ? match.Index : -1;
         }

@@ -168,9 +168,6 @@ namespace Canvas.BusinessLayer.Model
         public List<VMEntryOperation> OperationList { get; set; }
 
         /// <summary>
-        /// True when the drop-down offers the choice to type another value.
-        /// </summary>
-        /// <summary>
         /// Whether the entry's mask carries the keyword (e.g. NO_DELETE) with which a form definition
         /// switches a behaviour off for the entry
         /// </summary>
@@ -179,6 +176,9 @@ namespace Canvas.BusinessLayer.Model
             return !string.IsNullOrEmpty(Mask) && Array.IndexOf(Mask.Split(',', ';', ' '), keyword) >= 0;
         }
 
+        /// <summary>
+        /// True when the drop-down offers the choice to type another value.
+        /// </summary>
         public bool IsAllowOther()
         {
             return ValueList.Exists(v => string.Equals(v.Value, OTHER_VALUE, StringComparison.OrdinalIgnoreCase));

@@ -86,7 +86,9 @@ namespace Canvas.BusinessLayer.Services
         /// <summary>
         /// The values of the entry's list column (named, or numbered from 0, by ListColumn; the
         /// first column when it names none), in list order. distinct drops repeated values and a
-        /// filter keeps the values that start with it.
+        /// filter keeps the values that start with it. An entry whose ParentEntryID is an entry on
+        /// the same list keeps the rows whose parent column holds that entry's answer (under the key
+        /// answer parentData, top level when null) in the current response.
         /// </summary>
         public static List<IndexedDataValue> GetReferenceDataValues(VMEntry entry, ResponseDataViewModel parentData, bool distinct, string filter)
         {
@@ -101,25 +103,43 @@ namespace Canvas.BusinessLayer.Services
                 }
                 _formLists[entry.ListID] = list;
             }
-            int columnIndex;
-            VMRefDataListsColumn column = int.TryParse(entry.ListColumn, out columnIndex) && columnIndex < list.ColumnsNamesAndData.Count
-                ? list.ColumnsNamesAndData[columnIndex]
-                : list.ColumnsNamesAndData.FirstOrDefault(c => c.Name == entry.ListColumn) ?? list.ColumnsNamesAndData.FirstOrDefault();
+            VMRefDataListsColumn column = GetColumn(list, entry.ListColumn);
             if (column == null || column.Data == null)
             {
                 return values;
+            }
+            string[] parentLines = null;
+            ResponseDataViewModel parentAnswer = null;
+            VMEntry parentEntry = entry.ParentEntryID > 0 && ResponseManager.CurrentForm != null ? ResponseManager.CurrentForm.GetEntry(entry.ParentEntryID) : null;
+            if (parentEntry != null && parentEntry.ListID == entry.ListID && ResponseManager.CurrentResponse != null)
+            {
+                parentAnswer = ResponseManager.CurrentResponse.GetResponseObjectForEntryID(parentEntry.ID, parentData != null ? parentData.RespDataID : null)
+                    ?? ResponseManager.CurrentResponse.GetResponseObjectForEntryID(parentEntry.ID, null);
+                parentLines = (GetColumn(list, parentEntry.ListColumn).Data ?? string.Empty).Split('\n');
             }
             string[] lines = column.Data.Split('\n');
             for (int i = 0; i < lines.Length; i++)
             {
                 string value = lines[i].TrimEnd('\r');
-                if ((distinct && values.Any(v => v.Value == value)) || (!string.IsNullOrEmpty(filter) && !value.StartsWith(filter, StringComparison.OrdinalIgnoreCase)))
+                if ((distinct && values.Any(v => v.Value == value)) || (!string.IsNullOrEmpty(filter) && !value.StartsWith(filter, StringComparison.OrdinalIgnoreCase))
+                    || (parentLines != null && (parentAnswer == null || i >= parentLines.Length || parentLines[i].TrimEnd('\r') != parentAnswer.RespDataValue)))
                 {
                     continue;
                 }
                 values.Add(new IndexedDataValue(i, value));
             }
             return values;
+        }
+
+        /// <summary>
+        /// The column a list column name or number (from 0) names; the first column when it names none.
+        /// </summary>
+        private static VMRefDataListsColumn GetColumn(VMRefDataLists list, string listColumn)
+        {
+            int columnIndex;
+            return int.TryParse(listColumn, out columnIndex) && columnIndex < list.ColumnsNamesAndData.Count
+                ? list.ColumnsNamesAndData[columnIndex]
+                : list.ColumnsNamesAndData.FirstOrDefault(c => c.Name == listColumn) ?? list.ColumnsNamesAndData.FirstOrDefault();
         }
     }
 }

@@ -23,7 +23,7 @@ namespace Canvas.FieldFactory.Implementation
         public ChoiceField(VMEntry entry, ResponseDataViewModel response, bool isEditable, bool isMultiple)
             : base(entry, response, isEditable)
         {
-            ObservableCollection<ReferenceDataManager.IndexedDataValue> values = GetValues(entry);
+            ObservableCollection<ReferenceDataManager.IndexedDataValue> values = GetValues(entry, response);
             if (isMultiple)
             {
                 list = new ListBox { ItemsSource = values, DisplayMemberPath = "Value", SelectionMode = SelectionMode.Multiple };
@@ -55,10 +55,16 @@ namespace Canvas.FieldFactory.Implementation
             RefreshControl();
         }
 
-        private static ObservableCollection<ReferenceDataManager.IndexedDataValue> GetValues(VMEntry entry)
+        /// <summary>
+        /// The entry's values; a list entry's rows chosen by its parent entry's answer under the
+        /// same key answer as the response.
+        /// </summary>
+        private static ObservableCollection<ReferenceDataManager.IndexedDataValue> GetValues(VMEntry entry, ResponseDataViewModel response)
         {
+            ResponseDataViewModel key = response != null && ResponseManager.CurrentResponse != null
+                ? ResponseManager.CurrentResponse.GetResponseObject(response.RespDataParentDataID) : null;
             if (entry.ListID > 0)
-                return new ObservableCollection<ReferenceDataManager.IndexedDataValue>(ReferenceDataManager.GetReferenceDataValues(entry, null, true, ""));
+                return new ObservableCollection<ReferenceDataManager.IndexedDataValue>(ReferenceDataManager.GetReferenceDataValues(entry, key, true, ""));
             int index = 0;
             return new ObservableCollection<ReferenceDataManager.IndexedDataValue>(
                 entry.ValueList.Select(v => new ReferenceDataManager.IndexedDataValue(index++, v.Value)));
@@ -68,6 +74,14 @@ namespace Canvas.FieldFactory.Implementation
         {
             isRefreshing = true;
             string value = ResponseData != null ? ResponseData.RespDataValue : string.Empty;
+            // A cascading list offers the rows of its parent entry's answer, which may have changed.
+            if (Entry.ListID > 0 && Entry.ParentEntryID > 0)
+            {
+                if (list != null)
+                    list.ItemsSource = GetValues(Entry, ResponseData);
+                else
+                    combo.ValueListItemCollection = GetValues(Entry, ResponseData);
+            }
             if (list != null)
             {
                 HashSet<string> chosen = new HashSet<string>(value.Split(new[] { Separator }, StringSplitOptions.RemoveEmptyEntries));

@@ -371,6 +371,7 @@ namespace Canvas
         {
             grdSyncProgress.Children.Clear();
             grdSyncProgress.Visibility = Visibility.Collapsed;
+            SetTabsEnableDisable(true, string.Empty);
             if (((SyncEventArgs)e).IsSyncSuccess)
             {
                 Helper.UpdateLastSyncTime(DateTime.UtcNow);
@@ -379,7 +380,6 @@ namespace Canvas
             }
             else
             {
-                SetTabsEnableDisable(true, string.Empty);
                 if (AppEnvironment.IsSyncFailedDueToFreemium)
                 {
                     OpenFreemiumUI(ucSync_SyncClick);

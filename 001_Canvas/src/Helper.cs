@@ -18,6 +18,7 @@ using Canvas.BusinessLayer.Model;
 using Canvas.Common;
 using Canvas.Common.Enumeration;
 using Canvas.CommonLibrary;
+using Canvas.Services;
 using Canvas.Views;
 using CanvasDAL;
 using CanvasDAL.DataBase;
@@ -394,6 +395,10 @@ namespace Canvas
             {
                 ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
                 HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);
+                if (AppEnvironment.IsProxyEnabled)
+                {
+                    WebService.ApplyProxySettingToRequest(request);
+                }
                 request.Headers[HttpRequestHeader.Authorization] = "Basic " + Convert.ToBase64String(
                     Encoding.UTF8.GetBytes(AppEnvironment.User.CurrentUser + ":" + AppEnvironment.User.CurrentPassword));
                 using (WebResponse response = request.GetResponse())

@@ -3372,15 +3372,16 @@ namespace Canvas.CommonLibrary
                         }
                         else
                         {
-                            // Only the contents of the last matching log file reach the Logs
-                            // attribute, because logData is overwritten on each pass. FileName
-                            // collects every path, each followed by a comma.
+                            // The Logs attribute joins the contents of every waiting log file,
+                            // as all of them are deleted after the reply. FileName collects every
+                            // path, each followed by a comma.
                             foreach (string logFile in Directory.GetFiles(AppEnvironment.LogDirectory, "*." + Logging.EXT_LOG_FILE_UPLOAD))
                             {
                                 StreamReader logReader = File.OpenText(logFile);
-                                logData = logReader.ReadToEnd();
+                                string fileLog = logReader.ReadToEnd();
                                 logReader.Close();
-                                size += logData.Length;
+                                logData += fileLog;
+                                size += fileLog.Length;
                                 logFiles = logFiles + logFile + ",";
                             }
 

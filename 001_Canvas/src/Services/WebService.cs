@@ -140,7 +140,7 @@ namespace Canvas.Services
 				/// <summary>
 				/// This feature add proxy support.
 				/// </summary>
-				private static void ApplyProxySettingToRequest(HttpWebRequest request)
+				internal static void ApplyProxySettingToRequest(HttpWebRequest request)
 				{
 						//Apply Proxy Settings to request
 						request.Proxy = WebRequest.DefaultWebProxy;

@@ -385,7 +385,9 @@ namespace Canvas.UserControls
                         // after a failure.
                         if (_eSyncStatus.Equals(SYNC_STATUS._SUCCESS))
                         {
-                            if (CheckForResuqstType((SyncRequest)alOtherSyncTasks[counter], REQUEST_TYPE.FORM))
+                            // The dispatches just received are still DISPATCH here;
+                            // UPDATE_DISPATCH_STATUS makes them NEW later in the same sync.
+                            if (CheckForResuqstType((SyncRequest)alOtherSyncTasks[counter], REQUEST_TYPE.GET_DISPATCH_ITEM))
                             {
                                 Helper.CheckNewForDispatches();
                             }

@@ -97,6 +97,23 @@ namespace Canvas.Tests
         }
 
         [Fact]
+        public void DraftPhotoIsUploadedWithItsCompletedCopy()
+        {
+            VMEntry entry;
+            ResponseViewModel draft = NewResponse(NewForm(out entry), entry, "Captured");
+            draft.ResponseDataList[0].RespDataContentGUID = Guid.NewGuid().ToString();
+            draft.ResponseDataList[0].RespDataChunkObj = new PhotoFieldModel { ImageChunks = { "AAAA", "BBBB" } };
+            draft.Save(true, true, false, false, true);
+
+            ResponseViewModel copy = ResponseManager.CopyResponse(draft, DateTime.UtcNow.ToString(System.Globalization.CultureInfo.InvariantCulture));
+            copy.ResponseStatus = (int)RESPONSE_STATUS.NOT_SYNCED;
+            copy.Save(true, true, true, false, true);
+
+            Assert.Contains(ResponseManager.GetResponses(RESPONSE_STATUS.APPROVED, true), r => r.ResponseID == copy.ResponseID);
+            Assert.Equal(new[] { "AAAA", "BBBB" }, ResponseManager.FetchAllResponseDataChunk()[copy.ResponseID].Single().ImageChunks);
+        }
+
+        [Fact]
         public void DispatchIsListedAndWithdrawn()
         {
             VMEntry entry;

@@ -227,6 +227,29 @@ namespace CanvasDAL
         }
 
         /// <summary>
+        /// Copies the chunks of a data item, under the same content GUID, to a data item of another
+        /// response, and returns the number of rows copied.
+        /// </summary>
+        public static int CopyByResponseDataID(string RespChunkRespDataID, string NewRespDataID, string NewResponseGUID)
+        {
+            int rowsAffected = -1;
+            SQLiteConnection local = CanvasDCDatabase.GetConnection();
+            using (SQLiteCommand sqlCmd = new SQLiteCommand(local))
+            {
+                sqlCmd.CommandText = "INSERT INTO ResponseDataChunk(RespChunkRespDataID, RespChunkContentGUID, RespChunkIndex, RespChunkLast, "
+                    + "RespChunkData, RespChunkResponseGUID, RespChunkMultiIndex) SELECT @NewRespDataID, RespChunkContentGUID, RespChunkIndex, "
+                    + "RespChunkLast, RespChunkData, @NewResponseGUID, RespChunkMultiIndex FROM ResponseDataChunk "
+                    + "WHERE RespChunkRespDataID = @RespChunkRespDataID";
+                sqlCmd.Prepare();
+                sqlCmd.Parameters.AddWithValue("@RespChunkRespDataID", RespChunkRespDataID);
+                sqlCmd.Parameters.AddWithValue("@NewRespDataID", NewRespDataID);
+                sqlCmd.Parameters.AddWithValue("@NewResponseGUID", NewResponseGUID);
+                rowsAffected = sqlCmd.ExecuteNonQuery();
+            }
+            return rowsAffected;
+        }
+
+        /// <summary>
         /// Removes the chunks of every data item in the response and returns the number of rows
         /// deleted.
         /// </summary>

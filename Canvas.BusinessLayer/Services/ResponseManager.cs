@@ -129,7 +129,8 @@ namespace Canvas.BusinessLayer.Services
         /// <summary>
         /// A working copy of a saved response (new ID, same answers), saved as a version of it and
         /// stamped with the given time. The answer objects move to the copy under new IDs, so the
-        /// fields on screen that hold them go on writing into the current response.
+        /// fields on screen that hold them go on writing into the current response. Their photo
+        /// chunks are copied under the new IDs, so the copy keeps them when the original is deleted.
         /// </summary>
         public static ResponseViewModel CopyResponse(ResponseViewModel response, string responseDT)
         {
@@ -143,6 +144,7 @@ namespace Canvas.BusinessLayer.Services
             Dictionary<string, string> newIDs = response.ResponseDataList.ToDictionary(d => d.RespDataID, d => Guid.NewGuid().ToString());
             foreach (ResponseDataViewModel data in response.ResponseDataList)
             {
+                TblResponseDataChunk.CopyByResponseDataID(data.RespDataID, newIDs[data.RespDataID], copy.ResponseID);
                 ResponseDataViewModel dataCopy = data;
                 dataCopy.RespDataID = newIDs[data.RespDataID];
                 dataCopy.RespDataResponseGUID = copy.ResponseID;

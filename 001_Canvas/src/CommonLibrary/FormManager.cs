@@ -398,6 +398,8 @@ namespace Canvas.CommonLibrary
                 bool isSync = true;
                 AppFunctions.Sync funcSync = new AppFunctions.Sync();
                 ucSync.SyncRequests.Add(AppFunctions.Sync.CreateReq(REQUEST_TYPE.SUBMISSION, null));
+                // The photo content follows its submission, as in the full sync.
+                ucSync.SyncRequests.Add(AppFunctions.Sync.CreateReq(REQUEST_TYPE.UPLOAD_CONTENT, null));
 
                 if (Logging.UploadFilesExist())
                 {

@@ -362,7 +362,10 @@ namespace Canvas.UserControls
                                                                        ? 0 : CurrentSheetIndex;
             ResponseManager.CurrentResponse.UpdateResponseSaveDT();
 
-            bool isDBSaved = FormManager.SaveResponse(vmFormloaded, allControlList, ResponseManager.CurrentResponse, KeyFieldResponseData);
+            // The answers of the other sheets and of loop rows are held only by the current
+            // response, so the whole response is stored, not only the shown sheet's fields.
+            bool isDBSaved = FormManager.SaveResponse(vmFormloaded, allControlList, ResponseManager.CurrentResponse, KeyFieldResponseData)
+                             && ResponseManager.CurrentResponse.Save(true, false, false, false, true) > 0;
             if (isDBSaved)
             {
                 if(isDeleteSiblings)  //Delete siblings anyway irrespective of the app closed.. to avoid duplciations.. these are old versions.
@@ -1175,7 +1178,8 @@ namespace Canvas.UserControls
             if (grdCompleteSubmission.Children.Contains(this.ucCompleteSubmission))
                 grdCompleteSubmission.Children.Remove(this.ucCompleteSubmission);
 
-            // The result is kept for the completion handler, which acts only on success.
+            // This only starts the upload (true unless starting it failed); the sync's own result
+            // comes with the completion event (SyncEventArgs.IsSyncSuccess).
             isSubmissionSuccess = ucSynchronizeProcess.SyncSubmission();
 
         }
@@ -1318,14 +1322,16 @@ namespace Canvas.UserControls
         }
         void ucCompleteSubmission_SyncProgressCompleted(object sender, RoutedEventArgs e)
         {
-            // Environment reset and clearing of the response happen only after a successful sync.
-            // The pending-submission count below is refreshed in every case.
+            // Environment reset and clearing of the response happen once the upload has started;
+            // Last Sync is stamped only when the sync succeeded. The pending-submission count below
+            // is refreshed in every case.
             if (isSubmissionSuccess)
             {
                 SyncEventArgs args = e as SyncEventArgs;
                 ResetEnvironment();
                 ResponseManager.CurrentResponse = null;
-                Helper.UpdateLastSyncTime(System.DateTime.UtcNow);
+                if (args.IsSyncSuccess)
+                    Helper.UpdateLastSyncTime(System.DateTime.UtcNow);
                 // A PDF is fetched only if the sync succeeded, a PDF was requested, and a
                 // submission GUID was recorded.
                 if (args.IsSyncSuccess && CommonLibrary.FormManager.IsShowPDF && !String.IsNullOrEmpty(CommonLibrary.AppEnvironment.SubmissionGUID))

@@ -549,7 +549,8 @@ namespace Canvas.UserControls
 
         public bool SyncSubmission()
         {
-            // The return value reports whether an upload was already running.
+            // The upload runs in the background: the return value is true unless starting it failed,
+            // and the sync's result comes with SyncProgressCompleted.
             bool isAlreadyUploading = FormManager.UploadResponses(this, AppEnvironment.ReStartApp);
             return isAlreadyUploading;
         }

@@ -1,3 +1,5 @@
+using Canvas.Common;
+
 namespace Canvas.BusinessLayer.Model
 {
     /// <summary>
@@ -21,7 +23,7 @@ namespace Canvas.BusinessLayer.Model
     /// <summary>
     /// A field value offered on the remember or recall list, keyed by the entry's remember/recall key.
     /// </summary>
-    public class KeyValueData
+    public class KeyValueData : BaseNotifyPropertyChanged
     {
         public KeyValueData(string responseKey, string responseData, ResponseDataType dataType, bool isActive)
         {
@@ -35,9 +37,24 @@ namespace Canvas.BusinessLayer.Model
         public string ResponseData { get; set; }
 
         /// <summary>
-        /// Ticked on the list: remember (or recall) this value.
+        /// The field's label, shown beside its value on the list.
         /// </summary>
-        public bool IsActive { get; set; }
+        public string Label { get; set; }
+
+        private bool _isActive;
+        /// <summary>
+        /// Ticked on the list: remember (or recall) this value. Clear and Select All set it in
+        /// code, so it tells the ticks of the change.
+        /// </summary>
+        public bool IsActive
+        {
+            get { return _isActive; }
+            set
+            {
+                _isActive = value;
+                OnPropertyChanged("IsActive");
+            }
+        }
 
         /// <summary>
         /// Position of the field in the viewer's control list, for recalled values.

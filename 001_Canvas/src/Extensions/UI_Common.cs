@@ -234,7 +234,7 @@ namespace Canvas.Extensions
 										{
 												if (!hasData && !string.IsNullOrEmpty(item.RespDataValue) || !string.IsNullOrEmpty(item.RespDataContentGUID))
 														hasData = true;
-												ReviewContentModel p = AssignValueByEntry(item);
+												ReviewContentModel p = AssignValueByEntry(item, currentSheet);
 												if (p == null)
 														continue;
 												p.FieldResponseData = new List<ResponseDataViewModel>();
@@ -250,7 +250,7 @@ namespace Canvas.Extensions
 								{
 										if (!hasData && !string.IsNullOrEmpty(rsp[0].RespDataValue) || !string.IsNullOrEmpty(rsp[0].RespDataContentGUID))
 												hasData = true;
-										ReviewContentModel r = AssignValueByEntry(rsp[0]);
+										ReviewContentModel r = AssignValueByEntry(rsp[0], currentSheet);
 										if (r != null)
 										{
 												r.FieldResponseData = new List<ResponseDataViewModel>();
@@ -268,12 +268,13 @@ namespace Canvas.Extensions
 				/// Returns null for entries with nothing to show. Photo, switch and enhanced photo
 				/// entries count as captured when they have a content GUID or the value "No
 				/// Change". Signatures count as captured when they have a value. Every other type
-				/// shows its raw value. The heading is the entry ID as text.
+				/// shows its raw value. The heading is the label of the sheet's entry that the
+				/// response answers.
 				/// </summary>
-				private static ReviewContentModel AssignValueByEntry(ResponseDataViewModel item)
+				private static ReviewContentModel AssignValueByEntry(ResponseDataViewModel item, VMSheet sheet)
 				{
 						ReviewContentModel r = new ReviewContentModel();
-						r.FieldHeading = item.RespDataEntryID.ToString();
+						r.FieldHeading = sheet.EntryList.Find(entry => entry.ID == item.RespDataEntryID).DisplayLabel;
 
 						switch (item.RespDataEntryType)
 						{

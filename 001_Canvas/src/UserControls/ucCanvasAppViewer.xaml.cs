@@ -1513,7 +1513,7 @@ namespace Canvas.UserControls
                 // The last argument records whether the key is already remembered.
                 if (eachCanvasFieldBase.Displayed && eachCanvasFieldBase.Entry.IsVisible && eachCanvasFieldBase.IsRememberSupported())
                 {
-                    rememberResponses.Add(new KeyValueData(eachCanvasFieldBase.Entry.RemRecallKey, eachCanvasFieldBase.ResponseData.RespDataValue, ResponseDataType.Remember, ResponseManager.RememberedResponses.ContainsKey(eachCanvasFieldBase.Entry.RemRecallKey)));
+                    rememberResponses.Add(new KeyValueData(eachCanvasFieldBase.Entry.RemRecallKey, eachCanvasFieldBase.ResponseData.RespDataValue, ResponseDataType.Remember, ResponseManager.RememberedResponses.ContainsKey(eachCanvasFieldBase.Entry.RemRecallKey)) { Label = eachCanvasFieldBase.Entry.DisplayLabel });
                 }
             }
 
@@ -1533,6 +1533,7 @@ namespace Canvas.UserControls
                         var recalled = new KeyValueData(eachControl.Entry.RemRecallKey, ResponseManager.RecalledResponses[eachControl.Entry.RemRecallKey], ResponseDataType.Recall, false);
                         // FieldIndex is the field's position in allControlList.
                         recalled.FieldIndex = fieldControlIndex;
+                        recalled.Label = eachControl.Entry.DisplayLabel;
                         recalledFields.Add(recalled);
                     }
             }

@@ -36,10 +36,16 @@ namespace Canvas.UserControls
             {
                 txtPassword.Tag = AppEnvironment.SyncErrorMessage;
                 // SyncErrorMessage also becomes the password box Tag. Only the exact value
-                // "ShowValidationError" makes the red error text visible.
+                // "ShowValidationError" makes tbError's own text visible. Any other message (no
+                // answer from the server, the server's own message) shows through the Tag in
+                // tbSyncError; "HideValidationError" marks a refusal the sync already showed.
                 if (AppEnvironment.SyncErrorMessage.Equals("ShowValidationError"))
                 {
                     tbError.Visibility = Visibility.Visible;
+                }
+                else if (!AppEnvironment.SyncErrorMessage.Equals("HideValidationError"))
+                {
+                    tbSyncError.Visibility = Visibility.Visible;
                 }
                 // Focus is deferred to Input priority so it runs after construction has finished.
                 // This puts the cursor in the password box with its text selected after a failed

@@ -36,6 +36,7 @@ namespace Canvas
         private bool isTOCUpdating;
         private RoutedEventHandler freemiumCallBack;
         private ImageDownloadEventArgs freemiumArgs;
+        private Action freemiumClosed;
         private DateTime lastActivity = DateTime.Now;
         private readonly DispatcherTimer logOutTimer = new DispatcherTimer { Interval = TimeSpan.FromMinutes(1) };
 
@@ -56,6 +57,9 @@ namespace Canvas
             ucToolBar.btnReview.Click += btnReview_Click;
             ucToolBar.btnReject.Click += btnReject_Click;
             ucToolBar.btnClose.Click += btnClose_Click;
+            ucToolBar.btnHistory.Click += ShowResponseFlow;
+            // Delete Row is handled only by the loop popup's toolbar.
+            ucToolBar.bnDeleteRow.Visibility = Visibility.Collapsed;
             oUcTOCSidePanel.SelectedSheetChanged += oUcTOCSidePanel_SelectedSheetChanged;
             logOutTimer.Tick += logOutTimer_Tick;
 
@@ -136,9 +140,10 @@ namespace Canvas
 
         /// <summary>
         /// Shows the plan panel after a sync refused for the account's plan. Moving to an individual
-        /// plan runs oLogOffButtonClick again with args. Returns whether the panel was shown.
+        /// plan runs oLogOffButtonClick again with args; its Close runs closed. Returns whether the
+        /// panel was shown.
         /// </summary>
-        public bool OpenFreemiumUI(RoutedEventHandler oLogOffButtonClick, ImageDownloadEventArgs args = null)
+        public bool OpenFreemiumUI(RoutedEventHandler oLogOffButtonClick, ImageDownloadEventArgs args = null, Action closed = null)
         {
             VMFreemium freemium = new VMFreemium(AppEnvironment.Freemium_Type, AppEnvironment.LosingFeaturesDetails, AppEnvironment.AdminName);
             if (!(freemium.NotLosingUsersOrFeatures || freemium.NotLosingUsersLosingFeatures || freemium.LosingUsersNotLosingFeaturesAdmin
@@ -148,6 +153,7 @@ namespace Canvas
             }
             freemiumCallBack = oLogOffButtonClick;
             freemiumArgs = args;
+            freemiumClosed = closed;
             grdFreemium.DataContext = freemium;
             grdFreemium.Visibility = Visibility.Visible;
             return true;
@@ -401,6 +407,8 @@ namespace Canvas
             // Another tab could open a second form over this one.
             SetTabsEnableDisable(false, tbitmMyApps.Name);
             ucToolBar.IsRemRecallEnabled = FormManager.UserForm.RememberRecallEnabled;
+            // GetPreviousSheet and ProcessSubmit treat the contents as present only for these forms.
+            btnTOC.Visibility = FormManager.UserForm.ShowMenu && !Helper.IsAdminEdit() ? Visibility.Visible : Visibility.Collapsed;
             ucAppList.Visibility = Visibility.Collapsed;
             grdApps.Children.Add(oUcViewer);
             spnlSearch.Visibility = Visibility.Collapsed;
@@ -482,8 +490,8 @@ namespace Canvas
             // The sheet number counts the whole list from 1; the viewer wants the index in the section.
             Canvas.Common.List selected = (Canvas.Common.List)e;
             VMSheet sheet = oUcTOCSidePanel.SheelList[selected.SheetNumber - 1];
-            oUcViewer.UpdateCurrentSectionSheet(selected.SectionIndex, FormManager.UserForm.SectionList[selected.SectionIndex].SheetList.IndexOf(sheet));
-            oUcViewer.LoadNextSheetData(selected.SheetNumber);
+            // A refused jump leaves the viewer on its sheet, and UpdateFormBar marks that sheet again.
+            oUcViewer.JumpToSheet(selected.SectionIndex, FormManager.UserForm.SectionList[selected.SectionIndex].SheetList.IndexOf(sheet), selected.SheetNumber);
             UpdateFormBar(oUcViewer.currentSheet, oUcViewer.currentHandoff);
         }
 
@@ -664,6 +672,14 @@ namespace Canvas
             OpenResponse(handoff != null ? handoff["ResponseID"].ToString() : info.GUID, info.FormID, false);
         }
 
+        /// <summary>
+        /// History of the form toolbars: the flow of the open response's workflow.
+        /// </summary>
+        public void ShowResponseFlow(object sender, RoutedEventArgs e)
+        {
+            ucWorkflow_ShowTheFlowClick(sender, new RoutedCustomEventArgs(ucWorkflow.ShowTheFlowClickEvent, ResponseManager.CurrentResponse.ResponseMasterGUID));
+        }
+
         private void ucWorkflow_ShowTheFlowClick(object sender, RoutedEventArgs e)
         {
             wndUCHostWindow owndUCHostWindow = new wndUCHostWindow();
@@ -696,6 +712,7 @@ namespace Canvas
         private void btnFreemiumClose_Click(object sender, RoutedEventArgs e)
         {
             grdFreemium.Visibility = Visibility.Collapsed;
+            freemiumClosed?.Invoke();
         }
 
         #endregion

@@ -190,10 +190,11 @@ namespace Canvas.Extensions
 				{
 						ObservableCollection<UI_AppListModel> uiApps = VMForm.GetLocalAppList();
 						// AllForms is emptied first so that each reload adds every ItemID again
-						// from scratch.
+						// from scratch. A folder's ItemID is its folder ID, which a form's ID may
+						// equal, so folders (read from here by value alone) go under the negated ID.
 						AppEnvironment.AllForms.Clear();
 						foreach (UI_AppListModel app in uiApps)
-								AppEnvironment.AllForms.Add(app.ItemID, app);
+								AppEnvironment.AllForms.Add(app.ItemType == ItemType.Folder ? -app.ItemID : app.ItemID, app);
 						return uiApps;
 				}
 

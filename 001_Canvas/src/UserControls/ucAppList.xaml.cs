@@ -158,7 +158,7 @@ namespace Canvas.UserControls
 
         void InitiateAppSearch()
         {
-            CollectionView itemSourceList = (CollectionView)CollectionViewSource.GetDefaultView(lvAppList.DataContext);
+            CollectionView itemSourceList = (CollectionView)CollectionViewSource.GetDefaultView(lvAppList.ItemsSource);
             if (itemSourceList != null)
             {
                 itemSourceList.Filter = UserFilter;
@@ -178,7 +178,7 @@ namespace Canvas.UserControls
         {
             AppEnvironment.GetMainWindow.SetTabsEnableDisable(true, "tbitmLogin");
             AppEnvironment.GetMainWindow.IsClickAllowed = true;
-            CollectionView itemSourceList = (CollectionView)CollectionViewSource.GetDefaultView(lvAppList.DataContext);
+            CollectionView itemSourceList = (CollectionView)CollectionViewSource.GetDefaultView(lvAppList.ItemsSource);
             if (itemSourceList != null)
             {
                 itemSourceList.Filter = UserFilter;
@@ -225,9 +225,6 @@ namespace Canvas.UserControls
                     ObservableCollection<UI_AppListModel> appList_firstLevelApps = Helper.DeepCopy(appList);
                     lvFolderList.ItemsSource = appList_firstLevelApps;
                     lvAppList.ItemsSource = appList;
-                    // DataContext is set as well because the search filter and refreshes take
-                    // their default view from DataContext, not ItemsSource.
-                    lvAppList.DataContext = appList;
                     AppEnvironment.GetMainWindow.SearchVisibilityOnBack(AppEnvironment.GetMainWindow.tbitmMyApps);
                 }
             }));
@@ -298,6 +295,7 @@ namespace Canvas.UserControls
                                 if (appListBrowse != null && appListBrowse.Count > 0)
                                 {
                                     lvAppList.ItemsSource = appListBrowse;
+                                    IsSearchVisible();
                                     lvFolderList.Visibility = Visibility.Collapsed;
                                     ucbrdCrumb.CreateBreadCrumbFromList(AppEnvironment.BreadCrumbPath);
                                     ucbrdCrumb.myParentWindow = this;
@@ -556,7 +554,7 @@ namespace Canvas.UserControls
         {
             if (lvAppList.ItemsSource != null)
             {
-                CollectionViewSource.GetDefaultView(lvAppList.DataContext).Refresh();
+                CollectionViewSource.GetDefaultView(lvAppList.ItemsSource).Refresh();
             }
         }
 
@@ -571,7 +569,7 @@ namespace Canvas.UserControls
             appCount = 0;
             if (lvAppList.ItemsSource != null)
             {
-                CollectionViewSource.GetDefaultView(lvAppList.DataContext).Refresh();
+                CollectionViewSource.GetDefaultView(lvAppList.ItemsSource).Refresh();
                 appCount = lvAppList.Items.Count;
             }
         }
@@ -612,6 +610,7 @@ namespace Canvas.UserControls
             if (appListBrowse != null)
             {
                 lvAppList.ItemsSource = appListBrowse;
+                IsSearchVisible();
             }
         }
 

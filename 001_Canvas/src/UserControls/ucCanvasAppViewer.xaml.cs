@@ -965,6 +965,62 @@ namespace Canvas.UserControls
             CloseToolBarPopup();
         }
 
+        /// <summary>
+        /// The check and save Next makes for the sheet it leaves; false keeps the user on that
+        /// sheet.
+        /// </summary>
+        bool CheckAndSaveSheet()
+        {
+            #region Validation
+            bool isComplete = FormManager.ValidateControls(allControlList, currentSheet);
+            if (!isComplete)
+            {
+                currentSheet.SetState(ValidationState.ERROR, ResponseManager.CurrentResponse);
+                // Sheets with a non-zero SheetStyle also explain the failure with a message.
+                // Otherwise only the sheet's state is set to ERROR.
+                if (currentSheet.SheetStyle != 0)
+                    MessageService.ShowMessage("Required Fields Missing", "You are missing required fields in some rows.", ExMsgStyling.NoButtons);
+
+                return false; //Validation
+            }
+            else
+            {
+                currentSheet.SetState(ValidationState.CLEAN, ResponseManager.CurrentResponse);
+            }
+            #endregion
+
+            #region NON LOOP SCREEN
+
+            // Only the main form on single-entry sheets writes the response to the store on
+            // each Next or jump. A failed write stops navigation on the current sheet. Loop
+            // screens and multi-entry sheets only store recall values here.
+            if (!isLoopScreen && this.currentSheet.Type != SHEET_TYPE.MULTIENTRY)
+            {
+
+                foreach (CanvasFieldBase fb in allControlList)
+                {
+                    // The control state must be refreshed before its value is saved.
+                    fb.UpdateControl(); //Update before saving
+                    fb.SaveRecallValue();
+                }
+
+                bool response = FormManager.SaveResponse(vmFormloaded, allControlList, ResponseManager.CurrentResponse, KeyFieldResponseData);
+                if (!response)
+                {
+                    return false; //Error in saving response
+                }
+            }
+            else
+            {
+                foreach (CanvasFieldBase fb in allControlList)
+                {
+                    fb.SaveRecallValue();
+                }
+            }
+            #endregion
+            return true;
+        }
+
         void GetNextSheet()
         {
             // With no sheet left, or a handoff screen showing, Next means submit.
@@ -972,56 +1028,8 @@ namespace Canvas.UserControls
             {
                 ProcessSubmit();
             }
-            else
+            else if (CheckAndSaveSheet())
             {
-                #region Validation
-                bool isComplete = FormManager.ValidateControls(allControlList, currentSheet);
-                if (!isComplete)
-                {
-                    currentSheet.SetState(ValidationState.ERROR, ResponseManager.CurrentResponse);
-                    // Sheets with a non-zero SheetStyle also explain the failure with a message.
-                    // Otherwise only the sheet's state is set to ERROR.
-                    if (currentSheet.SheetStyle != 0)
-                        MessageService.ShowMessage("Required Fields Missing", "You are missing required fields in some rows.", ExMsgStyling.NoButtons);
-
-                    return; //Validation
-                }
-                else
-                {
-                    currentSheet.SetState(ValidationState.CLEAN, ResponseManager.CurrentResponse);
-                }
-                #endregion
-
-                #region NON LOOP SCREEN
-
-                // Only the main form on single-entry sheets writes the response to the store on
-                // each Next. A failed write stops navigation on the current sheet. Loop screens
-                // and multi-entry sheets only store recall values here.
-                if (!isLoopScreen && this.currentSheet.Type != SHEET_TYPE.MULTIENTRY)
-                {
-
-                    foreach (CanvasFieldBase fb in allControlList)
-                    {
-                        // The control state must be refreshed before its value is saved.
-                        fb.UpdateControl(); //Update before saving
-                        fb.SaveRecallValue();
-                    }
-
-                    bool response = FormManager.SaveResponse(vmFormloaded, allControlList, ResponseManager.CurrentResponse, KeyFieldResponseData);
-                    if (!response)
-                    {
-                        return; //Error in saving response
-                    }
-                }
-                else
-                {
-                    foreach (CanvasFieldBase fb in allControlList)
-                    {
-                        fb.SaveRecallValue();
-                    }
-                }
-                #endregion
-
                 #region UI_OPERATIONS
 
                 // Handoffs apply only when the form has a workflow, this is not an admin edit, and
@@ -1339,7 +1347,7 @@ namespace Canvas.UserControls
                     //Freemium Approach
                     //The sync process failed due to freemium limit.. open the upgrade UI
                     if (CommonLibrary.AppEnvironment.IsSyncFailedDueToFreemium)
-                        isSupressFreemiumDialog = CommonLibrary.AppEnvironment.GetMainWindow.OpenFreemiumUI(oLogOffButtonClick: ucCompleteSubmission_SyncClick);
+                        isSupressFreemiumDialog = CommonLibrary.AppEnvironment.GetMainWindow.OpenFreemiumUI(oLogOffButtonClick: ucCompleteSubmission_SyncClick, closed: CloseAppOnSubmit);
 
                     if (!isSupressFreemiumDialog)
                     {
@@ -1714,6 +1722,21 @@ namespace Canvas.UserControls
             CurrentSheetIndex = sheetIndex;
             CurrentSection = vmFormloaded.SectionList[selectedSection];
             currentSheet = CurrentSection.SheetList[sheetIndex];
+        }
+
+        /// <summary>
+        /// A jump through the contents. The sheet left gets the check and save of Next and stays
+        /// shown when they fail; a hand-off screen left is dropped, so the next Next does not
+        /// submit.
+        /// </summary>
+        internal void JumpToSheet(int selectedSection, int sheetIndex, int screenCounter)
+        {
+            if (currentSheet != null && !CheckAndSaveSheet())
+                return;
+            currentHandoff = null;
+            isHandOffSubmission = false;
+            UpdateCurrentSectionSheet(selectedSection, sheetIndex);
+            LoadNextSheetData(screenCounter);
         }
         #endregion
 

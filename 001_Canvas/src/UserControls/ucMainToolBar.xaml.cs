@@ -86,6 +86,9 @@ namespace Canvas.UserControls
 					btnReview.Visibility = Visibility.Visible;
 					btnClose.Visibility = Visibility.Visible;
 					break;
+                // The loop popup's modes: it handles Remember, Recall, Delete Row and History alone.
+                case ApplicationEnums.ToolBarButtonsVisibility.FORMTAB_IMAGE:
+                case ApplicationEnums.ToolBarButtonsVisibility.IMAGETAB:
                 case ApplicationEnums.ToolBarButtonsVisibility.Review:
 					btnRecall.Visibility = Visibility.Visible;
 					btnRememb.Visibility = Visibility.Visible;

@@ -122,9 +122,9 @@ namespace Canvas.UserControls
         private PendingSubmisisonModel MapData(ResponseViewModel pendingSubm)
         {
             PendingSubmisisonModel pendingSubmissionModel = new PendingSubmisisonModel();
-            // AllForms is searched by its Value, and when nothing matches, FirstOrDefault returns
-            // a default pair whose Value is null, which the line below checks for.
-            var currentApp = AppEnvironment.AllForms.FirstOrDefault(x => x.Value.ItemID == pendingSubm.ResponseFormID);
+            // AllForms is searched by its key, a form's ID, and when nothing matches, FirstOrDefault
+            // returns a default pair whose Value is null, which the line below checks for.
+            var currentApp = AppEnvironment.AllForms.FirstOrDefault(x => x.Key == pendingSubm.ResponseFormID);
             pendingSubmissionModel.AppName = currentApp.Value != null ? currentApp.Value.AppName : "";
 
             // Names containing "auto-saved" (in any case, since the name is lowercased first) are

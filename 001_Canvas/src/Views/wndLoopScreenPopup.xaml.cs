@@ -85,6 +85,7 @@ namespace Canvas.Views
             ucToolBar.bnDeleteRow.Click += new RoutedEventHandler(bnDeleteRow_Click);
             ucToolBar.btnRememb.Click += new RoutedEventHandler(btnRememb_Click);
             ucToolBar.btnRecall.Click += new RoutedEventHandler(btnRecall_Click);
+            ucToolBar.btnHistory.Click += new RoutedEventHandler(AppEnvironment.GetMainWindow.ShowResponseFlow);
             ucToolBar.Height = 60;
             IsDetailsScreenMenuShow = true;
             ucToolBar.DataContext = this;

@@ -464,7 +464,10 @@ namespace Canvas
         private void UpdateFormBar(VMSheet sheet, VMHandOff handoff)
         {
             CanvasWindowExtendedClass.UpdateToolBar(sheet, handoff, ucToolBar);
-            ucToolBar.ShowRejectHandoffButton = ucToolBar.IsWorkFlowEnabled;
+            // Reject only where the hand-off the response is open at allows it.
+            ResponseViewModel response = ResponseManager.CurrentResponse;
+            VMHandOff openHandoff = response != null && response.WorkFlow != null ? response.WorkFlow.GetHandoff(response.ResponseHandOffID) : null;
+            ucToolBar.ShowRejectHandoffButton = ucToolBar.IsWorkFlowEnabled && openHandoff != null && openHandoff.CanReject;
             if (sheet != null && oUcTOCSidePanel.SheelList != null)
             {
                 isTOCUpdating = true;

@@ -75,6 +75,8 @@ namespace SyncService
                 string token = store.SingleSignOnToken(context.Request.Query["email"], form["password"]);
                 return token == null ? Results.Unauthorized() : Results.Redirect("/sso/done?token=" + Uri.EscapeDataString(token));
             });
+            // The address the dialog reads the token from answers with a plain page, not a 404.
+            app.MapGet("/sso/done", () => Results.Content("<html><body><p>Signed in.</p></body></html>", "text/html"));
 
             Console.WriteLine("Sync service on https://127.0.0.1:" + port + "/sync/sync");
             Console.WriteLine("Data folder: " + dataDir);

@@ -412,22 +412,21 @@ namespace Canvas.UserControls
 
         public void OpenEditApp(ResponseViewModel response, UI_AppListModel item = null, bool isEditingCompletedSubm = false)
         {
-            // A status of 1 is reset to 0 with both saved section and sheet indices set to the
-            // start, and saved, before a working copy is made.
+            // A completed response opens as a draft copy from the start. The stored original stays
+            // completed; only the copy's final submission replaces it.
             if (response.ResponseStatus == 1)
             {
                 response.ResponseSavedSectionIndex = 0;
                 response.ResponseSavedSheetIndex = 0;
                 response.ResponseStatus = 0;
-                response.Save(true, true, false, false, true);
             }
 
             // The open response is a copy keyed by the current UTC time, not the stored response
             // itself.
             ResponseManager.CurrentResponse = ResponseManager.CopyResponse(response, DateTime.UtcNow.ToString(CultureInfo.InvariantCulture));
-            // Only when editing a completed submission is its copy's ID kept; otherwise the
+            // Only when editing a completed submission is its original's ID kept; otherwise the
             // pending ID is cleared.
-            AppEnvironment.LastPendingSubmID = isEditingCompletedSubm ? ResponseManager.CurrentResponse.ResponseID : "";
+            AppEnvironment.LastPendingSubmID = isEditingCompletedSubm ? response.ResponseID : "";
             AppEnvironment.AutoSaved = ResponseManager.CurrentResponse.ResponseName;
 
             if (response.ResponseHandOffRejected == 1)
@@ -514,6 +513,8 @@ namespace Canvas.UserControls
                 if (args.AppData != null)
                 {
                     ((ucCanvasAppViewer)(args.AppData)).IsEditingCompletedSubm = formModel.IsEditingCompletedSubmission;
+                    // The app's model is shared: its next plain opening edits no completed submission.
+                    formModel.IsEditingCompletedSubmission = false;
                     // A null response is logged but the form still opens.
                     if (ResponseManager.CurrentResponse == null)
                     {

@@ -1285,6 +1285,9 @@ namespace Canvas.UserControls
                     ResponseManager.CurrentResponse.ResponseHandOffEmail = "";
                 }
                 FormManager.SaveResponse(vmFormloaded, ResponseManager.CurrentResponse);
+                // The completed submission this copy was opened from is replaced by it.
+                if (IsEditingCompletedSubm)
+                    ResponseManager.Delete(CommonLibrary.AppEnvironment.LastPendingSubmID);
 
                 // Either sync now, or close and leave the response queued as not synced.
                 if (FormManager.IsSyncSubmission)

@@ -203,8 +203,8 @@ namespace Canvas.UserControls
                 AppEnvironment.GetMainWindow.ShowOverLayWindowOnMainWindow(true);
 
                 // The first argument is the index of the last section, so a form with 5 sections
-                // passes 4.
-                wndReviewPopup wndreview = new wndReviewPopup(form.SectionList.Count - 1, 0, form)
+                // passes 4; a completed submission shows every sheet of it.
+                wndReviewPopup wndreview = new wndReviewPopup(form.SectionList.Count - 1, int.MaxValue, form)
                     {
                         Owner = (Window)AppEnvironment.GetMainWindow,
                         WindowStartupLocation = WindowStartupLocation.CenterOwner

@@ -215,8 +215,8 @@ namespace Canvas.Common.Enumeration
 
     /// <summary>
     /// A sheet's type.
-    /// One type under several names: Multiple = LOOP = MULTIENTRY (a sheet keyed by its first
-    /// entry, each key opening its detail section).
+    /// One type under several names: Multiple = LOOP = MULTIENTRY = CHILDSHEET = ARRAY (a sheet
+    /// keyed by its first entry, each key opening its detail section).
     /// </summary>
     public enum SHEET_TYPE
     {
@@ -224,8 +224,8 @@ namespace Canvas.Common.Enumeration
         Multiple = 1,
         LOOP = Multiple,
         MULTIENTRY = Multiple,
-        CHILDSHEET = 2,
-        ARRAY = 3,
+        CHILDSHEET = Multiple,
+        ARRAY = Multiple,
         CALCULATION = 4,
         INFORMATION = 5,
         GAUGE = 6,

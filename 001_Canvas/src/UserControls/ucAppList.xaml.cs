@@ -411,7 +411,7 @@ namespace Canvas.UserControls
         public void OpenEditApp(ResponseViewModel response, UI_AppListModel item = null, bool isEditingCompletedSubm = false)
         {
             // A completed response opens as a draft copy from the start. The stored original stays
-            // completed; only the copy's final submission replaces it.
+            // completed; only the copy's save or final submission replaces it.
             if (response.ResponseStatus == 1)
             {
                 response.ResponseSavedSectionIndex = 0;

@@ -370,6 +370,9 @@ namespace Canvas.UserControls
             {
                 if(isDeleteSiblings)  //Delete siblings anyway irrespective of the app closed.. to avoid duplciations.. these are old versions.
                     ResponseManager.CurrentResponse.DeleteSiblings();
+                // The completed submission this copy was opened from is replaced by its saved draft.
+                if (IsEditingCompletedSubm)
+                    ResponseManager.Delete(CommonLibrary.AppEnvironment.LastPendingSubmID);
 
                 // After this, CurrentResponse refers to the copy named by the UTC time, so later
                 // saves go to the copy.

@@ -446,6 +446,7 @@ namespace Canvas
             AppEnvironment.AutoSaved = string.Empty;
             CloseViewer();
             ucSync.Visibility = Visibility.Visible;
+            ucSync.SetSyncStatus();
             ucAppList.BackToMainWindow();
             WorkflowHandoffCount = UI_WorkflowHistory.GetAllAssignedHandoffs();
         }
@@ -554,8 +555,9 @@ namespace Canvas
         private void txtSearch_TextChanged(object sender, TextChangedEventArgs e)
         {
             int appCount;
-            // An empty text lets folders show again.
+            // An empty text lets folders show again, and the folder row unless the settings hide it.
             ucAppList.FilterApps(txtSearch.Text.Length > 0 ? txtSearch.Text : null, out appCount);
+            ucAppList.IsFoldersVisible = txtSearch.Text.Length > 0 || AppEnvironment.User.IsAppFolderVisible == 1 ? Visibility.Collapsed : Visibility.Visible;
         }
 
         private void btnSearch_Click(object sender, RoutedEventArgs e)

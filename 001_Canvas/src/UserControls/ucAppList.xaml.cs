@@ -97,11 +97,13 @@ namespace Canvas.UserControls
             {
                 AppEnvironment.IsJustSynced = false;
                 // A click that opened a form sets _isDoubleClicked, so the first reload after
-                // returning is skipped once and the flag is cleared.
+                // returning is skipped once where the root's list is still shown (a form opened in
+                // a folder leaves that folder's apps); the flag is cleared either way.
                 if (_isDoubleClicked)
                 {
                     _isDoubleClicked = false;
-                    return;
+                    if (lvAppList.ItemsSource == appList)
+                        return;
                 }
                 _bgwLoadUserApps = new BackgroundWorker();
                 _bgwLoadUserApps.DoWork += new DoWorkEventHandler(BGWLoadUserApps_DoWork);
@@ -538,7 +540,7 @@ namespace Canvas.UserControls
             IsSearchVisible(true);
             lvAppList.Tag = 0;
             lvAppList.Visibility = Visibility.Visible;
-            lvFolderList.Visibility = Visibility.Visible;
+            lvFolderList.Visibility = _text == null ? Visibility.Visible : Visibility.Collapsed;
             ucbrdCrumb.lstBreadCrumb.ItemsSource = null;
             folderName = "";
             AppEnvironment.GetMainWindow.btnSearch.Visibility = Visibility.Visible;

@@ -448,6 +448,14 @@ namespace Canvas
             ucSync.Visibility = Visibility.Visible;
             ucAppList.BackToMainWindow();
             WorkflowHandoffCount = UI_WorkflowHistory.GetAllAssignedHandoffs();
+            // A form opened from the Workflow tab may have passed its hand-off on: the tab's rows
+            // are built again from the loaded history, each Edit following the hand-offs now assigned.
+            if (UI_WorkflowHistory.IsWorkflowEditClick)
+            {
+                UI_WorkflowHistory.IsWorkflowEditClick = false;
+                UI_WorkflowHistory.WorkflowHistoryList.ForEach(row => row.IsWorkflowRequired = !row.IsCompleted && UI_WorkflowHistory.AllAssignedHandOffs.Contains(row.GUID));
+                CreateWorkflow();
+            }
         }
 
         private void CloseViewer()
@@ -676,11 +684,27 @@ namespace Canvas
         }
 
         /// <summary>
-        /// History of the form toolbars: the flow of the open response's workflow.
+        /// History of the form toolbars: the flow of the open response's workflow. Only a workflow
+        /// history sync loads it, so one is made first, as the Workflow tab's Refresh does, when the
+        /// workflow is not loaded.
         /// </summary>
         public void ShowResponseFlow(object sender, RoutedEventArgs e)
         {
-            ucWorkflow_ShowTheFlowClick(sender, new RoutedCustomEventArgs(ucWorkflow.ShowTheFlowClickEvent, ResponseManager.CurrentResponse.ResponseMasterGUID));
+            RoutedCustomEventArgs flow = new RoutedCustomEventArgs(ucWorkflow.ShowTheFlowClickEvent, ResponseManager.CurrentResponse.ResponseMasterGUID);
+            if (UI_WorkflowHistory.GetWorkflowForGUID(ResponseManager.CurrentResponse.ResponseMasterGUID) != null)
+            {
+                ucWorkflow_ShowTheFlowClick(sender, flow);
+                return;
+            }
+            UI_WorkflowHistory.ClearCollections();
+            ucSynchronizeProgress ucSP = new ucSynchronizeProgress();
+            ucSP.SyncProgressCompleted += (s, args) =>
+            {
+                CreateWorkflow();
+                ucWorkflow_ShowTheFlowClick(sender, flow);
+            };
+            IsShowProgress(true);
+            ucSP.StartWorkflowHistory();
         }
 
         private void ucWorkflow_ShowTheFlowClick(object sender, RoutedEventArgs e)

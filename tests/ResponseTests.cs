@@ -208,6 +208,27 @@ namespace Canvas.Tests
         }
 
         [Fact]
+        public void HandOffSubmissionChecksTheSheetsUpToTheHandOffOnly()
+        {
+            // Sample form 1002 of stubs/SyncService: Request is filled and handed off at its sheet,
+            // Approval's required Decision is the next user's.
+            VMForm form = new VMForm(1002, "1", "Equipment Request", false, "", 0) { ShowMenu = true };
+            VMSection section = new VMSection(21, form.ID, 0, SECTION_TYPE.Collection, "Equipment request");
+            VMEntry equipment = new VMEntry(2111, "Equipment", ENTRY_TYPE.TEXT, "", "", "", 100, true, "", "") { IsVisible = true };
+            VMEntry decision = new VMEntry(2121, "Decision", ENTRY_TYPE.SingleSelect, "", "", "", 0, true, "", "") { IsVisible = true };
+            section.SheetList.Add(new VMSheet(211, form.ID, section.ID, 0, 0, SHEET_TYPE.NULL, 0, "Request") { EntryList = { equipment } });
+            section.SheetList.Add(new VMSheet(212, form.ID, section.ID, 0, 1, SHEET_TYPE.NULL, 0, "Approval") { EntryList = { decision } });
+            form.SectionList.Add(section);
+            ResponseManager.InitializeCurrentResponse(form, false);
+            ResponseManager.InitializeResponseData(equipment, null).RespDataValue = "Laptop";
+
+            // ucCanvasAppViewer.ProcessSubmit: the hand-off's submission, then a final one.
+            Assert.True(FormUtility.BuildResponseForTOC(0, form, 211));
+            Assert.False(FormUtility.BuildResponseForTOC(0, form));
+            ResponseManager.CurrentResponse = null;
+        }
+
+        [Fact]
         public void WorkflowHistoryAndFreemiumXmlParse()
         {
             WorkflowHistory history = Common.Helpers.ConvertXMLToObject<WorkflowHistory>(

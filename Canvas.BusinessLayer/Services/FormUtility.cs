@@ -109,9 +109,10 @@ namespace Canvas.BusinessLayer.Services
         /// <summary>
         /// Checks the page sheets up to and including the given section for the table of contents:
         /// each sheet's IsConditionMet is set and a shown sheet with unanswered required entries is
-        /// marked ERROR on the current response. True when every shown sheet is valid.
+        /// marked ERROR on the current response. True when every shown sheet is valid. With a
+        /// lastSheetID (a hand-off's sheet) the check ends with that sheet: the next user fills the rest.
         /// </summary>
-        public static bool BuildResponseForTOC(int sectionIndex, VMForm form)
+        public static bool BuildResponseForTOC(int sectionIndex, VMForm form, long lastSheetID = 0)
         {
             bool isValid = true;
             foreach (VMSection section in form.SectionList.Where(s => s.Type == SECTION_TYPE.PAGE && s.SecIndex <= sectionIndex))
@@ -123,6 +124,10 @@ namespace Canvas.BusinessLayer.Services
                     {
                         sheet.SetState(ValidationState.ERROR, ResponseManager.CurrentResponse);
                         isValid = false;
+                    }
+                    if (sheet.SheetID == lastSheetID)
+                    {
+                        return isValid;
                     }
                 }
             }

@@ -1234,9 +1234,10 @@ namespace Canvas.UserControls
 
             if (vmFormloaded.ShowMenu && !Helper.IsAdminEdit())
             {
-                // In table-of-contents forms, the whole response is validated first. Only when
-                // that passes are all standard sheets marked clean.
-                isValidSubmission = FormUtility.BuildResponseForTOC(CurrentSectionIndex, this.vmFormloaded);
+                // In table-of-contents forms, the whole response is validated first, a hand-off's
+                // up to its sheet (the next user fills the rest). Only when that passes are all
+                // standard sheets marked clean.
+                isValidSubmission = FormUtility.BuildResponseForTOC(CurrentSectionIndex, this.vmFormloaded, isHandOffSubmission ? currentHandoff.SheetID : 0);
                 if (isValidSubmission)
                 {
                     foreach (VMSection sec in vmFormloaded.SectionList)

@@ -43,15 +43,13 @@ namespace Canvas.Views
 
         private void btnOk_Click(object sender, RoutedEventArgs e)
         {
-            // The window is hidden before validation so the message box is not stacked behind it;
-            // on an empty or whitespace-only note it is shown again with the overlay restored and
-            // focus back in the note.
-            this.Hide();
+            // The window stays shown: hiding it would end the caller's ShowDialog. On an empty or
+            // whitespace-only note the message box shows over it, the overlay stays on and focus
+            // goes back in the note.
             if (this.txtRejectNote.Text.Trim().Length == 0)
             {
                 MessageService.ShowMessage("Rejection Note Required", "A note describing the reason you are rejecting this handoff is required.", MessageServices.ExMsgStyling.MB_OK, null, MessageBoxSize.SIZE_SMALL);
                 AppEnvironment.GetMainWindow.ShowOverLayWindowOnMainWindow(true);
-                this.Show();
                 txtRejectNote.Focus();
                 return;
             }

@@ -450,11 +450,10 @@ namespace Canvas
             ucAppList.BackToMainWindow();
             WorkflowHandoffCount = UI_WorkflowHistory.GetAllAssignedHandoffs();
             // A form opened from the Workflow tab may have passed its hand-off on: the tab's rows
-            // are built again from the loaded history, each Edit following the hand-offs now assigned.
+            // are bound again from the loaded history, each Edit following the hand-offs now assigned.
             if (UI_WorkflowHistory.IsWorkflowEditClick)
             {
                 UI_WorkflowHistory.IsWorkflowEditClick = false;
-                UI_WorkflowHistory.WorkflowHistoryList.ForEach(row => row.IsWorkflowRequired = !row.IsCompleted && UI_WorkflowHistory.AllAssignedHandOffs.Contains(row.GUID));
                 CreateWorkflow();
             }
         }

@@ -233,11 +233,6 @@ namespace Canvas.Extensions
                 vmWorkflowHistory.Version = workflow.Version;
                 vmWorkflowHistory.StartedBy = workflow.StartedBy;
                 vmWorkflowHistory.StartedInitial = workflow.StartedInitial;
-                // The user must act only on an open workflow whose GUID is among the loaded
-                // assigned handoffs. GetAllAssignedHandoffs must run first or this is always
-                // false.
-                vmWorkflowHistory.IsWorkflowRequired = !vmWorkflowHistory.IsCompleted 
-                                                     && AllAssignedHandOffs.Contains(workflow.GUID);
 
                 return vmWorkflowHistory;
 

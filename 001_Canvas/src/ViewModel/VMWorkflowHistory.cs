@@ -117,10 +117,11 @@ namespace Canvas.ViewModel
 			get;
 			set;
 		}
+		// The user must act only on an open workflow whose GUID is among the loaded assigned
+		// handoffs; GetAllAssignedHandoffs fills them. Read when the Workflow tab binds its rows.
 		public bool IsWorkflowRequired
 		{
-			get;
-			set;
+			get { return !IsCompleted && Extensions.UI_WorkflowHistory.AllAssignedHandOffs.Contains(GUID); }
 		}
 		public string Version
 		{

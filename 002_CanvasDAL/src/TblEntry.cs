@@ -239,8 +239,9 @@ namespace CanvasDAL
                 SQLiteConnection conn = CanvasDCDatabase.GetConnection();
                 // Only the three columns read below are selected. Their positions 0, 1 and 2 are
                 // what the reader's ordinal calls rely on, so reordering the SELECT list breaks
-                // the mapping.
-                string strSQL = "SELECT EntryID, EntryTypeID,EntryDefault FROM Entry WHERE EntryFormID = " + FormID;
+                // the mapping. An entry saved without an ID (the four-argument Save) has no key
+                // to be looked up by, so it is left out; a missing default is read as null.
+                string strSQL = "SELECT EntryID, EntryTypeID,EntryDefault FROM Entry WHERE EntryFormID = " + FormID + " AND EntryID IS NOT NULL";
                 using (var command = new SQLiteCommand(strSQL, conn))
                 {
                     //Reader to read results
@@ -251,7 +252,7 @@ namespace CanvasDAL
                             Canvas.Common.EntryWithDefaultValue entryWithDefault = new Canvas.Common.EntryWithDefaultValue()
                             {
                                 EntryType = (Canvas.Common.Enumeration.ENTRY_TYPE)rdr.GetInt16(1),
-                                EntryDefaultValue = rdr.GetString(2)
+                                EntryDefaultValue = rdr.IsDBNull(2) ? null : rdr.GetString(2)
                             };
                             // Dictionary.Add throws ArgumentException if the same EntryID appears
                             // twice in the result, which aborts the whole lookup.

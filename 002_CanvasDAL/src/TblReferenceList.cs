@@ -80,17 +80,17 @@ namespace CanvasDAL
 				// name columns are left without values in the new row.
 				for (int i = 1; i <= paramcount; i++)
 				{
-					paramNames.Add("RefListColName" + i);
-					varNames.Add("@RefListColName" + i);
+					paramNames.Add(",RefListColName" + i);
+					varNames.Add(",@RefListColName" + i);
 					
 					command.Parameters.AddWithValue("@RefListColName" + i, RefListColNames[i-1].Trim());
 				}
 
 				// The SQL is built only after the loop, because the column list depends on how
-				// many names there are. Only generated names go into the text; the values stay as
-				// parameters.
-				command.CommandText = string.Format("INSERT OR REPLACE INTO ReferenceList(RefListID,RefListVersion,RefListColumns,RefListName, {0}) VALUES (@RefListID,@RefListVersion,@RefListColumns,@RefListName, {1})",
-							string.Join(",", paramNames), string.Join(",", varNames));
+				// many names there are (none for an empty list). Only generated names go into the
+				// text; the values stay as parameters.
+				command.CommandText = string.Format("INSERT OR REPLACE INTO ReferenceList(RefListID,RefListVersion,RefListColumns,RefListName{0}) VALUES (@RefListID,@RefListVersion,@RefListColumns,@RefListName{1})",
+							string.Concat(paramNames), string.Concat(varNames));
 
 				command.Prepare();
                 
@@ -111,8 +111,7 @@ namespace CanvasDAL
 
         #region Update
         /// <summary>
-        /// Filters on the version and sets the id, so every list with that version takes the given
-        /// id.
+        /// Sets the version of the list with the given id.
         /// </summary>
         public static int Update(Int64 RefListID, int RefListVersion)
         {
@@ -122,7 +121,7 @@ namespace CanvasDAL
 			
             using (var command = new SQLiteCommand(conn))
             {
-                command.CommandText = "UPDATE ReferenceList SET RefListID = @RefListID WHERE RefListVersion = @RefListVersion";
+                command.CommandText = "UPDATE ReferenceList SET RefListVersion = @RefListVersion WHERE RefListID = @RefListID";
 
                 command.Prepare();
                 command.Parameters.AddWithValue("@RefListID", RefListID);

@@ -733,8 +733,8 @@ namespace CanvasDAL
                 tblResponse = new DataTable();
                 StringBuilder sqlParamString = new StringBuilder();
                 // A null list returns an empty table and deletes nothing. An empty list returns
-                // every response, without the name column, and deletes every row whose dispatch id
-                // is not ''.
+                // every dispatched response, without the name column, and deletes every row whose
+                // dispatch id is not 0.
                 if (responseDispatchIDs != null)
                 {
                     StringBuilder parameterDispatchIdString = new StringBuilder();
@@ -760,7 +760,7 @@ namespace CanvasDAL
                     }
                     else
                     {
-                        sq = "SELECT ResponseFormID, ResponseDispatchID FROM RESPONSE";
+                        sq = "SELECT ResponseFormID, ResponseDispatchID FROM RESPONSE WHERE ResponseDispatchID!=0";
                     }
                     // The rows are read before the delete, so the caller gets the responses that
                     // are about to be removed.
@@ -779,7 +779,7 @@ namespace CanvasDAL
                     }
                     else
                     {
-                        RemoveSql = "DELETE FROM Response WHERE RESPONSEDISPATCHID!=''";
+                        RemoveSql = "DELETE FROM Response WHERE RESPONSEDISPATCHID!=0";
                     }
                     TblResponseData.DeleteResponseNotFound(sqlParamString.ToString());
                     using (SQLiteCommand cmd = new SQLiteCommand(RemoveSql, conn))
@@ -836,9 +836,9 @@ namespace CanvasDAL
             try
             {
                 SQLiteConnection conn = CanvasDCDatabase.GetConnection();
-                // Any row with a dispatch id other than '' counts. A result of 1 or more returns
-                // true.
-                string sql = "SELECT count(*) FROM Response WHERE ResponseFormID=@FormID and ResponseDispatchID!=''";
+                // Any row with a dispatch id other than 0 (the id of a local response) counts. A
+                // result of 1 or more returns true.
+                string sql = "SELECT count(*) FROM Response WHERE ResponseFormID=@FormID and ResponseDispatchID!=0";
                 using (SQLiteCommand cmd = new SQLiteCommand(sql, conn))
                 {
                     cmd.Parameters.AddWithValue("@FormID", id);

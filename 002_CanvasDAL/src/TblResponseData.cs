@@ -217,13 +217,14 @@ namespace CanvasDAL
         {
             var ret = 0;
 
+            // INSERT OR REPLACE lets the first save in a new run overwrite a row left from an
+            // earlier run, since the cache starts empty at each process start.
+            string insertQuery = "INSERT OR REPLACE INTO RESPONSEDATA(RespDataID, RespDataResponseGUID,RespDataEntryID, RespDataParentDataID, RespDataFilename, RespDataMultiKey, RespDataContentGUID, RespDataValue, RespDataBlob, RespDataIndex, RespDataSysValueID, RespDataSysParentID, RespDataDisplayed, RespDataContentGUIDTemp) VALUES (@RespDataID, @RespDataResponseGUID, @RespDataEntryID, @RespDataParentDataID, @RespDataFilename, @RespDataMultiKey, @RespDataContentGUID, @RespDataValue, @RespDataBlob, @RespDataIndex, @RespDataSysValueID, @RespDataSysParentID, @RespDataDisplayed, @RespDataContentGUIDTemp)";
+
             // The check also records the ID, so the first call for an ID in this process inserts
             // and every later call updates.
             if (!IsCheckResponseIDExist(RespDataID))
             {
-                // INSERT OR REPLACE lets the first save in a new run overwrite a row left from an
-                // earlier run, since the cache starts empty at each process start.
-                string insertQuery = "INSERT OR REPLACE INTO RESPONSEDATA(RespDataID, RespDataResponseGUID,RespDataEntryID, RespDataParentDataID, RespDataFilename, RespDataMultiKey, RespDataContentGUID, RespDataValue, RespDataBlob, RespDataIndex, RespDataSysValueID, RespDataSysParentID, RespDataDisplayed, RespDataContentGUIDTemp) VALUES (@RespDataID, @RespDataResponseGUID, @RespDataEntryID, @RespDataParentDataID, @RespDataFilename, @RespDataMultiKey, @RespDataContentGUID, @RespDataValue, @RespDataBlob, @RespDataIndex, @RespDataSysValueID, @RespDataSysParentID, @RespDataDisplayed, @RespDataContentGUIDTemp)";
                 ret = InsertOrUpdate(conn, RespDataID, RespDataResponseGUID, RespDataEntryID, RespDataParentDataID, RespDataFilename,
                                 RespDataMultiKey, RespDataContentGUID, RespDataValue, RespDataBlob, RespDataIndex, RespDataSysValueID,
                                 RespDataSysParentID, RespDataDisplayed, RespDataContentGUIDTemp, insertQuery);
@@ -235,9 +236,11 @@ namespace CanvasDAL
                 ret = InsertOrUpdate(conn, RespDataID, RespDataResponseGUID, RespDataEntryID, RespDataParentDataID, RespDataFilename,
                                 RespDataMultiKey, RespDataContentGUID, RespDataValue, RespDataBlob, RespDataIndex, RespDataSysValueID,
                                 RespDataSysParentID, RespDataDisplayed, RespDataContentGUIDTemp, updateQuery);
-                // An update that matched no row is still reported as 1, so callers see success
-                // even when nothing was written.
-                if (ret == 0 ) ret = 1;
+                // An update that matched no row (the row was deleted, or its first insert failed)
+                // inserts the row instead.
+                if (ret == 0) ret = InsertOrUpdate(conn, RespDataID, RespDataResponseGUID, RespDataEntryID, RespDataParentDataID, RespDataFilename,
+                                RespDataMultiKey, RespDataContentGUID, RespDataValue, RespDataBlob, RespDataIndex, RespDataSysValueID,
+                                RespDataSysParentID, RespDataDisplayed, RespDataContentGUIDTemp, insertQuery);
 
             }
 

@@ -107,11 +107,13 @@ namespace CanvasDAL
             SQLiteConnection conn = CanvasDCDatabase.GetConnection();
             using (var cmd = new SQLiteCommand(conn))
             {
-                // Only SecFormID is written; the index, type and name arguments are not used.
-                cmd.CommandText = "UPDATE Section SET SecFormID = @secformid WHERE SecID = @secid";
+                cmd.CommandText = "UPDATE Section SET SecFormID = @secformid, SecIndex = @secidx, SecTypeID = @sectypeid, SecName = @secname WHERE SecID = @secid";
                 cmd.Prepare();
-                cmd.Parameters.AddWithValue("@SecFormID", secformid);
-                cmd.Parameters.AddWithValue("@SecID", secid);
+                cmd.Parameters.AddWithValue("@secformid", secformid);
+                cmd.Parameters.AddWithValue("@secidx", secidx);
+                cmd.Parameters.AddWithValue("@sectypeid", sectypeid);
+                cmd.Parameters.AddWithValue("@secname", secname);
+                cmd.Parameters.AddWithValue("@secid", secid);
                 try
                 {
                     status = cmd.ExecuteNonQuery();

@@ -260,9 +260,9 @@ namespace CanvasDAL
         /// </returns>
         public static int UpdateConfiguration(Hashtable values)
         {
-            // Always returns -1, not the row count. Keys that are missing from Settings are
+            // Returns the number of rows updated. Keys that are missing from Settings are
             // silently skipped, not inserted.
-            var status = -1;
+            var status = 0;
             SQLiteConnection conn = CanvasDCDatabase.GetConnection();
             using (var cmd = new SQLiteCommand(conn))
             {
@@ -277,7 +277,7 @@ namespace CanvasDAL
                             // parameters pile up rather than being replaced each time.
                             cmd.Parameters.AddWithValue("@Value", de.Value);
                             cmd.Parameters.AddWithValue("@Key", de.Key);
-                            cmd.ExecuteNonQuery();
+                            status += cmd.ExecuteNonQuery();
                         }
                         objTxn.Commit();
                     }

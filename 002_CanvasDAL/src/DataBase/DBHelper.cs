@@ -207,9 +207,9 @@ namespace CanvasDAL.DataBase
                             bResult = ExecuteSQL(sqlString);
                             if (bResult)
                             {
-                                UpdateDatabaseVersion(upgradeVersion);
+                                bResult = UpdateDatabaseVersion(upgradeVersion);
                             }
-                            else
+                            if (!bResult)
                             {
                                 trans.Rollback();
                                 return bResult;
@@ -220,9 +220,10 @@ namespace CanvasDAL.DataBase
                             Logging.LogMessage("DBHelper", "updateDatabase",
                                 "Database version: " + dbVersion, LOG_LEVEL.ALL);
                         }
-                        else
+                        else if (!UpdateDatabaseVersion(upgradeVersion))
                         {
-                            UpdateDatabaseVersion(upgradeVersion);
+                            trans.Rollback();
+                            return false;
                         }
                     }
                     // Commits even when no step was needed, which only closes the transaction.
@@ -362,9 +363,9 @@ namespace CanvasDAL.DataBase
             }
             catch (Exception ex)
             {
-                // Errors outside the per-step handlers are only logged. The method still returns
-                // true.
+                // Errors outside the per-step handlers are logged and reported as a failed upgrade.
                 Logging.LogMessage("DBHelper", "updateDatabase", ex.StackTrace, LOG_LEVEL.OFF);
+                return false;
             }
 
             return true;
@@ -376,13 +377,15 @@ namespace CanvasDAL.DataBase
             {
                 cmd.CommandText = string.Format("PRAGMA table_info({0})", table);
 
-                SQLiteDataReader rdr = cmd.ExecuteReader();
-                int nameIndex = rdr.GetOrdinal("Name");
-                while (rdr.Read())
+                using (SQLiteDataReader rdr = cmd.ExecuteReader())
                 {
-                    if (rdr.GetString(nameIndex).Equals(colName))
+                    int nameIndex = rdr.GetOrdinal("Name");
+                    while (rdr.Read())
                     {
-                        return true;
+                        if (rdr.GetString(nameIndex).Equals(colName))
+                        {
+                            return true;
+                        }
                     }
                 }
             }
@@ -400,10 +403,12 @@ namespace CanvasDAL.DataBase
             {
                 cmd.CommandText = string.Format("PRAGMA table_info({0})", table);
 
-                SQLiteDataReader rdr = cmd.ExecuteReader();
-                while (rdr.Read())
+                using (SQLiteDataReader rdr = cmd.ExecuteReader())
                 {
-                    return true;
+                    while (rdr.Read())
+                    {
+                        return true;
+                    }
                 }
             }
 

@@ -150,6 +150,9 @@ namespace CanvasDAL
             int rowsAffected = -1;
 
             SQLiteConnection cnn = CanvasDCDatabase.GetConnection();
+            // The delete and the inserts share one transaction, so a failed insert keeps the old
+            // chunks.
+            using (SQLiteTransaction transaction = cnn.BeginTransaction())
             using (SQLiteCommand sqlCmd = new SQLiteCommand(cnn))
             {
                 // delete data before saving data
@@ -195,6 +198,7 @@ namespace CanvasDAL
                         }
                     }
                 }
+                transaction.Commit();
             }
             // After a save with at least one chunk, this holds the row count of the last insert,
             // normally 1.

@@ -1,5 +1,7 @@
 using System;
 using System.Threading;
+using System.Xml;
+using Canvas.DataTypes;
 using Canvas.FieldFactory;
 using Xunit;
 
@@ -19,6 +21,20 @@ namespace Canvas.Tests
 
             Assert.NotEqual("s3cret pass", saved);
             Assert.Equal("s3cret pass", Helper.Encryption.Decrypt(saved, "<password-encryption-key>"));
+        }
+
+        [Fact]
+        public void AttributeOrNodeTheReplyLacksReadsAsEmpty()
+        {
+            // ProcessUserVerification reads the login reply's User attributes this way; a reply
+            // without Company gives an empty company name, not an error text; the same for a node.
+            XmlDocument reply = new XmlDocument();
+            reply.LoadXml("<User ID=\"12\" First=\"Ann\" Last=\"Lee\" />");
+            XmlNode user = reply.SelectSingleNode("User");
+
+            Assert.Equal("Ann", XmlHook.GetAttributeValue(user, "First"));
+            Assert.Equal("", XmlHook.GetAttributeValue(user, "Company"));
+            Assert.Equal("", XmlHook.GetNodeInnerText(reply, "User/Logo"));
         }
 
         [Fact]

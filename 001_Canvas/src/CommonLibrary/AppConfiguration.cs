@@ -272,7 +272,16 @@ namespace Canvas.CommonLibrary
                          }
                          if (settings.Contains("ProxyPassword") && settings["ProxyPassword"] != null)
                          {
-                             AppEnvironment.User.ProxyPasword = settings["ProxyPassword"].ToString();
+                             // Saved encrypted with the PASSWORD key. A value that does not
+                             // decrypt (empty, or saved in clear before) is taken as it stands.
+                             try
+                             {
+                                 AppEnvironment.User.ProxyPasword = Helper.Encryption.Decrypt(settings["ProxyPassword"].ToString(), "<password-encryption-key>");
+                             }
+                             catch (Exception)
+                             {
+                                 AppEnvironment.User.ProxyPasword = settings["ProxyPassword"].ToString();
+                             }
                          }
                          if (settings.Contains("ProxyURL") && settings["ProxyURL"] != null)
                          {
@@ -385,7 +394,8 @@ namespace Canvas.CommonLibrary
             {
                 credentials.Add("IsProxyEnable", AppEnvironment.IsProxyEnabled);
                 credentials.Add("ProxyUserName", AppEnvironment.User.ProxyUserName);
-                credentials.Add("ProxyPassword", AppEnvironment.User.ProxyPasword);
+                // Encrypted as the PASSWORD is; an empty one is kept empty.
+                credentials.Add("ProxyPassword", string.IsNullOrEmpty(AppEnvironment.User.ProxyPasword) ? AppEnvironment.User.ProxyPasword : Helper.Encryption.Encrypt(AppEnvironment.User.ProxyPasword, "<password-encryption-key>"));
                 credentials.Add("ProxyURL", AppEnvironment.User.ProxyURL);
                 credentials.Add("ProxyPort", AppEnvironment.User.ProxyPort);
 

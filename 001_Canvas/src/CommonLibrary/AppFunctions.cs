@@ -792,7 +792,7 @@ namespace Canvas.CommonLibrary
                     try
                     {
                         // The workflow, its handoffs and their emails save in one transaction. Any
-                        // exception rolls back everything and is swallowed without logging.
+                        // exception rolls back everything and goes on to ProcessWorkFlow, which logs it.
                         vmWorkFlow.Save();
 
                         if (vmWorkFlow.ListOfHandoffs != null && vmWorkFlow.ListOfHandoffs.Count > 0)
@@ -818,6 +818,7 @@ namespace Canvas.CommonLibrary
                     catch
                     {
                         tr.Rollback();
+                        throw;
                     }
                 }
             }
@@ -1223,10 +1224,10 @@ namespace Canvas.CommonLibrary
 
                             response.ResponseID = guid;
 
-                            response.ResponseName = oNode.Attributes["Description"].Value != null ? oNode.Attributes["Description"].Value : "";
+                            response.ResponseName = oNode.Attributes["Description"] != null ? oNode.Attributes["Description"].Value : "";
                             response.ResponseDispatchID = oNode.Attributes["ID"].Value != null ? Convert.ToInt64(oNode.Attributes["ID"].Value) : 0;
                             response.ResponseFormID = formid;
-                            response.ResponseDeptID = oNode.Attributes["DepartmentID"].Value != null ? Convert.ToInt64(oNode.Attributes["DepartmentID"].Value) : 0;
+                            response.ResponseDeptID = oNode.Attributes["DepartmentID"] != null ? Convert.ToInt64(oNode.Attributes["DepartmentID"].Value) : 0;
                             response.ResponseScheduledAt = Convert.ToInt64(oNode.Attributes["ScheduledAt"].Value);
                             // Negative schedule times are clamped to 0.
                             if (response.ResponseScheduledAt < 0)
@@ -3841,9 +3842,9 @@ namespace Canvas.CommonLibrary
                     case SYNC_STATUS.GET_WORKFLOW:
                         sync = new Sync();
                         SyncRequests.Clear();
-                        // The column request is created without Extras here, so
-                        // CreateReqParamAttributes reads from a null dictionary for this type.
-                        SyncRequests.Add(Sync.CreateReq(REQUEST_TYPE.DOWNLOAD_REF_LIST_COL));
+                        // The lists are asked for again: their reply leads SyncRefListData to
+                        // the column requests, each made with the list's ID, Version and column.
+                        SyncRequests.Add(Sync.CreateReq(REQUEST_TYPE.DOWNLOAD_REF_LIST));
 
                         SyncStatus = Sync.SyncReq(SyncRequests, true, ucSync);
                         break;
@@ -3944,20 +3945,19 @@ namespace Canvas.CommonLibrary
                                     values.Add("ContentLast", isLast);
                                     values.Add("Value", chunkData.ImageChunks[chunkIterator]);
                                     
-                                    result = UcSynchronizeRequest(oRequest, ref SyncRequests, values);
+                                    SYNC_STATUS chunkResult = UcSynchronizeRequest(oRequest, ref SyncRequests, values);
 
                                     // A failed chunk does not stop the loop. The remaining chunks
-                                    // are still sent, but the response is kept for a later retry.
-                                    isSyncOK = (result != SYNC_STATUS.OK) ? false : isSyncOK;
+                                    // are still sent, but the response is kept for a later retry,
+                                    // and the failure is what the method returns.
+                                    isSyncOK = (chunkResult != SYNC_STATUS.OK) ? false : isSyncOK;
+                                    result = (chunkResult != SYNC_STATUS.OK) ? chunkResult : result;
                                 }
                             }
                         }
 
                         if (isSyncOK)
                         {
-                            // result is reset to OK whenever one response group finishes cleanly,
-                            // so the method's return value reflects only the last group processed.
-                            result = SYNC_STATUS.OK;
                             ResponseViewModel syncedResponse = ResponseManager.GetResponseByID(values_.Key, false);
                             if (syncedResponse.ResponseStatus == (int)RESPONSE_STATUS.SYNCED)
                             {

@@ -16,7 +16,7 @@ namespace Canvas.DataTypes
         }
 
         /// <summary>
-        /// Returns the attribute value of given node.
+        /// Returns the attribute value of given node; empty when the node has no such attribute.
         /// </summary>
         /// <param name="Node">XmlNode</param>
         /// <param name="AttributeName">Attribute name.</param>
@@ -26,17 +26,17 @@ namespace Canvas.DataTypes
             try
             {
                 XmlAttribute attr = Node.Attributes[AttributeName];
-                return attr.Value;
+                return attr != null ? attr.Value : string.Empty;
             }
-            catch(Exception ex)
+            catch(Exception)
             {
-                return ex.Message;
+                return string.Empty;
             }
         }
 
 
         /// <summary>
-        /// Gets Node data.( Only Text ).
+        /// Gets Node data.( Only Text ). Empty when the document has no such node.
         /// </summary>
         /// <param name="XMLDoc">parent XmlDocument</param>
         /// <param name="NodeName">Name of the Node</param>
@@ -46,12 +46,12 @@ namespace Canvas.DataTypes
             try
             {
                 XmlNode node = XMLDoc.SelectSingleNode(NodeName);
-                return node.InnerText;
+                return node != null ? node.InnerText : string.Empty;
 
             }
-            catch(Exception ex)
+            catch(Exception)
             {
-                return ex.Message;
+                return string.Empty;
             }
         }
 

@@ -66,26 +66,31 @@ namespace Canvas.Services
 										switch (response.StatusCode)
 										{
 												case HttpStatusCode.OK:
-														StreamReader reader = new StreamReader(responseStream);
-														StreamWriter errorData = File.CreateText(AppEnvironment.TemporaryFile);
-														int read = reader.Read();
-														while (read >= 0)
+														// Disposed also when reading or writing throws, so the
+														// temporary file is not left open.
+														using (StreamReader reader = new StreamReader(responseStream))
+														using (StreamWriter errorData = File.CreateText(AppEnvironment.TemporaryFile))
 														{
-																// A failed write of one character is logged and the
-																// copy carries on with the next one.
-																try
+																int read = reader.Read();
+																while (read >= 0)
 																{
-																		errorData.Write((char)read);
+																		// A failed write of one character is logged and ends the
+																		// copy, so the send reports failure.
+																		try
+																		{
+																				errorData.Write((char)read);
+																		}
+																		catch (Exception ex)
+																		{
+																				Logging.LogException("WebService", "SendtoServer", ex);
+																				throw;
+																		}
+																		read = reader.Read();
 																}
-																catch (Exception ex)
-																{
-																		Logging.LogException("WebService", "SendtoServer", ex);
-																}
-																read = reader.Read();
+																errorData.Close();
+																reader.Close();
+																errorData.Close();
 														}
-														errorData.Close();
-														reader.Close();
-														errorData.Close();
 														// Invoking an empty action at Background priority
 														// waits until higher-priority dispatcher work has
 														// run, so the UI can update.

@@ -249,7 +249,8 @@ namespace Canvas.CommonLibrary
                 // flag.
                 lbool = currentResponse.Save(true, true, true, AppEnvironment.SubmissionType == Common.ApplicationEnums.SubmissionTypes.Closed, IsSyncSubmission) < 0 ? false : true;
                 // Clearing the auto-save marker shows the response has been saved explicitly.
-                AppEnvironment.AutoSaved = string.Empty;
+                if (lbool)
+                    AppEnvironment.AutoSaved = string.Empty;
             }
             catch (Exception)
             {
@@ -324,7 +325,7 @@ namespace Canvas.CommonLibrary
                         isvalid = control.IsValid(false, false);
                         // Once false, validated stays false for the rest of the loop.
                         validated = validated != false ? isvalid : validated;
-                        if (validated == false && control.IsVisible && firstInvalidField == null)
+                        if (isvalid == false && control.IsVisible && firstInvalidField == null)
                         {
                             firstInvalidField = control;
                         }
@@ -521,8 +522,13 @@ namespace Canvas.CommonLibrary
                 AppFunctions.Sync.SyncUploadSubmission(ucSync);
                 ucSync.SyncProgressCompleted += new RoutedEventHandler(oucSynchronizeProgress_SyncProgressCompleted);
             }
-            catch
+            catch (Exception ex)
             {
+                // As after a failed download: progress ends and the callback gets no images.
+                Logging.LogException("FormManager", "ImageDownloadRequest", ex);
+                AppEnvironment.GetMainWindow.IsShowProgress(false);
+                if (args != null && args.ImageDownloadCallBack != null)
+                    args.ImageDownloadCallBack(null);
             }
         }
 

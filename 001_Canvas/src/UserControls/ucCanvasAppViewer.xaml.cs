@@ -1431,6 +1431,8 @@ namespace Canvas.UserControls
             
             grdCompleteSubmission.Children.Clear();
             grdCompleteSubmission.Children.Add(this.ucCompleteSubmission);
+            // A reused control already has the handler; it is removed first so it runs once.
+            this.ucCompleteSubmission.SyncClick -= new RoutedEventHandler(ucCompleteSubmission_SyncClick);
             this.ucCompleteSubmission.SyncClick += new RoutedEventHandler(ucCompleteSubmission_SyncClick);
             grdCompleteSubmission.Visibility = Visibility.Visible;
             tbNext.Text = "Submit";
@@ -1477,8 +1479,8 @@ namespace Canvas.UserControls
         {
             BackgroundWorker oBackgroundWorker = new BackgroundWorker();
 
-            // Closing always prompts. A response saved before is re-saved silently in the
-            // background. A response never saved prompts for a name.
+            // Closing always prompts. A response saved before is re-saved silently through a
+            // worker, which saves on the UI thread. A response never saved prompts for a name.
             if (isAppClose)
             {
                 // When editing a submission, the prompt is always given the cancel or discard
@@ -1500,12 +1502,22 @@ namespace Canvas.UserControls
         void oBackgroundWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             CommonLibrary.AppEnvironment.GetMainWindow.IsShowProgress(false);
+            if (e.Error != null)
+            {
+                Logging.LogException("ucCanvasAppViewer.cs", "oBackgroundWorker_RunWorkerCompleted", e.Error);
+                MessageService.ShowMessage("Error", "The response could not be saved.", ExMsgStyling.NoButtons);
+            }
         }
 
         void oBackgroundWorker_DoWork(object sender, DoWorkEventArgs e)
         {
-            SaveCurrentSubmission(true); //true: Creates a COPY of the response with the current Date (for user reference)
-            if (ListControl != null) ListControl.PrepareListControl();
+            // The save reads the sheet's controls and replaces the current response, which the UI
+            // thread uses, so it runs there; an exception comes back to the worker as its error.
+            this.Dispatcher.Invoke(new System.Action(() =>
+            {
+                SaveCurrentSubmission(true); //true: Creates a COPY of the response with the current Date (for user reference)
+                if (ListControl != null) ListControl.PrepareListControl();
+            }));
         }
 
         private void ShowSavePopup(InputBox oInputBox)

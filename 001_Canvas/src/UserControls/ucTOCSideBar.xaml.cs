@@ -70,8 +70,8 @@ namespace Canvas.UserControls
             lstTOC.ItemsSource = SheelList;
             lstTOC.DataContext = SheelList;
             
-            lstTOC.SelectedIndex = 0;
             SelectedSheetIndex = 0;
+            lstTOC.SelectedIndex = 0;
             // After the loop, counter is the index of the match, or the last index when nothing
             // matched.
             int counter = -1;
@@ -80,8 +80,8 @@ namespace Canvas.UserControls
                 counter++;
                 if (sheet == curentSheet)
                 {
-                    lstTOC.SelectedIndex = counter;
                     SelectedSheetIndex = counter;
+                    lstTOC.SelectedIndex = counter;
                     break;
                 }
             }

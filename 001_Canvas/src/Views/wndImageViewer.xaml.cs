@@ -18,15 +18,17 @@ namespace Canvas.Views
         {
             InitializeComponent();
             this.path = path;
+            // OnLoad reads the whole file now and IgnoreImageCache skips any cached copy, so the
+            // file is not held open and can be deleted on close. A file that cannot be read throws
+            // here, before the background window is shown.
+            imgView.Source = BitmapFrame.Create(new Uri(path), BitmapCreateOptions.IgnoreImageCache, BitmapCacheOption.OnLoad);
+
             // The grayed background window is shown for the lifetime of this viewer and closed
             // with it.
             oWindow = Helper.GetGrayedWindowForBackground();
             oWindow.Show();
             Topmost = true;
 
-            // OnLoad reads the whole file now and IgnoreImageCache skips any cached copy, so the
-            // file is not held open and can be deleted on close.
-            imgView.Source = BitmapFrame.Create(new Uri(path), BitmapCreateOptions.IgnoreImageCache, BitmapCacheOption.OnLoad);
             this.Closing += new System.ComponentModel.CancelEventHandler(wndImageViewer_Closing);
         }
 

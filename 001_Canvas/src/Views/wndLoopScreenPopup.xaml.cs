@@ -201,9 +201,9 @@ namespace Canvas.Views
                             userControl.Visibility = System.Windows.Visibility.Visible;
                             tbKeyField.Visibility = System.Windows.Visibility.Visible;
                             oucCanvasAppViewer = userControl;
-                            // The handler is attached again each time this screen becomes the top,
-                            // so the list screen can raise completion more than once into this
-                            // popup.
+                            // AttachChild already attached the handler to this screen; it is
+                            // removed first, so completion reaches this popup once.
+                            userControl.LoopResponseCompleted -= new EventHandler(oucCanvasAppViewer_LoopResponseCompleted);
                             userControl.LoopResponseCompleted += new EventHandler(oucCanvasAppViewer_LoopResponseCompleted);
 
                             // closeWindow if this is result screen

@@ -106,11 +106,12 @@ namespace Canvas.UserControls
             // the environment before the support view opens.
             if (tbWebservicesURL.Text != "")
             {
-                AppSettings.APP_WEBSERVICE_URL = tbWebservicesURL.Text;
-                AppEnvironment.WebServicesURL = tbWebservicesURL.Text;
+                AppSettings.APP_WEBSERVICE_URL = tbWebservicesURL.Text.Trim();
+                AppEnvironment.WebServicesURL = tbWebservicesURL.Text.Trim();
             }
             grdSettings.Visibility = Visibility.Collapsed;
             grdSupport.Visibility = Visibility.Visible;
+            ucContact.Closing -= new RoutedEventHandler(ucContact_Closing);
             ucContact.Closing += new RoutedEventHandler(ucContact_Closing);
             ucContact.txtComments.Text = "";
             ucContact.txtComments.Focus();
@@ -209,7 +210,7 @@ namespace Canvas.UserControls
 
             VMSettings settingsVM = new VMSettings();
 
-            AppEnvironment.WebServicesURL = tbWebservicesURL.Text;
+            AppEnvironment.WebServicesURL = tbWebservicesURL.Text.Trim();
             // The login checks the address under this name, as LoadSettings sets both.
             AppSettings.APP_WEBSERVICE_URL = AppEnvironment.WebServicesURL;
             Hashtable hash = new Hashtable();

@@ -322,6 +322,7 @@ namespace Canvas.UserControls
             // The support panel replaces the login grid until ucContact raises Closing.
             grdMain.Visibility = Visibility.Hidden;
             grdSupport.Visibility = Visibility.Visible;
+            ucContact.Closing -= new RoutedEventHandler(ucContact_Closing);
             ucContact.Closing +=new RoutedEventHandler(ucContact_Closing);
             ucContact.txtComments.Text = "";
             // The contact email is prefilled from the saved Username, not from the email box.
@@ -483,8 +484,10 @@ namespace Canvas.UserControls
             {
                 this.RaiseEvent(new RoutedEventArgs(LoginSyncClickEvent));
             }
-            // The controls are re-enabled whatever the dialog result was.
+            // The controls are re-enabled whatever the dialog result was; the email stays locked
+            // while stored responses exist.
             UpdateControls(true);
+            checkForResponses();
         }
     }
 }

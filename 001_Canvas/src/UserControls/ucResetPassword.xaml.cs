@@ -69,9 +69,9 @@ namespace Canvas.UserControls
         private void BGWResetingPwd_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             // RunWorkerCompleted is raised on the UI thread that started the worker, so the grids
-            // and controls below can be touched directly. The cast assumes DoWork always set a
-            // SYNC_STATUS result; if DoWork threw, reading e.Result throws instead.
-            SYNC_STATUS eSyncStatus = (SYNC_STATUS)e.Result;
+            // and controls below can be touched directly. If DoWork threw, e.Result would rethrow,
+            // so the reset counts as failed.
+            SYNC_STATUS eSyncStatus = e.Error == null ? (SYNC_STATUS)e.Result : SYNC_STATUS.FAIL;
             switch (eSyncStatus)
             {
                 case SYNC_STATUS.COMPLETE:
@@ -141,8 +141,8 @@ namespace Canvas.UserControls
         {
             HideAllGrids();
             grdSupport.Visibility = System.Windows.Visibility.Visible;
-            // A handler is added on every visit to the support form and none is ever removed, so
-            // later closes call ShowResetHome more than once.
+            // The handler is removed before it is added, so each visit leaves one in place.
+            ucContact.Closing -= new System.Windows.RoutedEventHandler(this.ucContact_Closing);
             ucContact.Closing += new System.Windows.RoutedEventHandler(this.ucContact_Closing);
             ucContact.txtComments.Text = "";
             ucContact.txtEmail.Text = AppEnvironment.User.Username;

@@ -148,6 +148,9 @@ namespace Canvas.UserControls
                 catch (Exception ex)
                 {
                     Common.Logging.LogException("Synchronize", "BGWUserVerification_DoWork", ex);
+                    // A call that throws reports ERROR, which the completion handler shows as a
+                    // failed sync.
+                    e.Result = SYNC_STATUS.ERROR + ";" + (isUpdatePassword ? AppSettings.USER_PWD_RESET : AppSettings.USER_PWD_VERIFICATION);
                 }
                 
             }
@@ -292,8 +295,8 @@ namespace Canvas.UserControls
 
         private void oBackgroundWorkerForOtherTasks_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            // The DoWork handler sets no result when it throws, so this handler silently skips
-            // that case.
+            // The DoWork handler sets false also when it throws, so a failure always raises the
+            // completion event.
             if (e != null && e.Result != null)            
             {
                 Dispatcher.Invoke(new Action(() =>
@@ -409,8 +412,6 @@ namespace Canvas.UserControls
                             }
                             // The screens offer the plan panel after a request refused for the plan.
                             AppEnvironment.IsSyncFailedDueToFreemium = _eSyncStatus.Equals(SYNC_STATUS._FAIL_BECAUSE_PAYWALL);
-                            // Result stays unset on the exception path, and the completion handler
-                            // then does nothing at all.
                             e.Result = false;
                             lstUISynchronizeModel[counter].ImageSource = Helper.GetFailedImage();
                             SetSyncFailedState(true);
@@ -436,6 +437,8 @@ namespace Canvas.UserControls
             catch (Exception ex)
             {
                 Common.Logging.LogException("Synchronize.Xaml.cs", "BWTForOtherTasks_DoWork", ex);
+                // The completion handler shows the failure and raises the completion event.
+                e.Result = false;
             }
         }
 

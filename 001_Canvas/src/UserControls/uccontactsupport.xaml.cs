@@ -121,11 +121,10 @@ namespace Canvas.UserControls
             // The comments are cleared whatever the outcome, so a failed send keeps no stale text
             // for the next request.
             AppEnvironment.ContactSupportUserComments = string.Empty;
-            // If Synchronize threw, reading e.Result rethrows here; the progress indicator then
-            // stays on and the close event is not raised.
-            var result = e.Result;
+            // If Synchronize threw, e.Result would rethrow here, so the send counts as failed.
+            var result = e.Error == null ? e.Result : Canvas.Common.Enumeration.SYNC_STATUS.ERROR;
             // Only an exact OK status cleans up the log files and confirms the send; any other
-            // status closes the panel without a message.
+            // status tells the user the request was not sent.
             if (result.ToString().Equals(Canvas.Common.Enumeration.SYNC_STATUS.OK.ToString()))
             {
                 this.Dispatcher.Invoke(new Action(() =>
@@ -135,6 +134,10 @@ namespace Canvas.UserControls
                     sbMessage.AppendLine("Your request has been sent successfully.");
                     MessageService.ShowMessage("Support Contacted", sbMessage.ToString(), ExMsgStyling.Default, null, MessageBoxSize.Small, null);
                 }));    
+            }
+            else
+            {
+                MessageService.ShowMessage("Support Request Failed", "Unable to send your request now. Please try after some time.", ExMsgStyling.Default, null, MessageBoxSize.Small, null);
             }
             AppEnvironment.GetMainWindow.IsShowProgress(false);
             // The panel closes after every completed attempt, successful or not.

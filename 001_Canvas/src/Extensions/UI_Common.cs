@@ -37,7 +37,7 @@ namespace Canvas.Extensions
 						if (result == 0)
 						{
 								int p1Value = Math.Abs(Parser.GetInt(p1.Version));
-								int p2Value = Parser.GetInt(p2.Version);
+								int p2Value = Math.Abs(Parser.GetInt(p2.Version));
 								result = p1Value.CompareTo(p2Value);
 						}
 						return result;

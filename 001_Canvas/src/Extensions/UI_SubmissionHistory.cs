@@ -104,10 +104,10 @@ namespace Canvas.Extensions
 
             if (retVal == 0)
             {
-                // Only the first version is made absolute, so -2 against 1 compares as 2 against 1
+                // Versions compare without their sign, so -2 against 1 compares as 2 against 1
                 // and returns positive.
                 var vid = Math.Abs(n1.Version.GetInt());
-                int vid2 = n2.Version.GetInt();
+                int vid2 = Math.Abs(n2.Version.GetInt());
                 retVal = vid.CompareTo(vid2);
 
             }

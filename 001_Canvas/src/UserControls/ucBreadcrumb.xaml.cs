@@ -98,14 +98,16 @@ namespace Canvas.UserControls
                     {
                         if (obj != null && obj.ID == 0)
                         {
-                            ((UserControl)myParentWindow).Visibility = Visibility.Collapsed;
+                            if (myParentWindow != null)
+                                ((UserControl)myParentWindow).Visibility = Visibility.Collapsed;
                             AppEnvironment.GetMainWindow.ucAppList.BackToMainWindow();
                             myParentWindow = null;
                             return;
                         }
                         else
                         {
-                            ((UserControl)myParentWindow).Visibility = Visibility.Collapsed;
+                            if (myParentWindow != null)
+                                ((UserControl)myParentWindow).Visibility = Visibility.Collapsed;
                             myParentWindow = null;
                             AppEnvironment.GetMainWindow.ucAppList.RefreshFolderView();
                             return;

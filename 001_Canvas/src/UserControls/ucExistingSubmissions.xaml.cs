@@ -59,6 +59,7 @@ namespace Canvas.UserControls
 
         private static List<SubmissionListModel> AllFutureDispatches { get; set; }
         private static Timer FutureDispatchTimer { get; set; }
+        private static ElapsedEventHandler FutureDispatchHandler { get; set; }
         private DateTime NearestFutureDispatchSchedule { get; set; }
 
         private static VMForm _vMForm;
@@ -89,13 +90,12 @@ namespace Canvas.UserControls
 
             if (AllFutureDispatches.Count > 0)
             {
-                // First() is the first future item in the order of the response list, not the
-                // earliest date. The list is never sorted, so the timer's gate depends on that
-                // input order.
-                NearestFutureDispatchSchedule = AllFutureDispatches.First().ScheduleDateTime;
+                // The earliest date of the future items, whatever their order in the response
+                // list, opens the timer's gate.
+                NearestFutureDispatchSchedule = AllFutureDispatches.Min(s => s.ScheduleDateTime);
 
-                // Each call adds another Elapsed handler to the same static timer. Opening this
-                // screen several times makes earlier instances' handlers fire as well.
+                // The static timer serves the last screen opened: its handler replaces the one an
+                // earlier screen added.
                 StartDispatchTimer();
             }
             else
@@ -259,11 +259,14 @@ namespace Canvas.UserControls
             if (FutureDispatchTimer == null)
                 FutureDispatchTimer = new Timer();
 
-            // Handlers are added here and never removed, so this instance stays reachable from the
-            // static timer.
-            FutureDispatchTimer.Elapsed += new ElapsedEventHandler(Timer_Elapsed);
-            // The timer ticks once a second on a thread-pool thread, not the UI thread. Its
-            // handler changes IsTodayDispatch and the shared list off the UI thread.
+            // An earlier screen's handler is removed, so only this instance stays reachable from
+            // the static timer.
+            if (FutureDispatchHandler != null)
+                FutureDispatchTimer.Elapsed -= FutureDispatchHandler;
+            FutureDispatchHandler = new ElapsedEventHandler(Timer_Elapsed);
+            FutureDispatchTimer.Elapsed += FutureDispatchHandler;
+            // The timer ticks once a second on a thread-pool thread; its handler passes each tick
+            // to the UI thread, where the constructor fills the shared list.
             FutureDispatchTimer.Interval = 1000; // Interval in milliseconds
             FutureDispatchTimer.Enabled = true;
             FutureDispatchTimer.AutoReset = true;
@@ -277,11 +280,17 @@ namespace Canvas.UserControls
         /// <param name="e">Arguments</param>
         private void Timer_Elapsed(object sender, ElapsedEventArgs e)
         {
+            if (!Dispatcher.CheckAccess())
+            {
+                Dispatcher.BeginInvoke(new Action(() => Timer_Elapsed(sender, e)));
+                return;
+            }
+
             // Validate if scheduled date falls today or any date before
             if (DateTime.Today >= NearestFutureDispatchSchedule.ToLocalTime().Date)
             {
-                // Find all submissions matching today date
-                var todayFutureDispatches = AllFutureDispatches.FindAll(s => s.ScheduleDateTime.ToLocalTime().Date == DateTime.Today && s.IsTodayDispatch == false);
+                // Find all submissions matching today date or any date before
+                var todayFutureDispatches = AllFutureDispatches.FindAll(s => s.ScheduleDateTime.ToLocalTime().Date <= DateTime.Today && s.IsTodayDispatch == false);
 
                 if (todayFutureDispatches != null && todayFutureDispatches.Count > 0)
                 {
@@ -295,14 +304,14 @@ namespace Canvas.UserControls
                     });
 
                     // Remove all submissions mathing Today condition from @Tomorrow@ dispatch 
-                    AllFutureDispatches.RemoveAll(s => s.ScheduleDateTime.ToLocalTime().Date == DateTime.Today);
+                    AllFutureDispatches.RemoveAll(s => s.ScheduleDateTime.ToLocalTime().Date <= DateTime.Today);
 
                     // When the list empties, the nearest schedule keeps its old date. Later ticks
                     // pass the gate but find nothing to do.
                     if (AllFutureDispatches.Count > 0)
                     {
                         // Update nearest future dispatch in AllFutureDispatches
-                        NearestFutureDispatchSchedule = AllFutureDispatches.First().ScheduleDateTime;
+                        NearestFutureDispatchSchedule = AllFutureDispatches.Min(s => s.ScheduleDateTime);
                     }
                 }
             }

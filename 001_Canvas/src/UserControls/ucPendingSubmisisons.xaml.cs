@@ -145,11 +145,11 @@ namespace Canvas.UserControls
             // whatever the machine's regional settings are.
             pendingSubmissionModel.SubmissionTimeValue = Convert.ToDateTime(pendingSubm.ResponseDT, System.Globalization.CultureInfo.InvariantCulture);
             pendingSubmissionModel.SubmisisonTime = "Completed at: " + UI_Common.GetTimeLabel(pendingSubmissionModel.SubmissionTimeValue.ToString());
-            pendingSubmissionModel.FormID = currentApp.Value.ItemID;
+            pendingSubmissionModel.FormID = pendingSubm.ResponseFormID;
             pendingSubmissionModel.ResponseID = pendingSubm.ResponseID;
-            // Responses that belong to a workflow (ResponseWorkFlowID above 0) get false here, and
-            // the template binds this flag to hide the Edit button.
-            pendingSubmissionModel.IsEditAllowed = pendingSubm.ResponseWorkFlowID > 0 ? false : true;
+            // Responses that belong to a workflow (ResponseWorkFlowID above 0), or whose form is no
+            // longer stored, get false here, and the template binds this flag to hide the Edit button.
+            pendingSubmissionModel.IsEditAllowed = pendingSubm.ResponseWorkFlowID > 0 || currentApp.Value == null ? false : true;
 
             return pendingSubmissionModel;
         }
@@ -216,6 +216,8 @@ namespace Canvas.UserControls
             }
             catch (Exception ex)
             {
+                AppEnvironment.GetMainWindow.ShowOverLayWindowOnMainWindow(false);
+                ResponseManager.CurrentResponse = null;
                 Logging.LogException("ucPendingSubmssion", "ReviewSubmission", ex);
             }
         }

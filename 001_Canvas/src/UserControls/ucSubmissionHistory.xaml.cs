@@ -252,10 +252,10 @@ namespace Canvas.UserControls
         {
             ScrollViewer scroll = (ScrollViewer) sender;
 
-            // A load starts only when the view is less than 50 pixels from the bottom but not
-            // exactly at it. If every entry fits without scrolling, ScrollableHeight is 0 and no
-            // further page loads. A visible adorner or reaching the last page also blocks it.
-            if ((scroll.ScrollableHeight - scroll.VerticalOffset) > 0 && (scroll.ScrollableHeight - scroll.VerticalOffset) < 50
+            // A load starts only when the view is less than 50 pixels from the bottom, or at it.
+            // If every entry fits without scrolling, ScrollableHeight is 0 and no further page
+            // loads. A visible adorner or reaching the last page also blocks it.
+            if (scroll.ScrollableHeight > 0 && (scroll.ScrollableHeight - scroll.VerticalOffset) < 50
                 && !ucLoadingAdorner.IsAdornerVisible && AppEnvironment.SubmissionListCurrentPage < AppEnvironment.SubmissionListTotalPage)
             {
                 // The scroller stays disabled until RefreshSubmissionList, so later ScrollChanged
@@ -326,9 +326,9 @@ namespace Canvas.UserControls
                 scroll.Visibility = this.Visibility;
                 ucLoadingAdorner.Visibility = this.Visibility;
                 grdHeader.Visibility = Visibility.Visible;
-                if (grdMain.Children.Contains(oucFilterHistory))
+                if (owndUCHostWindow.grdMain.Children.Contains(oucFilterHistory))
                 {
-                    grdMain.Children.Remove(oucFilterHistory);
+                    owndUCHostWindow.grdMain.Children.Remove(oucFilterHistory);
                     oucFilterHistory = null;
                 }
             }

@@ -126,9 +126,9 @@ namespace Canvas.UserControls
 			if (owndUCHostWindow != null)
 			{
 				owndUCHostWindow.Close();
-				if (grdMain.Children.Contains(ucFilterWorkflow))
+				if (owndUCHostWindow.grdMain.Children.Contains(ucFilterWorkflow))
 				{
-					grdMain.Children.Remove(ucFilterWorkflow);
+					owndUCHostWindow.grdMain.Children.Remove(ucFilterWorkflow);
 					ucFilterWorkflow = null;
 				}
 			}
@@ -196,10 +196,11 @@ namespace Canvas.UserControls
 		{
 			var scroller = (ScrollViewer)sender;
 			var offset = scroller.ScrollableHeight - scroller.VerticalOffset;
-			// This only fires within 50 px above the bottom. For example, ScrollableHeight 800
-			// with VerticalOffset 770 leaves 30. At the very bottom (0) nothing loads, and no
-			// request starts while the adorner shows or once the last page is reached.
-			if (offset > 0 &&
+			// This only fires within 50 px above the bottom, the bottom itself (0) included. For
+			// example, ScrollableHeight 800 with VerticalOffset 770 leaves 30. A list that fits
+			// without scrolling loads nothing, and no request starts while the adorner shows or
+			// once the last page is reached.
+			if (scroller.ScrollableHeight > 0 &&
 				offset < 50 &&
 				!ucLoadingAdorner.IsAdornerVisible &&
 				UI_WorkflowHistory.WorkflowHistoryCurrentPage < UI_WorkflowHistory.WorkflowHistoryTotalPages)

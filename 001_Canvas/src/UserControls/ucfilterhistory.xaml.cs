@@ -53,8 +53,8 @@ namespace Canvas.UserControls
         private const string FilterDateFormat = "yyyy-MM-dd";
         private List<Folders> allFolders = new List<Folders>();
         /// <summary>
-        /// The key is the item ID as a string and the value is the app name; an app listed twice
-        /// would make Add throw.
+        /// The key is the item ID as a string and the value is the app name; an app listed in two
+        /// folders is kept once.
         /// </summary>
         private Dictionary<string, string> selectedApps = new Dictionary<string, string>();
         
@@ -87,12 +87,12 @@ namespace Canvas.UserControls
                 if (chkApps.IsChecked == false)
                 {
                     GetSelectedApps();
-                    // If nothing is ticked, the earlier AppID and AppsName are left unchanged
-                    // rather than cleared.
+                    // The earlier AppID and AppsName are cleared, so nothing ticked filters by no
+                    // app.
+                    ViewModel.VMSubmissionHistory.AppID = "";
+                    ViewModel.VMSubmissionHistory.AppsName = "";
                     if (selectedApps != null && selectedApps.Count > 0)
                     {
-                        ViewModel.VMSubmissionHistory.AppID = "";
-                        ViewModel.VMSubmissionHistory.AppsName = "";
                         // The IDs are joined with "," for the query and the names with ", " for
                         // display, for example IDs 12 and 40 give "12,40".
                         foreach (var application in selectedApps)
@@ -140,7 +140,7 @@ namespace Canvas.UserControls
                     {
                         if (uiApplication.IsSelected)
                         {
-                            selectedApps.Add(uiApplication.ItemID.ToString(), uiApplication.AppName);
+                            selectedApps[uiApplication.ItemID.ToString()] = uiApplication.AppName;
                         }
                     }
                 }

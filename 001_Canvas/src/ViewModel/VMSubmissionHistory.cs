@@ -127,7 +127,7 @@ namespace Canvas.ViewModel
 			set
 			{
 				_guid = value;
-				OnPropertyChanged("GUID");
+				OnPropertyChanged("SubmGuid");
 			}
 		}
 		public long FormID

@@ -1016,7 +1016,9 @@ namespace Canvas.CommonLibrary
                     {
                         if (oNode.Attributes["Status"] != null && Convert.ToString(oNode.Attributes["Status"].Value).Equals("retired"))
                         {
-                            oNode.Attributes["Version"].Value = oNode.Attributes["Version"].Value.ToString();
+                            // A retired form is stored with its version negated, which the app list
+                            // reads as retired and the requests and labels send and show unsigned.
+                            oNode.Attributes["Version"].Value = (-Math.Abs(Convert.ToInt32(oNode.Attributes["Version"].Value))).ToString();
                         }
                         UserForms.LoadForms(oNode.OuterXml);
                     }

@@ -86,8 +86,8 @@ namespace Canvas.UserControls
             // is "ProxyPassword". Renaming either one on its own would break the match between
             // them.
             AppEnvironment.User.ProxyPasword = txtPassword.Password.Trim();
-            // add password to general setting
-            oVMSettings.Save(Helper.GetSettingHash("ProxyPassword", AppEnvironment.User.ProxyPasword)); // save to database            
+            // add password to general setting, encrypted as AppConfiguration.SaveUserResponse stores it
+            oVMSettings.Save(Helper.GetSettingHash("ProxyPassword", string.IsNullOrEmpty(AppEnvironment.User.ProxyPasword) ? AppEnvironment.User.ProxyPasword : Helper.Encryption.Encrypt(AppEnvironment.User.ProxyPasword, "<password-encryption-key>"))); // save to database            
         }
 
         /// <summary>

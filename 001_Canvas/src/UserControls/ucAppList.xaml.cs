@@ -74,7 +74,7 @@ namespace Canvas.UserControls
             SetScrollToSelectedApp();
         }
 
-        static String _text;
+        static String _searchText;
         private List<BreadCrumbModel> lstBreadCrumbModel;
         private long currentFolderID;
         private static double verticalOffset = 0;
@@ -448,11 +448,11 @@ namespace Canvas.UserControls
             if (form.ItemID != response.ResponseFormID)
             {
                 var allForms = VMForm.GetAllForms(true);
-                foreach (var item2 in allForms)
+                foreach (var formItem in allForms)
                 {
-                    if (response.ResponseFormID == item2.ItemID)
+                    if (response.ResponseFormID == formItem.ItemID)
                     {
-                        form = item2;
+                        form = formItem;
                         break;
                     }
                 }
@@ -540,7 +540,7 @@ namespace Canvas.UserControls
             IsSearchVisible(true);
             lvAppList.Tag = 0;
             lvAppList.Visibility = Visibility.Visible;
-            lvFolderList.Visibility = _text == null ? Visibility.Visible : Visibility.Collapsed;
+            lvFolderList.Visibility = _searchText == null ? Visibility.Visible : Visibility.Collapsed;
             ucbrdCrumb.lstBreadCrumb.ItemsSource = null;
             folderName = "";
             AppEnvironment.GetMainWindow.btnSearch.Visibility = Visibility.Visible;
@@ -567,7 +567,7 @@ namespace Canvas.UserControls
         /// </summary>
         public void FilterApps(string appName, out int appCount)
         {
-            _text = appName;
+            _searchText = appName;
             AppEnvironment.SearchValueForAppScreen = appName;
             appCount = 0;
             if (lvAppList.ItemsSource != null)
@@ -582,7 +582,7 @@ namespace Canvas.UserControls
         /// </summary>
         bool UserFilter(object item)
         {
-            return (_text == null) || (((item as UI_AppListModel).AppName.IndexOf(_text, StringComparison.OrdinalIgnoreCase) >= 0) && (item as UI_AppListModel).ItemType == ApplicationEnums.ItemType.App);
+            return (_searchText == null) || (((item as UI_AppListModel).AppName.IndexOf(_searchText, StringComparison.OrdinalIgnoreCase) >= 0) && (item as UI_AppListModel).ItemType == ApplicationEnums.ItemType.App);
 
         }
 

@@ -231,9 +231,9 @@ namespace Canvas.UserControls
 			if (emailListControl.SelectedList != null)
 			{
 				emailListControl.SelectedList.Clear();
-				foreach (string valueList in FormManager.EmailList)
+				foreach (string email in FormManager.EmailList)
 				{
-					this.emailListControl.SelectedList.Add(new EmaiListData(valueList));
+					this.emailListControl.SelectedList.Add(new EmaiListData(email));
 				}
 			}
 		}
@@ -372,11 +372,11 @@ namespace Canvas.UserControls
                     }
                 }
 
-                foreach (string an in targetEmail)
+                foreach (string address in targetEmail)
                 {
                     // The address is used both as the value and as the name. UserID is left at its
                     // default, which GetEmailList then stores as ActualValue.
-                    emailList.Add(new VMHandOffEmail() { EmailAddress = an, EmailName = an });
+                    emailList.Add(new VMHandOffEmail() { EmailAddress = address, EmailName = address });
                 }
 
                 if (_isNonValueListBasedEmail)

@@ -512,7 +512,7 @@ namespace Canvas.UserControls
             {
                 if (args.AppData != null)
                 {
-                    ((ucCanvasAppViewer)(args.AppData)).IsEditingCompletedSubm = formModel.IsEditingCompletedSubmission;
+                    ((ucCanvasAppViewer)args.AppData).IsEditingCompletedSubm = formModel.IsEditingCompletedSubmission;
                     // The app's model is shared: its next plain opening edits no completed submission.
                     formModel.IsEditingCompletedSubmission = false;
                     // A null response is logged but the form still opens.
@@ -592,8 +592,7 @@ namespace Canvas.UserControls
             int maxAppCountForSearching = Convert.ToInt32(ConfigurationSettings.AppSettings["MaxAppCountForSearching"]);
             if (isVisible)
             {
-                int appCount = 0;
-                appCount = lvAppList.Items.Count;
+                int appCount = lvAppList.Items.Count;
                 AppEnvironment.GetMainWindow.SetCompleteSubmissionCount = ResponseManager.GetResponeseCount(Common.Enumeration.RESPONSE_STATUS.COMPLETED);
                 // The filter is attached only when the list has at least the configured number of
                 // items.

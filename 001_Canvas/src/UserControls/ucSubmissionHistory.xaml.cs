@@ -205,8 +205,8 @@ namespace Canvas.UserControls
             if (!string.IsNullOrEmpty(ToDate))
             {
                 tbTo.Text = "To: ";
-                DateTime? dtFrom = Parser.GetDateTime(ToDate, SYNC_FILTER_DATE_FORMAT);
-                tbToDate.Text = dtFrom.HasValue ? dtFrom.Value.ToShortDateString() : string.Empty;
+                DateTime? dtTo = Parser.GetDateTime(ToDate, SYNC_FILTER_DATE_FORMAT);
+                tbToDate.Text = dtTo.HasValue ? dtTo.Value.ToShortDateString() : string.Empty;
             }
             if (!string.IsNullOrEmpty(FromDate) || !string.IsNullOrEmpty(ToDate))
             {

@@ -434,14 +434,14 @@ namespace Canvas.UserControls
         /// <summary>
         /// Opens Review screen for the submission
         /// </summary>
-        /// <param name="resposneID">Selected submission id</param>
-        private void OpenReviewScreen(string resposneID)
+        /// <param name="responseID">Selected submission id</param>
+        private void OpenReviewScreen(string responseID)
         {
             //set overlay on
             AppEnvironment.GetMainWindow.ShowOverLayWindowOnMainWindow(true);
 
             // get full response object by response id
-            var response = ResponseManager.GetResponseByID(resposneID, true);
+            var response = ResponseManager.GetResponseByID(responseID, true);
 
             // set current response to this response
             ResponseManager.CurrentResponse = response;
@@ -503,17 +503,17 @@ namespace Canvas.UserControls
                 if (result == System.Windows.MessageBoxResult.Yes)
                 {
                     // Get unique id of the submission from database
-                    string ID = submissionListModel.SelectedresponseViewModel.ResponseID;
+                    string responseID = submissionListModel.SelectedresponseViewModel.ResponseID;
 
                     // Query submission from generally UI collection
-                    SubmissionListModel submissionListToRemove = SubmissionList.SelectMany(x => x.SubmissionListItems).Where(y => y.SelectedresponseViewModel.ResponseID == ID).FirstOrDefault();
+                    SubmissionListModel submissionListToRemove = SubmissionList.SelectMany(x => x.SubmissionListItems).Where(y => y.SelectedresponseViewModel.ResponseID == responseID).FirstOrDefault();
 
                     // Validate the obtain submission from collection is not null
                     // - This also remove the submission from the global collection of responses
                     if (submissionListToRemove != null && DeleteResponseFromList(submissionListToRemove))
                     {
                         // Delete the submission from the database
-                        ResponseManager.Delete(ID);
+                        ResponseManager.Delete(responseID);
                     }
                 }
             }
@@ -533,10 +533,10 @@ namespace Canvas.UserControls
                 foreach (SubmissionDetailModel submissionDetail in SubmissionList)
                 {
                     // Find the submission
-                    foreach (SubmissionListModel submissionList in submissionDetail.SubmissionListItems)
+                    foreach (SubmissionListModel submissionItem in submissionDetail.SubmissionListItems)
                     {
                         // Validate whether the submission exist in the collection
-                        if (submissionList == itemToRemove)
+                        if (submissionItem == itemToRemove)
                         {
                             // remove the submission from submission submission list
                             submissionDetail.SubmissionListItems.Remove(itemToRemove);

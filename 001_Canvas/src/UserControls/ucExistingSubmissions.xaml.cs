@@ -212,7 +212,7 @@ namespace Canvas.UserControls
                 var whenFormat = AppEnvironment.WhenFormat == 2 ? 2 : 1;
 
                 // Convert from Unix
-                DateTime scheduledDateTime = Common.Helpers.ConvertFromUnixTimestamp((double)response.ResponseScheduledAt);
+                DateTime scheduledDateTime = Common.Helpers.ConvertFromUnixTimestamp(response.ResponseScheduledAt);
 
                 // Apply scheduled date time value
                 oSubmissionListModel.ScheduleDateTime = scheduledDateTime;

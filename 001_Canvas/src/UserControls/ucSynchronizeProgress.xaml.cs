@@ -444,13 +444,13 @@ namespace Canvas.UserControls
 
 
 
-        private void SetSyncFailedState(bool val)
+        private void SetSyncFailedState(bool isFailed)
         {
             // BeginInvoke makes this callable from the worker thread without blocking it.
             Dispatcher.BeginInvoke(new Action(() =>
             {
 
-                if (val)
+                if (isFailed)
                 {
                     grdInner.Visibility = Visibility.Visible;
                     lblSyncMsg.Text = "Sync Incomplete";
@@ -572,11 +572,11 @@ namespace Canvas.UserControls
         {
             // Throws on an empty list, so this handler assumes GetRequestHeadings has added at
             // least one row.
-            UISynchronizeModel obj = lstUISynchronizeModel[lstUISynchronizeModel.Count - 1];
+            UISynchronizeModel lastRow = lstUISynchronizeModel[lstUISynchronizeModel.Count - 1];
 
-            foreach (UISynchronizeModel obj1 in lstUISynchronizeModel)
+            foreach (UISynchronizeModel row in lstUISynchronizeModel)
             {
-                string path = obj1.ImageSource;
+                string path = row.ImageSource;
             }
         }
 

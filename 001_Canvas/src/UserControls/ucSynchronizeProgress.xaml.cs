@@ -380,7 +380,7 @@ namespace Canvas.UserControls
 
                         // counter is captured by the delegate, but Invoke is synchronous, so the
                         // value scrolled to is the one of this iteration.
-                        Dispatcher.Invoke(new Action(delegate { Extensions.ScrollIntoView(listViewTasksInProgresss, (counter)); }));
+                        Dispatcher.Invoke(new Action(delegate { Extensions.ScrollIntoView(listViewTasksInProgresss, counter); }));
 
                         _eSyncStatus = AppFunctions.Sync.UcSynchronize(ref alPerformTask, this);
                         // The loop advances only on success or on the tolerated send-database
@@ -556,8 +556,7 @@ namespace Canvas.UserControls
         {
             // The upload runs in the background: the return value is true unless starting it failed,
             // and the sync's result comes with SyncProgressCompleted.
-            bool isAlreadyUploading = FormManager.UploadResponses(this, AppEnvironment.ReStartApp);
-            return isAlreadyUploading;
+            return FormManager.UploadResponses(this, AppEnvironment.ReStartApp);
         }
 
 
@@ -591,7 +590,6 @@ namespace Canvas.UserControls
         private void btnResubmit_Click_1(object sender, RoutedEventArgs e)
         {
             SetSyncFailedState(false);
-            new ArrayList();
             Sync();
         }
 

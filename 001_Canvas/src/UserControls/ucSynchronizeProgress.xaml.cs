@@ -380,7 +380,7 @@ namespace Canvas.UserControls
 
                         // counter is captured by the delegate, but Invoke is synchronous, so the
                         // value scrolled to is the one of this iteration.
-                        Dispatcher.Invoke(new Action(delegate { Extensions.ScrollIntoView(listViewTasksInProgresss, (counter)); }));
+                        Dispatcher.Invoke(new Action(delegate { Extensions.ScrollIntoView(listViewTasksInProgresss, counter); }));
 
                         _eSyncStatus = AppFunctions.Sync.UcSynchronize(ref alPerformTask, this);
                         // The loop advances only on success or on the tolerated send-database
@@ -444,13 +444,13 @@ namespace Canvas.UserControls
 
 
 
-        private void SetSyncFailedState(bool val)
+        private void SetSyncFailedState(bool isFailed)
         {
             // BeginInvoke makes this callable from the worker thread without blocking it.
             Dispatcher.BeginInvoke(new Action(() =>
             {
 
-                if (val)
+                if (isFailed)
                 {
                     grdInner.Visibility = Visibility.Visible;
                     lblSyncMsg.Text = "Sync Incomplete";
@@ -556,8 +556,7 @@ namespace Canvas.UserControls
         {
             // The upload runs in the background: the return value is true unless starting it failed,
             // and the sync's result comes with SyncProgressCompleted.
-            bool isAlreadyUploading = FormManager.UploadResponses(this, AppEnvironment.ReStartApp);
-            return isAlreadyUploading;
+            return FormManager.UploadResponses(this, AppEnvironment.ReStartApp);
         }
 
 
@@ -572,11 +571,11 @@ namespace Canvas.UserControls
         {
             // Throws on an empty list, so this handler assumes GetRequestHeadings has added at
             // least one row.
-            UISynchronizeModel obj = lstUISynchronizeModel[lstUISynchronizeModel.Count - 1];
+            UISynchronizeModel lastRow = lstUISynchronizeModel[lstUISynchronizeModel.Count - 1];
 
-            foreach (UISynchronizeModel obj1 in lstUISynchronizeModel)
+            foreach (UISynchronizeModel row in lstUISynchronizeModel)
             {
-                string path = obj1.ImageSource;
+                string path = row.ImageSource;
             }
         }
 
@@ -591,7 +590,6 @@ namespace Canvas.UserControls
         private void btnResubmit_Click_1(object sender, RoutedEventArgs e)
         {
             SetSyncFailedState(false);
-            new ArrayList();
             Sync();
         }
 

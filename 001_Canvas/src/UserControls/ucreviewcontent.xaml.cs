@@ -9,7 +9,6 @@ using Canvas.BusinessLayer.Model;
 using Canvas.BusinessLayer.Services;
 using Canvas.Common.Enumeration;
 using Canvas.CommonLibrary;
-using Canvas.Common.Enumeration;
 
 namespace Canvas.UserControls
 {

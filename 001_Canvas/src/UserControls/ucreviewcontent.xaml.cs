@@ -144,10 +144,10 @@ namespace Canvas.UserControls
                                 }
                             }
 
-                            var r = Canvas.Extensions.UI_Common.CreateReviewContentObject(loopResponseData, sheet);
+                            var nestedContent = Canvas.Extensions.UI_Common.CreateReviewContentObject(loopResponseData, sheet);
                             // Each nested control sits one level deeper and gets the same form, so
                             // deeper lookups do not fall back to FormManager.UserForm.
-                            var ctrl = new ucReviewContent(r,sheet,level+1,currentForm);
+                            var ctrl = new ucReviewContent(nestedContent,sheet,level+1,currentForm);
                             ctrl.Padding = new Thickness(60, 0, 60, 20);
                             // The negative top margin pulls the nested sheet up under the expander
                             // header.

@@ -65,9 +65,9 @@ namespace Canvas.UserControls
             // uses SelectedValuePath="Content", so SelectedValue compares against each item's
             // Content text.
             if (!String.IsNullOrEmpty(AppEnvironment.LogLevelstr))
-                cmbLogLevel.SelectedValue = (object)Logging.GetLogLevelItem(AppEnvironment.LogLevel.ToString());
+                cmbLogLevel.SelectedValue = Logging.GetLogLevelItem(AppEnvironment.LogLevel.ToString());
             else
-                cmbLogLevel.SelectedValue = (object)"Error";
+                cmbLogLevel.SelectedValue = "Error";
 
             //version
             if (AppSettings.VERSION != null)

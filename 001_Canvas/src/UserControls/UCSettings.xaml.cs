@@ -213,9 +213,9 @@ namespace Canvas.UserControls
             AppEnvironment.WebServicesURL = tbWebservicesURL.Text.Trim();
             // The login checks the address under this name, as LoadSettings sets both.
             AppSettings.APP_WEBSERVICE_URL = AppEnvironment.WebServicesURL;
-            Hashtable hash = new Hashtable();
-            hash.Add("WEBSERVICE_URL", AppEnvironment.WebServicesURL);
-            settingsVM.Save(hash);
+            Hashtable settingsValue = new Hashtable();
+            settingsValue.Add("WEBSERVICE_URL", AppEnvironment.WebServicesURL);
+            settingsVM.Save(settingsValue);
         }
 
         private void WebservicesURL_Click(object sender, MouseButtonEventArgs e)
@@ -249,9 +249,9 @@ namespace Canvas.UserControls
         private static void IsAppFolderHiding()
         {
             VMSettings settingsVM = new VMSettings();
-            Hashtable value = new Hashtable();
-            value.Add("IsHideAppFolder", AppEnvironment.User.IsAppFolderVisible);
-            settingsVM.Save(value);
+            Hashtable settingsValue = new Hashtable();
+            settingsValue.Add("IsHideAppFolder", AppEnvironment.User.IsAppFolderVisible);
+            settingsVM.Save(settingsValue);
         }
 
         private void chkHideFolders_Unchecked(object sender, RoutedEventArgs e)

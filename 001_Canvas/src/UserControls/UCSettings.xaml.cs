@@ -243,10 +243,10 @@ namespace Canvas.UserControls
         {
             // Stored as 1 when checked and 0 otherwise; LoadSettings treats exactly 1 as checked.
             AppEnvironment.User.IsAppFolderVisible = chkHideFolders.IsChecked.Value ? 1 : 0;
-            IsAppFolderHiding();
+            SaveAppFolderSetting();
         }
 
-        private static void IsAppFolderHiding()
+        private static void SaveAppFolderSetting()
         {
             VMSettings settingsVM = new VMSettings();
             Hashtable settingsValue = new Hashtable();
@@ -257,7 +257,7 @@ namespace Canvas.UserControls
         private void chkHideFolders_Unchecked(object sender, RoutedEventArgs e)
         {
             AppEnvironment.User.IsAppFolderVisible = chkHideFolders.IsChecked.Value ? 1 : 0;
-            IsAppFolderHiding();
+            SaveAppFolderSetting();
         }
 
         /// <summary>

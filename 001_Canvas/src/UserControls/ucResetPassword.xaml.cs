@@ -106,8 +106,8 @@ namespace Canvas.UserControls
         /// </summary>
         private void BGWResetingPwd_DoWork(object sender, System.ComponentModel.DoWorkEventArgs e)
         {
-            ArrayList obreqs = e.Argument as ArrayList;
-            _eSyncStatus = AppFunctions.Sync.Synchronize(ref obreqs);
+            ArrayList requests = e.Argument as ArrayList;
+            _eSyncStatus = AppFunctions.Sync.Synchronize(ref requests);
             e.Result = _eSyncStatus;
         }
 

@@ -20,15 +20,15 @@ namespace Canvas.UserControls
         public ucResetPassword(string emailID)
         {
             InitializeComponent();
-            _emaiID = emailID;
-            txtEmailID.Text = _emaiID;
+            _emailID = emailID;
+            txtEmailID.Text = _emailID;
             SetScreenFields();
             this.BGWResetingPwd = new System.ComponentModel.BackgroundWorker();
             this.BGWResetingPwd.DoWork += new System.ComponentModel.DoWorkEventHandler(this.BGWResetingPwd_DoWork);
             this.BGWResetingPwd.RunWorkerCompleted += new System.ComponentModel.RunWorkerCompletedEventHandler(this.BGWResetingPwd_RunWorkerCompleted);
         }
         private SYNC_STATUS _eSyncStatus = SYNC_STATUS.FAIL;
-        private string _emaiID = string.Empty;
+        private string _emailID = string.Empty;
         /// <summary>Displays the Version and Webservices URL.
         /// </summary>   
         private void SetScreenFields()

@@ -484,7 +484,7 @@ namespace Canvas
             ResponseViewModel response = ResponseManager.CurrentResponse;
             VMHandOff openHandoff = response != null && response.WorkFlow != null ? response.WorkFlow.GetHandoff(response.ResponseHandOffID) : null;
             ucToolBar.ShowRejectHandoffButton = ucToolBar.IsWorkFlowEnabled && openHandoff != null && openHandoff.CanReject;
-            if (sheet != null && oUcTOCSidePanel.SheelList != null)
+            if (sheet != null && oUcTOCSidePanel.SheetList != null)
             {
                 isTOCUpdating = true;
                 oUcTOCSidePanel.UpdateSelectedSheet(sheet.SheetID);
@@ -500,7 +500,7 @@ namespace Canvas
             }
             // The sheet number counts the whole list from 1; the viewer wants the index in the section.
             Canvas.Common.List selected = (Canvas.Common.List)e;
-            VMSheet sheet = oUcTOCSidePanel.SheelList[selected.SheetNumber - 1];
+            VMSheet sheet = oUcTOCSidePanel.SheetList[selected.SheetNumber - 1];
             // A refused jump leaves the viewer on its sheet, and UpdateFormBar marks that sheet again.
             oUcViewer.JumpToSheet(selected.SectionIndex, FormManager.UserForm.SectionList[selected.SectionIndex].SheetList.IndexOf(sheet), selected.SheetNumber);
             UpdateFormBar(oUcViewer.currentSheet, oUcViewer.currentHandoff);

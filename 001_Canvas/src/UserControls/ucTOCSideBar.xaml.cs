@@ -12,7 +12,7 @@ namespace Canvas.UserControls
 {
     public partial class ucTOCSideBar : UserControl
     {
-        public ObservableCollection<VMSheet> SheelList { get; set; }
+        public ObservableCollection<VMSheet> SheetList { get; set; }
         public int SelectedSheetIndex { get; set; }
         public event EventHandler SelectedSheetChanged;
         public ucTOCSideBar()
@@ -66,9 +66,9 @@ namespace Canvas.UserControls
         /// </summary>
         public void UpdateList(ObservableCollection<VMSheet> list, VMSheet curentSheet)
         {
-            SheelList = list;
-            lstTOC.ItemsSource = SheelList;
-            lstTOC.DataContext = SheelList;
+            SheetList = list;
+            lstTOC.ItemsSource = SheetList;
+            lstTOC.DataContext = SheetList;
             
             SelectedSheetIndex = 0;
             lstTOC.SelectedIndex = 0;
@@ -96,9 +96,9 @@ namespace Canvas.UserControls
         {
             if (SelectedSheetIndex >= 0)
             {
-                for (int index = SelectedSheetIndex; index < SheelList.Count; index++)
+                for (int index = SelectedSheetIndex; index < SheetList.Count; index++)
                 {
-                    var item = SheelList[index];
+                    var item = SheetList[index];
                     item.IsConditionMet = FormUtility.IsConditionsMet(item.ConditionList, null);
                 }
             }
@@ -116,17 +116,17 @@ namespace Canvas.UserControls
         internal void ResetSheetSelection()
         {
             // -1 means no selection, which makes ValidateSheetConditions and ValidateCurrentSheet
-            // do nothing. SheelList must not be empty here.
+            // do nothing. SheetList must not be empty here.
             SelectedSheetIndex = -1;
             lstTOC.SelectedIndex = -1;
-            lstTOC.ScrollIntoView(SheelList[0]);
+            lstTOC.ScrollIntoView(SheetList[0]);
         }
 
         internal void ValidateCurrentSheet(VMForm form)
         {
-            if (SelectedSheetIndex >= 0 && SheelList.Count > SelectedSheetIndex)
+            if (SelectedSheetIndex >= 0 && SheetList.Count > SelectedSheetIndex)
             {
-                VMSheet curSheet = SheelList[SelectedSheetIndex];
+                VMSheet curSheet = SheetList[SelectedSheetIndex];
                 string msgs = FormUtility.ValidateSheet(curSheet, form,true);
                 if (msgs.Length > 0)
                 {
@@ -141,13 +141,13 @@ namespace Canvas.UserControls
         /// </summary>
         public void UpdateSelectedSheet(long sheetID)
         {
-            for (int i = 0; i < SheelList.Count; i++)
+            for (int i = 0; i < SheetList.Count; i++)
             {
-                if (SheelList[i].SheetID == sheetID)
+                if (SheetList[i].SheetID == sheetID)
                 {
                     SelectedSheetIndex = i;
                     lstTOC.SelectedIndex = i;
-                    lstTOC.ScrollIntoView(SheelList[i]);
+                    lstTOC.ScrollIntoView(SheetList[i]);
                 }
             }
         }

@@ -61,10 +61,10 @@ namespace Canvas.UserControls
         }
 
         /// <summary>
-        /// Selection falls back to index 0 when curentSheet is not in the list. The list must not
+        /// Selection falls back to index 0 when currentSheet is not in the list. The list must not
         /// be empty, since the last line indexes it.
         /// </summary>
-        public void UpdateList(ObservableCollection<VMSheet> list, VMSheet curentSheet)
+        public void UpdateList(ObservableCollection<VMSheet> list, VMSheet currentSheet)
         {
             SheetList = list;
             lstTOC.ItemsSource = SheetList;
@@ -78,7 +78,7 @@ namespace Canvas.UserControls
             foreach (VMSheet sheet in list)
             {
                 counter++;
-                if (sheet == curentSheet)
+                if (sheet == currentSheet)
                 {
                     SelectedSheetIndex = counter;
                     lstTOC.SelectedIndex = counter;

@@ -31,17 +31,17 @@ namespace Canvas.UserControls
         private void lstTOC_PreviewMouseLeftButtonUp(object sender, System.Windows.Input.MouseButtonEventArgs e)
         {
             object ctrl = e.OriginalSource;
-            if (ctrl != null && IsScrollBarClicked(ctrl) && AppEnvironment.GetMainWindow.IsTOCScreenOpen())
+            if (ctrl != null && IsOutsideScrollBar(ctrl) && AppEnvironment.GetMainWindow.IsTOCScreenOpen())
             {
                 AppEnvironment.GetMainWindow.SetScreenForTOCOpen(false);
             }
 
         }
 
-        private bool IsScrollBarClicked(object obj)
+        private bool IsOutsideScrollBar(object clickTarget)
         {
-            return (obj.GetType() != typeof(System.Windows.Controls.Primitives.Thumb) &&
-                obj.GetType() != typeof(System.Windows.Controls.Primitives.RepeatButton));
+            return (clickTarget.GetType() != typeof(System.Windows.Controls.Primitives.Thumb) &&
+                clickTarget.GetType() != typeof(System.Windows.Controls.Primitives.RepeatButton));
 
         }
 

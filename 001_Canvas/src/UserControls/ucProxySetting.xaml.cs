@@ -129,11 +129,11 @@ namespace Canvas.UserControls
         /// <param name="e"></param>
         private void txtPort_PreviewTextInput(object sender, TextCompositionEventArgs e)
         {
-            // IsTextAllowed returns true for a non-digit, so setting Handled here swallows that
+            // EndsWithNonDigit returns true for a non-digit, so setting Handled here swallows that
             // keystroke. Digits pass through to the box. Only the last character of the composed
             // text is checked, and text pasted into the box does not pass through this handler at
             // all.
-            if (IsTextAllowed(e.Text))
+            if (EndsWithNonDigit(e.Text))
             {
                 e.Handled = true;
             }
@@ -144,7 +144,7 @@ namespace Canvas.UserControls
         /// </summary>
         /// <param name="text">passed string</param>
         /// <returns>Boolean text is number/not</returns>
-        private static bool IsTextAllowed(string text)
+        private static bool EndsWithNonDigit(string text)
         {
             // valid input
             if (Char.IsDigit(text, text.Length - 1))

@@ -46,12 +46,12 @@ namespace Canvas.UserControls
             {
                 // The template binds each Hyperlink to one BreadCrumbModel, so its DataContext is
                 // the clicked step.
-                BreadCrumbModel obj = ((sender as System.Windows.Documents.Hyperlink).DataContext as BreadCrumbModel);
-                if (!obj.IsLastItem)
+                BreadCrumbModel clickedCrumb = ((sender as System.Windows.Documents.Hyperlink).DataContext as BreadCrumbModel);
+                if (!clickedCrumb.IsLastItem)
                 {
                     // ID 0 marks the home step: it returns to the app list and focuses the search
                     // box, while any other ID refreshes the folder view.
-                    if (obj != null && obj.ID == 0)
+                    if (clickedCrumb != null && clickedCrumb.ID == 0)
                     {
                         if (myParentWindow != null)
                         {
@@ -93,10 +93,10 @@ namespace Canvas.UserControls
             {
                 if (listOfBreadCrumbs != null && listOfBreadCrumbs.Count > 1)
                 {
-                    BreadCrumbModel obj = ((sender as FrameworkElement).DataContext as BreadCrumbModel);
-                    if (!obj.IsLastItem)
+                    BreadCrumbModel clickedCrumb = ((sender as FrameworkElement).DataContext as BreadCrumbModel);
+                    if (!clickedCrumb.IsLastItem)
                     {
-                        if (obj != null && obj.ID == 0)
+                        if (clickedCrumb != null && clickedCrumb.ID == 0)
                         {
                             if (myParentWindow != null)
                                 ((UserControl)myParentWindow).Visibility = Visibility.Collapsed;

@@ -300,7 +300,7 @@ namespace Canvas.UserControls
                                     IsSearchVisible();
                                     lvFolderList.Visibility = Visibility.Collapsed;
                                     ucbrdCrumb.CreateBreadCrumbFromList(AppEnvironment.BreadCrumbPath);
-                                    ucbrdCrumb.myParentWindow = this;
+                                    ucbrdCrumb.ParentView = this;
                                     folderName = model.AppName;
                                     AppEnvironment.GetMainWindow.txtSearch.Focus();
                                 }

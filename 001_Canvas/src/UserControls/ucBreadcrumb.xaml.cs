@@ -12,7 +12,7 @@ namespace Canvas.UserControls
     public partial class ucBreadcrumb : UserControl
     {
         private List<BreadCrumbModel> listOfBreadCrumbs;
-        public object myParentWindow { get; set; }
+        public object ParentView { get; set; }
         public ucBreadcrumb()
         {
             InitializeComponent();
@@ -53,16 +53,16 @@ namespace Canvas.UserControls
                     // box, while any other ID refreshes the folder view.
                     if (clickedCrumb != null && clickedCrumb.ID == 0)
                     {
-                        if (myParentWindow != null)
+                        if (ParentView != null)
                         {
                             // When the current view is the app list itself it stays visible, since
                             // returning home shows that list.
-                            if (!myParentWindow.GetType().Equals(typeof(ucAppList)))
+                            if (!ParentView.GetType().Equals(typeof(ucAppList)))
                             {
-                                ((UserControl)myParentWindow).Visibility = Visibility.Collapsed;
+                                ((UserControl)ParentView).Visibility = Visibility.Collapsed;
                                 // Clearing the reference means a later click does not collapse the
                                 // same view again.
-                                myParentWindow = null;
+                                ParentView = null;
                             }
                         }
                         AppEnvironment.GetMainWindow.txtSearch.Focus();
@@ -70,10 +70,10 @@ namespace Canvas.UserControls
                     }
                     else
                     {
-                        if (myParentWindow != null)
+                        if (ParentView != null)
                         {
-                            ((UserControl)myParentWindow).Visibility = Visibility.Collapsed;
-                            myParentWindow = null;
+                            ((UserControl)ParentView).Visibility = Visibility.Collapsed;
+                            ParentView = null;
                         }
                         AppEnvironment.GetMainWindow.ucAppList.RefreshFolderView();
                     }
@@ -98,17 +98,17 @@ namespace Canvas.UserControls
                     {
                         if (clickedCrumb != null && clickedCrumb.ID == 0)
                         {
-                            if (myParentWindow != null)
-                                ((UserControl)myParentWindow).Visibility = Visibility.Collapsed;
+                            if (ParentView != null)
+                                ((UserControl)ParentView).Visibility = Visibility.Collapsed;
                             AppEnvironment.GetMainWindow.ucAppList.BackToMainWindow();
-                            myParentWindow = null;
+                            ParentView = null;
                             return;
                         }
                         else
                         {
-                            if (myParentWindow != null)
-                                ((UserControl)myParentWindow).Visibility = Visibility.Collapsed;
-                            myParentWindow = null;
+                            if (ParentView != null)
+                                ((UserControl)ParentView).Visibility = Visibility.Collapsed;
+                            ParentView = null;
                             AppEnvironment.GetMainWindow.ucAppList.RefreshFolderView();
                             return;
                         }

@@ -78,7 +78,7 @@ namespace Canvas.UserControls
         public ucExistingSubmissions(List<ResponseViewModel> responseList, bool allowNew, VMForm vMForm)
         {
             InitializeComponent();
-            bCrumb.myParentWindow = this;
+            bCrumb.ParentView = this;
 
             // AllFutureDispatches and the timer are static and shared by every instance. Building
             // a new list here drops any pending entries left by an earlier screen.

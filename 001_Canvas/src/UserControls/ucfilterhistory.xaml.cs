@@ -200,13 +200,13 @@ namespace Canvas.UserControls
                             Folders folder = allFolders.FirstOrDefault(x => x.Folder.FolderID == 0);
                             if (folder == null)
                             {
-                                Folders temp = new Folders();
-                                temp.Folder = new VMFolders();
-                                temp.Folder.FolderID = 0;
-                                temp.Folder.FolderName = "Other Forms";
+                                Folders otherFormsFolder = new Folders();
+                                otherFormsFolder.Folder = new VMFolders();
+                                otherFormsFolder.Folder.FolderID = 0;
+                                otherFormsFolder.Folder.FolderName = "Other Forms";
                                 if (allFolders != null && allFolders.Count > 0)
                                 {
-                                    allFolders.Add(temp);
+                                    allFolders.Add(otherFormsFolder);
                                 }
                             }
 

@@ -206,7 +206,7 @@ namespace Canvas.UserControls
                 // passes 4; a completed submission shows every sheet of it.
                 wndReviewPopup wndreview = new wndReviewPopup(form.SectionList.Count - 1, int.MaxValue, form)
                     {
-                        Owner = (Window)AppEnvironment.GetMainWindow,
+                        Owner = AppEnvironment.GetMainWindow,
                         WindowStartupLocation = WindowStartupLocation.CenterOwner
                     };
                 wndreview.ShowDialog();

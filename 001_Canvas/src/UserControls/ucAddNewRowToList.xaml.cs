@@ -36,7 +36,7 @@ namespace Canvas.UserControls
         /// <summary>
         /// Object of CanvasControlBase
         /// </summary>
-        CanvasFieldBase oCanvasControlBase;
+        CanvasFieldBase keyField;
 
         public ucAddNewRowToList()
         {
@@ -51,7 +51,7 @@ namespace Canvas.UserControls
         public ucAddNewRowToList(CanvasFieldBase keyControl, bool hasMultisection = true)
         {
             InitializeComponent();
-            this.oCanvasControlBase = keyControl;
+            this.keyField = keyControl;
             // For list, drop-down, date and time keys the value is picked rather than typed, so the Next/Done
             // bar is hidden and the field opens the detail screen itself through
             // OpenDetailScreenAction.
@@ -62,14 +62,14 @@ namespace Canvas.UserControls
                 {
                     // The as-cast yields null if a DATE entry is not backed by an
                     // ExDatePickerControl, and the next line would then throw.
-                    ExDatePickerControl ctrl = this.oCanvasControlBase.FieldControl as ExDatePickerControl;
+                    ExDatePickerControl ctrl = this.keyField.FieldControl as ExDatePickerControl;
                     ctrl.HorizontalAlignment = System.Windows.HorizontalAlignment.Center;
                     ctrl.IsKeyField = true;
                 }
                 else if (this.KeyControlType == ENTRY_TYPE.TIME)
                 {
                     // The same as-cast rule applies to TIME entries and ExTimePickerControl.
-                    ExTimePickerControl ctrl = this.oCanvasControlBase.FieldControl as ExTimePickerControl;
+                    ExTimePickerControl ctrl = this.keyField.FieldControl as ExTimePickerControl;
                     ctrl.HorizontalAlignment = System.Windows.HorizontalAlignment.Center;
                     ctrl.IsKeyField = true;
                     ctrl.ControlClosedEvent += new EventHandler(ctrl_ControlClosedEvent);
@@ -83,10 +83,10 @@ namespace Canvas.UserControls
             this.Focus();
 
             //Set the focus on field control
-            this.oCanvasControlBase.SetFocus();
+            this.keyField.SetFocus();
             
             // The field control is added to the grid after SetFocus is called on it.
-            grdKeyControl.Children.Add(this.oCanvasControlBase);
+            grdKeyControl.Children.Add(this.keyField);
             btnNext.Click += new RoutedEventHandler(btnNext_Click);
             // Without multiple sections there is no further section to move to, so the button
             // reads Done; the Click handler is the same either way.
@@ -111,12 +111,12 @@ namespace Canvas.UserControls
         {
             // Only combo-box key fields have a popup; for any other field type this call does
             // nothing.
-            if (this.oCanvasControlBase.FieldControl is Canvas.FieldFactory.ExDropDownControl.ExComboBox)
+            if (this.keyField.FieldControl is Canvas.FieldFactory.ExDropDownControl.ExComboBox)
             {
-                Canvas.FieldFactory.ExDropDownControl.ExComboBox combo = this.oCanvasControlBase.FieldControl as Canvas.FieldFactory.ExDropDownControl.ExComboBox;
+                Canvas.FieldFactory.ExDropDownControl.ExComboBox combo = this.keyField.FieldControl as Canvas.FieldFactory.ExDropDownControl.ExComboBox;
                 if (combo != null)
                 {
-                    combo.OpenDropDownPopup(parent, this.oCanvasControlBase.ResponseData);
+                    combo.OpenDropDownPopup(parent, this.keyField.ResponseData);
                 }
             }
         }
@@ -141,11 +141,11 @@ namespace Canvas.UserControls
         }
 
         public ENTRY_TYPE KeyControlType
-        { get { return this.oCanvasControlBase.Entry.Type; } }
+        { get { return this.keyField.Entry.Type; } }
 
         void keyControl_ResponseDataChanged(object sender, EventArgs e)
         {
-            this.oCanvasControlBase.FieldControlInterface.RefreshControl();
+            this.keyField.FieldControlInterface.RefreshControl();
         }
 
         /// <summary>
@@ -166,21 +166,21 @@ namespace Canvas.UserControls
         {
             // Validation gates everything below; when it fails no response data is removed and no
             // NextClick is raised, so the caller stays on the key screen.
-            if (this.oCanvasControlBase.IsValid(true, false))
+            if (this.keyField.IsValid(true, false))
             {
                 bool isNewKeyAdded = true;
                 // A non-null result means an allowed duplicate already exists; the newly entered
                 // response is removed and the existing one takes its place, so the key row is
                 // reused rather than added twice.
-                ResponseDataViewModel duplicateResponse =this.oCanvasControlBase.GetDuplicateResponseIfAllowed();
+                ResponseDataViewModel duplicateResponse =this.keyField.GetDuplicateResponseIfAllowed();
                 //If duplicate response is found if allowed
-                //Remove response data and pass the duplicate to this.oCanvasControlBase.ResponseData
+                //Remove response data and pass the duplicate to this.keyField.ResponseData
                 if (duplicateResponse != null)
                 {
                     //remove new response
-                    ResponseManager.CurrentResponse.RemoveResponseData(this.oCanvasControlBase.ResponseData);
+                    ResponseManager.CurrentResponse.RemoveResponseData(this.keyField.ResponseData);
                     //Pass old duplicate response
-                    this.oCanvasControlBase.ResponseData = duplicateResponse;
+                    this.keyField.ResponseData = duplicateResponse;
                     // Tells the NextClick handler that the detail screen opens on an existing row,
                     // not a newly added one.
                     isNewKeyAdded = false;
@@ -188,7 +188,7 @@ namespace Canvas.UserControls
                 // The args carry whichever response is current after the duplicate swap, so
                 // handlers must read the response from the args rather than keep an earlier
                 // reference.
-                var args = new RoutedLoopKeyEventArgs(NextClickEvent, this.oCanvasControlBase.ResponseData);
+                var args = new RoutedLoopKeyEventArgs(NextClickEvent, this.keyField.ResponseData);
                 args.IsNewKeyAdded = isNewKeyAdded;
                 this.RaiseEvent(args);
             }
@@ -201,13 +201,13 @@ namespace Canvas.UserControls
         public void ClearResponseOnCloseClick()
         { 
             //Delete Answer on loop key if user click on cross (close)
-            if (this.oCanvasControlBase != null && this.oCanvasControlBase.ResponseData != null)
+            if (this.keyField != null && this.keyField.ResponseData != null)
             {
                 //Remove response data
-                ResponseManager.CurrentResponse.RemoveResponseData(this.oCanvasControlBase.ResponseData);
+                ResponseManager.CurrentResponse.RemoveResponseData(this.keyField.ResponseData);
                 // Clearing the reference keeps a later OpenDetailScreen or close from working on
                 // response data that has already been removed.
-                this.oCanvasControlBase.ResponseData = null;
+                this.keyField.ResponseData = null;
             }
         }
     }

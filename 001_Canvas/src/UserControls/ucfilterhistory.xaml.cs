@@ -280,8 +280,8 @@ namespace Canvas.UserControls
                 // Convert.ToInt64 throw.
                 if (!string.IsNullOrEmpty(ViewModel.VMSubmissionHistory.AppID))
                 {
-                    var nameIDs = ViewModel.VMSubmissionHistory.AppID.Split(',');
-                    foreach (var item in nameIDs)
+                    var appIDs = ViewModel.VMSubmissionHistory.AppID.Split(',');
+                    foreach (var item in appIDs)
                     {
                         // The assignment inside FirstOrDefault is the side effect that ticks the
                         // matching apps. It stops at the first app with that ID in each folder.

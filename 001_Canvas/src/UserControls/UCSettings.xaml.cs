@@ -65,9 +65,9 @@ namespace Canvas.UserControls
             // uses SelectedValuePath="Content", so SelectedValue compares against each item's
             // Content text.
             if (!String.IsNullOrEmpty(AppEnvironment.LogLevelstr))
-                cmbLogLevel.SelectedValue = (object)Logging.GetLogLevelItem(AppEnvironment.LogLevel.ToString());
+                cmbLogLevel.SelectedValue = Logging.GetLogLevelItem(AppEnvironment.LogLevel.ToString());
             else
-                cmbLogLevel.SelectedValue = (object)"Error";
+                cmbLogLevel.SelectedValue = "Error";
 
             //version
             if (AppSettings.VERSION != null)
@@ -213,9 +213,9 @@ namespace Canvas.UserControls
             AppEnvironment.WebServicesURL = tbWebservicesURL.Text.Trim();
             // The login checks the address under this name, as LoadSettings sets both.
             AppSettings.APP_WEBSERVICE_URL = AppEnvironment.WebServicesURL;
-            Hashtable hash = new Hashtable();
-            hash.Add("WEBSERVICE_URL", AppEnvironment.WebServicesURL);
-            settingsVM.Save(hash);
+            Hashtable settingsValue = new Hashtable();
+            settingsValue.Add("WEBSERVICE_URL", AppEnvironment.WebServicesURL);
+            settingsVM.Save(settingsValue);
         }
 
         private void WebservicesURL_Click(object sender, MouseButtonEventArgs e)
@@ -243,21 +243,21 @@ namespace Canvas.UserControls
         {
             // Stored as 1 when checked and 0 otherwise; LoadSettings treats exactly 1 as checked.
             AppEnvironment.User.IsAppFolderVisible = chkHideFolders.IsChecked.Value ? 1 : 0;
-            IsAppFolderHiding();
+            SaveAppFolderSetting();
         }
 
-        private static void IsAppFolderHiding()
+        private static void SaveAppFolderSetting()
         {
             VMSettings settingsVM = new VMSettings();
-            Hashtable value = new Hashtable();
-            value.Add("IsHideAppFolder", AppEnvironment.User.IsAppFolderVisible);
-            settingsVM.Save(value);
+            Hashtable settingsValue = new Hashtable();
+            settingsValue.Add("IsHideAppFolder", AppEnvironment.User.IsAppFolderVisible);
+            settingsVM.Save(settingsValue);
         }
 
         private void chkHideFolders_Unchecked(object sender, RoutedEventArgs e)
         {
             AppEnvironment.User.IsAppFolderVisible = chkHideFolders.IsChecked.Value ? 1 : 0;
-            IsAppFolderHiding();
+            SaveAppFolderSetting();
         }
 
         /// <summary>

@@ -12,7 +12,7 @@ namespace Canvas.UserControls
     public partial class ucBreadcrumb : UserControl
     {
         private List<BreadCrumbModel> listOfBreadCrumbs;
-        public object myParentWindow { get; set; }
+        public object ParentView { get; set; }
         public ucBreadcrumb()
         {
             InitializeComponent();
@@ -46,23 +46,23 @@ namespace Canvas.UserControls
             {
                 // The template binds each Hyperlink to one BreadCrumbModel, so its DataContext is
                 // the clicked step.
-                BreadCrumbModel obj = ((sender as System.Windows.Documents.Hyperlink).DataContext as BreadCrumbModel);
-                if (!obj.IsLastItem)
+                BreadCrumbModel clickedCrumb = ((sender as System.Windows.Documents.Hyperlink).DataContext as BreadCrumbModel);
+                if (!clickedCrumb.IsLastItem)
                 {
                     // ID 0 marks the home step: it returns to the app list and focuses the search
                     // box, while any other ID refreshes the folder view.
-                    if (obj != null && obj.ID == 0)
+                    if (clickedCrumb != null && clickedCrumb.ID == 0)
                     {
-                        if (myParentWindow != null)
+                        if (ParentView != null)
                         {
                             // When the current view is the app list itself it stays visible, since
                             // returning home shows that list.
-                            if (!myParentWindow.GetType().Equals(typeof(ucAppList)))
+                            if (!ParentView.GetType().Equals(typeof(ucAppList)))
                             {
-                                ((UserControl)myParentWindow).Visibility = Visibility.Collapsed;
+                                ((UserControl)ParentView).Visibility = Visibility.Collapsed;
                                 // Clearing the reference means a later click does not collapse the
                                 // same view again.
-                                myParentWindow = null;
+                                ParentView = null;
                             }
                         }
                         AppEnvironment.GetMainWindow.txtSearch.Focus();
@@ -70,10 +70,10 @@ namespace Canvas.UserControls
                     }
                     else
                     {
-                        if (myParentWindow != null)
+                        if (ParentView != null)
                         {
-                            ((UserControl)myParentWindow).Visibility = Visibility.Collapsed;
-                            myParentWindow = null;
+                            ((UserControl)ParentView).Visibility = Visibility.Collapsed;
+                            ParentView = null;
                         }
                         AppEnvironment.GetMainWindow.ucAppList.RefreshFolderView();
                     }
@@ -93,22 +93,22 @@ namespace Canvas.UserControls
             {
                 if (listOfBreadCrumbs != null && listOfBreadCrumbs.Count > 1)
                 {
-                    BreadCrumbModel obj = ((sender as FrameworkElement).DataContext as BreadCrumbModel);
-                    if (!obj.IsLastItem)
+                    BreadCrumbModel clickedCrumb = ((sender as FrameworkElement).DataContext as BreadCrumbModel);
+                    if (!clickedCrumb.IsLastItem)
                     {
-                        if (obj != null && obj.ID == 0)
+                        if (clickedCrumb != null && clickedCrumb.ID == 0)
                         {
-                            if (myParentWindow != null)
-                                ((UserControl)myParentWindow).Visibility = Visibility.Collapsed;
+                            if (ParentView != null)
+                                ((UserControl)ParentView).Visibility = Visibility.Collapsed;
                             AppEnvironment.GetMainWindow.ucAppList.BackToMainWindow();
-                            myParentWindow = null;
+                            ParentView = null;
                             return;
                         }
                         else
                         {
-                            if (myParentWindow != null)
-                                ((UserControl)myParentWindow).Visibility = Visibility.Collapsed;
-                            myParentWindow = null;
+                            if (ParentView != null)
+                                ((UserControl)ParentView).Visibility = Visibility.Collapsed;
+                            ParentView = null;
                             AppEnvironment.GetMainWindow.ucAppList.RefreshFolderView();
                             return;
                         }

@@ -12,7 +12,7 @@ namespace Canvas.UserControls
 {
     public partial class ucTOCSideBar : UserControl
     {
-        public ObservableCollection<VMSheet> SheelList { get; set; }
+        public ObservableCollection<VMSheet> SheetList { get; set; }
         public int SelectedSheetIndex { get; set; }
         public event EventHandler SelectedSheetChanged;
         public ucTOCSideBar()
@@ -31,17 +31,17 @@ namespace Canvas.UserControls
         private void lstTOC_PreviewMouseLeftButtonUp(object sender, System.Windows.Input.MouseButtonEventArgs e)
         {
             object ctrl = e.OriginalSource;
-            if (ctrl != null && IsScrollBarClicked(ctrl) && AppEnvironment.GetMainWindow.IsTOCScreenOpen())
+            if (ctrl != null && IsOutsideScrollBar(ctrl) && AppEnvironment.GetMainWindow.IsTOCScreenOpen())
             {
                 AppEnvironment.GetMainWindow.SetScreenForTOCOpen(false);
             }
 
         }
 
-        private bool IsScrollBarClicked(object obj)
+        private bool IsOutsideScrollBar(object clickTarget)
         {
-            return (obj.GetType() != typeof(System.Windows.Controls.Primitives.Thumb) &&
-                obj.GetType() != typeof(System.Windows.Controls.Primitives.RepeatButton));
+            return (clickTarget.GetType() != typeof(System.Windows.Controls.Primitives.Thumb) &&
+                clickTarget.GetType() != typeof(System.Windows.Controls.Primitives.RepeatButton));
 
         }
 
@@ -61,14 +61,14 @@ namespace Canvas.UserControls
         }
 
         /// <summary>
-        /// Selection falls back to index 0 when curentSheet is not in the list. The list must not
+        /// Selection falls back to index 0 when currentSheet is not in the list. The list must not
         /// be empty, since the last line indexes it.
         /// </summary>
-        public void UpdateList(ObservableCollection<VMSheet> list, VMSheet curentSheet)
+        public void UpdateList(ObservableCollection<VMSheet> list, VMSheet currentSheet)
         {
-            SheelList = list;
-            lstTOC.ItemsSource = SheelList;
-            lstTOC.DataContext = SheelList;
+            SheetList = list;
+            lstTOC.ItemsSource = SheetList;
+            lstTOC.DataContext = SheetList;
             
             SelectedSheetIndex = 0;
             lstTOC.SelectedIndex = 0;
@@ -78,7 +78,7 @@ namespace Canvas.UserControls
             foreach (VMSheet sheet in list)
             {
                 counter++;
-                if (sheet == curentSheet)
+                if (sheet == currentSheet)
                 {
                     SelectedSheetIndex = counter;
                     lstTOC.SelectedIndex = counter;
@@ -96,9 +96,9 @@ namespace Canvas.UserControls
         {
             if (SelectedSheetIndex >= 0)
             {
-                for (int index = SelectedSheetIndex; index < SheelList.Count; index++)
+                for (int index = SelectedSheetIndex; index < SheetList.Count; index++)
                 {
-                    var item = SheelList[index];
+                    var item = SheetList[index];
                     item.IsConditionMet = FormUtility.IsConditionsMet(item.ConditionList, null);
                 }
             }
@@ -116,17 +116,17 @@ namespace Canvas.UserControls
         internal void ResetSheetSelection()
         {
             // -1 means no selection, which makes ValidateSheetConditions and ValidateCurrentSheet
-            // do nothing. SheelList must not be empty here.
+            // do nothing. SheetList must not be empty here.
             SelectedSheetIndex = -1;
             lstTOC.SelectedIndex = -1;
-            lstTOC.ScrollIntoView(SheelList[0]);
+            lstTOC.ScrollIntoView(SheetList[0]);
         }
 
         internal void ValidateCurrentSheet(VMForm form)
         {
-            if (SelectedSheetIndex >= 0 && SheelList.Count > SelectedSheetIndex)
+            if (SelectedSheetIndex >= 0 && SheetList.Count > SelectedSheetIndex)
             {
-                VMSheet curSheet = SheelList[SelectedSheetIndex];
+                VMSheet curSheet = SheetList[SelectedSheetIndex];
                 string msgs = FormUtility.ValidateSheet(curSheet, form,true);
                 if (msgs.Length > 0)
                 {
@@ -141,13 +141,13 @@ namespace Canvas.UserControls
         /// </summary>
         public void UpdateSelectedSheet(long sheetID)
         {
-            for (int i = 0; i < SheelList.Count; i++)
+            for (int i = 0; i < SheetList.Count; i++)
             {
-                if (SheelList[i].SheetID == sheetID)
+                if (SheetList[i].SheetID == sheetID)
                 {
                     SelectedSheetIndex = i;
                     lstTOC.SelectedIndex = i;
-                    lstTOC.ScrollIntoView(SheelList[i]);
+                    lstTOC.ScrollIntoView(SheetList[i]);
                 }
             }
         }

@@ -200,13 +200,13 @@ namespace Canvas.UserControls
                             Folders folder = allFolders.FirstOrDefault(x => x.Folder.FolderID == 0);
                             if (folder == null)
                             {
-                                Folders temp = new Folders();
-                                temp.Folder = new VMFolders();
-                                temp.Folder.FolderID = 0;
-                                temp.Folder.FolderName = "Other Forms";
+                                Folders otherFormsFolder = new Folders();
+                                otherFormsFolder.Folder = new VMFolders();
+                                otherFormsFolder.Folder.FolderID = 0;
+                                otherFormsFolder.Folder.FolderName = "Other Forms";
                                 if (allFolders != null && allFolders.Count > 0)
                                 {
-                                    allFolders.Add(temp);
+                                    allFolders.Add(otherFormsFolder);
                                 }
                             }
 
@@ -280,8 +280,8 @@ namespace Canvas.UserControls
                 // Convert.ToInt64 throw.
                 if (!string.IsNullOrEmpty(ViewModel.VMSubmissionHistory.AppID))
                 {
-                    var nameIDs = ViewModel.VMSubmissionHistory.AppID.Split(',');
-                    foreach (var item in nameIDs)
+                    var appIDs = ViewModel.VMSubmissionHistory.AppID.Split(',');
+                    foreach (var item in appIDs)
                     {
                         // The assignment inside FirstOrDefault is the side effect that ticks the
                         // matching apps. It stops at the first app with that ID in each folder.

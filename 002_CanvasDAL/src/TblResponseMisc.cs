@@ -57,10 +57,10 @@ namespace CanvasDAL
         /// <summary>
         /// This method is used to save the misc data into the sqlite database.
         /// </summary>
-        /// <param name="DateKey">Key column for the data, if applicable</param>
-        /// <param name="DateTypeID">The type of data being stored, from tbl_DataType</param>
+        /// <param name="DataKey">Key column for the data, if applicable</param>
+        /// <param name="DataTypeID">The type of data being stored, from tbl_DataType</param>
         /// <param name="Data">The data being stored</param>
-        public static int Save(string DateKey, int DateTypeID, string Data)
+        public static int Save(string DataKey, int DataTypeID, string Data)
         {
             var status = -1;
             SQLiteConnection conn = CanvasDCDatabase.GetConnection();
@@ -70,8 +70,8 @@ namespace CanvasDAL
                 // duplicated.
                 cmd.CommandText = "INSERT OR REPLACE INTO ResponseMisc(MiscID, MiscTypeID,MiscResponseText) VALUES (@MiscID, @MiscTypeID,@MiscResponseText)";
                 cmd.Prepare();
-                cmd.Parameters.AddWithValue("@MiscID", DateKey);
-                cmd.Parameters.AddWithValue("@MiscTypeID", DateTypeID);
+                cmd.Parameters.AddWithValue("@MiscID", DataKey);
+                cmd.Parameters.AddWithValue("@MiscTypeID", DataTypeID);
                 cmd.Parameters.AddWithValue("@MiscResponseText", Data);
                 try
                 {
@@ -120,7 +120,7 @@ namespace CanvasDAL
         /// <summary>
         /// Removes the single entry for this key and type and returns the count deleted.
         /// </summary>
-        public static int Delete(string DataKey, int DateTypeID)
+        public static int Delete(string DataKey, int DataTypeID)
         {
             var status = -1;
             SQLiteConnection conn = CanvasDCDatabase.GetConnection();
@@ -128,7 +128,7 @@ namespace CanvasDAL
             {
                 cmd.CommandText = "DELETE FROM ResponseMisc WHERE MiscID = @MiscID and MiscTypeID = @MiscTypeID";
                 cmd.Prepare();
-                cmd.Parameters.AddWithValue("@MiscTypeID", DateTypeID);
+                cmd.Parameters.AddWithValue("@MiscTypeID", DataTypeID);
                 cmd.Parameters.AddWithValue("@MiscID", DataKey);
                 try
                 {

@@ -23,7 +23,7 @@ namespace CanvasDAL
             DataTable table = new DataTable();
             try
             {
-                SQLiteConnection connectionString = CanvasDCDatabase.GetConnection();
+                SQLiteConnection conn = CanvasDCDatabase.GetConnection();
                 string SQLQuery = "SELECT * FROM WorkFlow WHERE FlowID  = @FlowID";
                 // Null is the only value that widens the query. A FlowID of 0 still filters and
                 // returns only rows with FlowID 0.
@@ -32,7 +32,7 @@ namespace CanvasDAL
                     SQLQuery = "SELECT * FROM WorkFlow";
                 }
 
-                using (SQLiteCommand cmd = new SQLiteCommand(SQLQuery, connectionString))
+                using (SQLiteCommand cmd = new SQLiteCommand(SQLQuery, conn))
                 {
                     // The parameter is always added. When FlowID is null, the query has no
                     // placeholder and this value is ignored.
@@ -90,8 +90,8 @@ namespace CanvasDAL
         public static int UpdateWorkFlow(long FlowID, long FlowFormID)
         {
             int rowsupdated = -1;
-            SQLiteConnection connectionString = CanvasDCDatabase.GetConnection();
-            using (SQLiteCommand cmd = new SQLiteCommand(connectionString))
+            SQLiteConnection conn = CanvasDCDatabase.GetConnection();
+            using (SQLiteCommand cmd = new SQLiteCommand(conn))
             {
                 cmd.CommandText = "UPDATE WorkFlow SET FlowFormID = @FlowFormID WHERE FlowID = @FlowID";
                 cmd.Prepare();
@@ -115,8 +115,8 @@ namespace CanvasDAL
         public static int DeleteWorkFlow(long FlowID)
         {
             int rowsupdated = -1;
-            SQLiteConnection connectionString = CanvasDCDatabase.GetConnection();
-            using (SQLiteCommand cmd = new SQLiteCommand(connectionString))
+            SQLiteConnection conn = CanvasDCDatabase.GetConnection();
+            using (SQLiteCommand cmd = new SQLiteCommand(conn))
             {
                 cmd.CommandText = "DELETE FROM WorkFlow WHERE FlowID = @FlowID";
                 cmd.Prepare();
@@ -140,8 +140,8 @@ namespace CanvasDAL
         public static int DeleteAll()
         {
             int rowsupdated = -1;
-            SQLiteConnection connectionString = CanvasDCDatabase.GetConnection();
-            using (SQLiteCommand cmd = new SQLiteCommand(connectionString))
+            SQLiteConnection conn = CanvasDCDatabase.GetConnection();
+            using (SQLiteCommand cmd = new SQLiteCommand(conn))
             {
                 cmd.CommandText = "DELETE FROM WorkFlow";
                 cmd.Prepare();
@@ -162,8 +162,8 @@ namespace CanvasDAL
         public static DataTable FetchWorkFlowByFormID(long formID)
         {
             DataTable table = new DataTable();
-            SQLiteConnection connectionString = CanvasDCDatabase.GetConnection();
-            using (SQLiteCommand cmd = new SQLiteCommand(connectionString))
+            SQLiteConnection conn = CanvasDCDatabase.GetConnection();
+            using (SQLiteCommand cmd = new SQLiteCommand(conn))
             {
                 cmd.CommandText = "SELECT * FROM WORKFLOW WHERE FLOWFORMID=@FORMID";
                 cmd.Prepare();

@@ -17,7 +17,7 @@ namespace CanvasDAL
             DataTable table = new DataTable();
             try
             {
-                SQLiteConnection connectionString = CanvasDCDatabase.GetConnection();
+                SQLiteConnection conn = CanvasDCDatabase.GetConnection();
                 string SQLQuery = "SELECT * FROM WorkFlowHandOff WHERE HandOffID = @HandOffID";
                 // Unlike the workflow and e-mail lookups, this uses a range test and not null.
                 // Negative IDs therefore also mean "all".
@@ -26,7 +26,7 @@ namespace CanvasDAL
                     SQLQuery = "SELECT * FROM WorkFlowHandOff";
                 }
 
-                using (SQLiteCommand cmd = new SQLiteCommand(SQLQuery, connectionString))
+                using (SQLiteCommand cmd = new SQLiteCommand(SQLQuery, conn))
                 {
                     // Always added. When the query has no placeholder, the value is ignored.
                     cmd.Parameters.AddWithValue("@HandOffID", HandOffID);
@@ -90,8 +90,8 @@ namespace CanvasDAL
         public static int UpdateWorkFlowHandOff(long HandOffFlowID, string HandOffStateName)
         {
             int rowsupdated = -1;
-            SQLiteConnection connectionString = CanvasDCDatabase.GetConnection();
-            using (SQLiteCommand cmd = new SQLiteCommand(connectionString))
+            SQLiteConnection conn = CanvasDCDatabase.GetConnection();
+            using (SQLiteCommand cmd = new SQLiteCommand(conn))
             {
                 cmd.CommandText = "UPDATE WorkFlowHandOff SET HandOffStateName = @HandOffStateName WHERE HandOffFlowID = @HandOffFlowID";
                 cmd.Prepare();
@@ -115,8 +115,8 @@ namespace CanvasDAL
         public static int DeleteWorkFlowHandOff(long HandOffFlowID)
         {
             int rowsupdated = -1;
-            SQLiteConnection connectionString = CanvasDCDatabase.GetConnection();
-            using (SQLiteCommand cmd = new SQLiteCommand(connectionString))
+            SQLiteConnection conn = CanvasDCDatabase.GetConnection();
+            using (SQLiteCommand cmd = new SQLiteCommand(conn))
             {
                 cmd.CommandText = "DELETE FROM WorkFlowHandOff WHERE HandOffFlowID = @HandOffFlowID";
                 cmd.Prepare();
@@ -142,8 +142,8 @@ namespace CanvasDAL
         public static DataTable FetchWorkFlowHandoffByWorkFlowID(long workFlowID)
         {
             DataTable table = new DataTable();
-            SQLiteConnection connectionString = CanvasDCDatabase.GetConnection();
-            using (SQLiteCommand cmd = new SQLiteCommand(connectionString))
+            SQLiteConnection conn = CanvasDCDatabase.GetConnection();
+            using (SQLiteCommand cmd = new SQLiteCommand(conn))
             {
                 cmd.CommandText = "SELECT * FROM WORKFLOWHANDOFF WHERE HANDOFFFLOWID=@WorkFlowID";
                 cmd.Prepare();

@@ -20,14 +20,14 @@ namespace CanvasDAL
             DataTable table = new DataTable();
             try
             {
-                SQLiteConnection connectionString = CanvasDCDatabase.GetConnection();
+                SQLiteConnection conn = CanvasDCDatabase.GetConnection();
                 string SQLQuery = "SELECT * FROM WorkFlowHandOffEmail WHERE EmailHandOffID = @EmailHandOffID";
                 if (EmailHandOffID == null)
                 {
                     SQLQuery = "SELECT * FROM WorkFlowHandOffEmail";
                 }
 
-                using (SQLiteCommand cmd = new SQLiteCommand(SQLQuery, connectionString))
+                using (SQLiteCommand cmd = new SQLiteCommand(SQLQuery, conn))
                 {
                     // Always added. With the unfiltered query, the value is ignored.
                     cmd.Parameters.AddWithValue("@EmailHandOffID", EmailHandOffID);
@@ -83,8 +83,8 @@ namespace CanvasDAL
         public static int UpdateWorkFlowHandOffEmail(long EmailHandOffID, long EmailUserID)
         {
             int rowsupdated = -1;
-            SQLiteConnection connectionString = CanvasDCDatabase.GetConnection();
-            using (SQLiteCommand cmd = new SQLiteCommand(connectionString))
+            SQLiteConnection conn = CanvasDCDatabase.GetConnection();
+            using (SQLiteCommand cmd = new SQLiteCommand(conn))
             {
                 cmd.CommandText = "UPDATE WorkFlowHandOffEmail SET EmailUserID = @EmailUserID WHERE EmailHandOffID = @EmailHandOffID";
                 cmd.Prepare();
@@ -107,8 +107,8 @@ namespace CanvasDAL
         public static int DeleteWorkFlowHandOffEmail(long flowID = 0)
         {
             int rowsupdated = -1;
-            SQLiteConnection connectionString = CanvasDCDatabase.GetConnection();
-            using (SQLiteCommand cmd = new SQLiteCommand(connectionString))
+            SQLiteConnection conn = CanvasDCDatabase.GetConnection();
+            using (SQLiteCommand cmd = new SQLiteCommand(conn))
             {
                 if (flowID > 0)
                 {
@@ -142,8 +142,8 @@ namespace CanvasDAL
         public static DataTable FetchWorkFlowHandoffEmailsByHandoffID(long handoffID)
         {
             DataTable table = new DataTable();
-            SQLiteConnection connectionString = CanvasDCDatabase.GetConnection();
-            using (SQLiteCommand cmd = new SQLiteCommand(connectionString))
+            SQLiteConnection conn = CanvasDCDatabase.GetConnection();
+            using (SQLiteCommand cmd = new SQLiteCommand(conn))
             {
                 cmd.CommandText = "SELECT * FROM WorkFlowHandoffEmail WHERE EmailHandoffID=@HandoffFlowID";
                 cmd.Prepare();

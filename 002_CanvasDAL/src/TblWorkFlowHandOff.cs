@@ -47,12 +47,12 @@ namespace CanvasDAL
 
         #region BUpdate,Save
         /// <summary>
-        /// Watch the mapping here. The HandOffFlowID argument fills the HandOffID column, and
-        /// workflowID fills the HandOffFlowID column. handOffSheetName is stored as
+        /// Watch the mapping here. The handOffID argument fills the HandOffID column, and
+        /// workflowID fills the HandOffFlowID column. handOffStateName is stored as
         /// HandOffStateName. canEdit and canReject are stored as the integers given. When no e-mail
         /// entry is passed, HandOffEmailEntryID is stored as 0.
         /// </summary>
-        public static int SaveWorkFlowHandOff(long HandOffFlowID, long workflowID, long sheetID, long handOffStartSheetID, string handOffSheetName, int canEdit, int canReject, long handOffEmailEntryID = 0)
+        public static int SaveWorkFlowHandOff(long handOffID, long workflowID, long sheetID, long handOffStartSheetID, string handOffStateName, int canEdit, int canReject, long handOffEmailEntryID = 0)
         {
             int rowsupdated = -1;
 
@@ -62,11 +62,11 @@ namespace CanvasDAL
                 // match an AddWithValue name below.
                 cmd.CommandText = "INSERT INTO WorkFlowHandOff(HandOffID,HandOffFlowID,HandOffSheetID,HandOffStartSheetID,HandOffStateName,HandOffCanEdit,HandOffCanReject,HandOffEmailEntryID) VALUES (@HandOffFlowID,@workflowID,@sheetID,@handOffStartSheetID,@handOffSheetName,@canEdit,@canReject,@handOffEmailEntryID)";
                 cmd.Prepare();
-                cmd.Parameters.AddWithValue("@HandOffFlowID", HandOffFlowID);
+                cmd.Parameters.AddWithValue("@HandOffFlowID", handOffID);
                 cmd.Parameters.AddWithValue("@workflowID", workflowID);
                 cmd.Parameters.AddWithValue("@sheetID", sheetID);
                 cmd.Parameters.AddWithValue("@handOffStartSheetID", handOffStartSheetID);
-                cmd.Parameters.AddWithValue("@handOffSheetName", handOffSheetName);
+                cmd.Parameters.AddWithValue("@handOffSheetName", handOffStateName);
                 cmd.Parameters.AddWithValue("@canEdit", canEdit);
                 cmd.Parameters.AddWithValue("@canReject", canReject);
                 cmd.Parameters.AddWithValue("@handOffEmailEntryID", handOffEmailEntryID);

@@ -206,9 +206,9 @@ namespace CanvasDAL
         /// <summary>
         /// Method to save  a Dictionary Collection non String values i.e., Bool, Long, Double etc
         /// </summary>
-        /// <param name="htUser">Adding a new user using the dictionary
+        /// <param name="settings">Adding a new user using the dictionary
         /// collection as well</param>
-        public static int SaveSettings(Hashtable htUser)
+        public static int SaveSettings(Hashtable settings)
         {
             // Always returns -1; success is signalled only by the absence of an exception.
             var status = -1;
@@ -221,7 +221,7 @@ namespace CanvasDAL
                     // at all.
                     using (SQLiteTransaction objTxn = conn.BeginTransaction())
                     {
-                        foreach (DictionaryEntry de in htUser)
+                        foreach (DictionaryEntry de in settings)
                         {
                             cmd.CommandText = "INSERT OR REPLACE INTO Settings" +
                                                 "(SettingKey,SettingValue)" +

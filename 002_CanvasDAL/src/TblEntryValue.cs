@@ -17,8 +17,8 @@ namespace CanvasDAL
         /// <summary>
         /// Fetch 
         /// </summary>
-        /// <param name="EntryValueId">EntryValueId</param>
-        public static DataTable FetchEntryValues(long? EntryValueId)
+        /// <param name="ValueEntryID">ValueEntryID</param>
+        public static DataTable FetchEntryValues(long? ValueEntryID)
         {
             DataTable dbDataTableObj = new DataTable(); // create an object of type DataTable/
             try
@@ -26,7 +26,7 @@ namespace CanvasDAL
                 SQLiteConnection conn = CanvasDCDatabase.GetConnection();
                 
                 string commandText = "SELECT * FROM EntryValue WHERE ValueEntryId = @EntryValueId";
-                if (!EntryValueId.HasValue)
+                if (!ValueEntryID.HasValue)
                 {
                     commandText = "SELECT * FROM EntryValue";
                 }
@@ -35,9 +35,9 @@ namespace CanvasDAL
                 {
                     // The parameter is bound only when the filtered query is in use, so the two
                     // checks on HasValue must stay in step.
-                    if (EntryValueId.HasValue)
+                    if (ValueEntryID.HasValue)
                     {
-                        cmd.Parameters.AddWithValue("@EntryValueId", EntryValueId.Value);
+                        cmd.Parameters.AddWithValue("@EntryValueId", ValueEntryID.Value);
                     }
                     using (SQLiteDataReader reader = cmd.ExecuteReader())
                     {

@@ -65,8 +65,8 @@ namespace CanvasDAL
 				//create sql query after validating parms entered
 				
 				int paramcount = (RefListColNames.Count > 25) ? 25 : RefListColNames.Count;
-				List<String> paramNames = new List<string>();
-				List<String> varNames = new List<string>();
+				List<String> columnNames = new List<string>();
+				List<String> placeholderNames = new List<string>();
 				
 
 				command.Parameters.AddWithValue("@RefListID", RefListID);
@@ -80,8 +80,8 @@ namespace CanvasDAL
 				// name columns are left without values in the new row.
 				for (int i = 1; i <= paramcount; i++)
 				{
-					paramNames.Add(",RefListColName" + i);
-					varNames.Add(",@RefListColName" + i);
+					columnNames.Add(",RefListColName" + i);
+					placeholderNames.Add(",@RefListColName" + i);
 					
 					command.Parameters.AddWithValue("@RefListColName" + i, RefListColNames[i-1].Trim());
 				}
@@ -90,7 +90,7 @@ namespace CanvasDAL
 				// many names there are (none for an empty list). Only generated names go into the
 				// text; the values stay as parameters.
 				command.CommandText = string.Format("INSERT OR REPLACE INTO ReferenceList(RefListID,RefListVersion,RefListColumns,RefListName{0}) VALUES (@RefListID,@RefListVersion,@RefListColumns,@RefListName{1})",
-							string.Concat(paramNames), string.Concat(varNames));
+							string.Concat(columnNames), string.Concat(placeholderNames));
 
 				command.Prepare();
                 

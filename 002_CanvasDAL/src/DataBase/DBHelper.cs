@@ -332,10 +332,10 @@ namespace CanvasDAL.DataBase
                             // item.
                             if (!IsTableExist("ResponseDataExtra"))
                             {
-                                string sqlString2 = @"CREATE TABLE ResponseDataExtra (RespDataExtraRespDataID VARCHAR NOT NULL, " +
+                                string sqlString = @"CREATE TABLE ResponseDataExtra (RespDataExtraRespDataID VARCHAR NOT NULL, " +
                                     "RespDataExtraIndex INTEGER NOT NULL, RespDataExtraType VARCHAR NOT NULL, RespDataExtraStatus VARCHAR NOT NULL, " +
                                       "RespDataExtraContentGUID VARCHAR, RespDataExtraResponseGUID VARCHAR NOT NULL);";
-                                    bResult = ExecuteSQL(sqlString2);
+                                    bResult = ExecuteSQL(sqlString);
                                 if (!bResult)
                                 {
                                     trans.Rollback(); return bResult;

@@ -750,21 +750,21 @@ namespace CanvasDAL
                         }
                     }
                     SQLiteConnection conn = CanvasDCDatabase.GetConnection();
-                    string sq;
+                    string selectSql;
 
                     // The SELECT and DELETE use the same id list. Both lean on the empty-list
                     // branch when no ids are given.
                     if (responseDispatchIDs.Count > 0)
                     {
-                        sq = "SELECT RESPONSENAME, ResponseFormID, ResponseDispatchID FROM RESPONSE WHERE ResponseDispatchID IN (" + parameterDispatchIdString + ")";
+                        selectSql = "SELECT RESPONSENAME, ResponseFormID, ResponseDispatchID FROM RESPONSE WHERE ResponseDispatchID IN (" + parameterDispatchIdString + ")";
                     }
                     else
                     {
-                        sq = "SELECT ResponseFormID, ResponseDispatchID FROM RESPONSE WHERE ResponseDispatchID!=0";
+                        selectSql = "SELECT ResponseFormID, ResponseDispatchID FROM RESPONSE WHERE ResponseDispatchID!=0";
                     }
                     // The rows are read before the delete, so the caller gets the responses that
                     // are about to be removed.
-                    using (SQLiteCommand cmd = new SQLiteCommand(sq, conn))
+                    using (SQLiteCommand cmd = new SQLiteCommand(selectSql, conn))
                     {
                         using (SQLiteDataReader reader = cmd.ExecuteReader())
                         {

@@ -17,7 +17,7 @@ namespace CanvasDAL
             DataTable table = new DataTable();
             try
             {
-                SQLiteConnection connectionString = CanvasDCDatabase.GetConnection();
+                SQLiteConnection conn = CanvasDCDatabase.GetConnection();
                 string SQLQuery = "SELECT * FROM WorkFlowHandOff WHERE HandOffID = @HandOffID";
                 // Unlike the workflow and e-mail lookups, this uses a range test and not null.
                 // Negative IDs therefore also mean "all".
@@ -26,7 +26,7 @@ namespace CanvasDAL
                     SQLQuery = "SELECT * FROM WorkFlowHandOff";
                 }
 
-                using (SQLiteCommand cmd = new SQLiteCommand(SQLQuery, connectionString))
+                using (SQLiteCommand cmd = new SQLiteCommand(SQLQuery, conn))
                 {
                     // Always added. When the query has no placeholder, the value is ignored.
                     cmd.Parameters.AddWithValue("@HandOffID", HandOffID);
@@ -47,12 +47,12 @@ namespace CanvasDAL
 
         #region BUpdate,Save
         /// <summary>
-        /// Watch the mapping here. The HandOffFlowID argument fills the HandOffID column, and
-        /// workflowID fills the HandOffFlowID column. handOffSheetName is stored as
+        /// Watch the mapping here. The handOffID argument fills the HandOffID column, and
+        /// workflowID fills the HandOffFlowID column. handOffStateName is stored as
         /// HandOffStateName. canEdit and canReject are stored as the integers given. When no e-mail
         /// entry is passed, HandOffEmailEntryID is stored as 0.
         /// </summary>
-        public static int SaveWorkFlowHandOff(long HandOffFlowID, long workflowID, long sheetID, long handOffStartSheetID, string handOffSheetName, int canEdit, int canReject, long handOffEmailEntryID = 0)
+        public static int SaveWorkFlowHandOff(long handOffID, long workflowID, long sheetID, long handOffStartSheetID, string handOffStateName, int canEdit, int canReject, long handOffEmailEntryID = 0)
         {
             int rowsupdated = -1;
 
@@ -62,11 +62,11 @@ namespace CanvasDAL
                 // match an AddWithValue name below.
                 cmd.CommandText = "INSERT INTO WorkFlowHandOff(HandOffID,HandOffFlowID,HandOffSheetID,HandOffStartSheetID,HandOffStateName,HandOffCanEdit,HandOffCanReject,HandOffEmailEntryID) VALUES (@HandOffFlowID,@workflowID,@sheetID,@handOffStartSheetID,@handOffSheetName,@canEdit,@canReject,@handOffEmailEntryID)";
                 cmd.Prepare();
-                cmd.Parameters.AddWithValue("@HandOffFlowID", HandOffFlowID);
+                cmd.Parameters.AddWithValue("@HandOffFlowID", handOffID);
                 cmd.Parameters.AddWithValue("@workflowID", workflowID);
                 cmd.Parameters.AddWithValue("@sheetID", sheetID);
                 cmd.Parameters.AddWithValue("@handOffStartSheetID", handOffStartSheetID);
-                cmd.Parameters.AddWithValue("@handOffSheetName", handOffSheetName);
+                cmd.Parameters.AddWithValue("@handOffSheetName", handOffStateName);
                 cmd.Parameters.AddWithValue("@canEdit", canEdit);
                 cmd.Parameters.AddWithValue("@canReject", canReject);
                 cmd.Parameters.AddWithValue("@handOffEmailEntryID", handOffEmailEntryID);
@@ -90,8 +90,8 @@ namespace CanvasDAL
         public static int UpdateWorkFlowHandOff(long HandOffFlowID, string HandOffStateName)
         {
             int rowsupdated = -1;
-            SQLiteConnection connectionString = CanvasDCDatabase.GetConnection();
-            using (SQLiteCommand cmd = new SQLiteCommand(connectionString))
+            SQLiteConnection conn = CanvasDCDatabase.GetConnection();
+            using (SQLiteCommand cmd = new SQLiteCommand(conn))
             {
                 cmd.CommandText = "UPDATE WorkFlowHandOff SET HandOffStateName = @HandOffStateName WHERE HandOffFlowID = @HandOffFlowID";
                 cmd.Prepare();
@@ -115,8 +115,8 @@ namespace CanvasDAL
         public static int DeleteWorkFlowHandOff(long HandOffFlowID)
         {
             int rowsupdated = -1;
-            SQLiteConnection connectionString = CanvasDCDatabase.GetConnection();
-            using (SQLiteCommand cmd = new SQLiteCommand(connectionString))
+            SQLiteConnection conn = CanvasDCDatabase.GetConnection();
+            using (SQLiteCommand cmd = new SQLiteCommand(conn))
             {
                 cmd.CommandText = "DELETE FROM WorkFlowHandOff WHERE HandOffFlowID = @HandOffFlowID";
                 cmd.Prepare();
@@ -142,8 +142,8 @@ namespace CanvasDAL
         public static DataTable FetchWorkFlowHandoffByWorkFlowID(long workFlowID)
         {
             DataTable table = new DataTable();
-            SQLiteConnection connectionString = CanvasDCDatabase.GetConnection();
-            using (SQLiteCommand cmd = new SQLiteCommand(connectionString))
+            SQLiteConnection conn = CanvasDCDatabase.GetConnection();
+            using (SQLiteCommand cmd = new SQLiteCommand(conn))
             {
                 cmd.CommandText = "SELECT * FROM WORKFLOWHANDOFF WHERE HANDOFFFLOWID=@WorkFlowID";
                 cmd.Prepare();

@@ -178,7 +178,7 @@ namespace Canvas.CommonLibrary
         public static bool SaveResponse(VMForm form, List<CanvasFieldBase> ControlList, ResponseViewModel CurrentResponse, Canvas.BusinessLayer.Model.ResponseDataViewModel keyResponse)
         {
             Logging.LogMessage("ucCanvasAppViewer", "GetNextSheet", "Save start", Common.ApplicationEnums.LOG_LEVEL.DEBUG);
-            bool lbool = true;
+            bool isSaved = true;
             try
             {
                 //save response
@@ -199,12 +199,12 @@ namespace Canvas.CommonLibrary
                     }
                     // Only a return of 1 counts as success; section/sheet progress and recall
                     // values update only then.
-                    lbool = Canvas.BusinessLayer.Model.ResponseDataViewModel.SaveResponses(responses) == 1;
-                    if (lbool)
+                    isSaved = Canvas.BusinessLayer.Model.ResponseDataViewModel.SaveResponses(responses) == 1;
+                    if (isSaved)
                     {
                         CurrentResponse.UpdateSectionAndSheet();
                     }
-                    if (lbool)
+                    if (isSaved)
                     {
                         // The inner ForEach already covers every control, so recall values are
                         // saved once for each control in the list.
@@ -217,10 +217,10 @@ namespace Canvas.CommonLibrary
             }
             catch (Exception)
             {
-                lbool = false;
+                isSaved = false;
             }
             Logging.LogMessage("ucCanvasAppViewer", "GetNextSheet", "Save end", Common.ApplicationEnums.LOG_LEVEL.DEBUG);
-            return lbool;
+            return isSaved;
         }
 
         /// <summary>
@@ -231,7 +231,7 @@ namespace Canvas.CommonLibrary
         /// <returns>bool</returns>
         public static bool SaveResponse(VMForm CompletedForm, ResponseViewModel currentResponse)
         {
-            bool lbool = true;
+            bool isSaved = true;
             try
             {
                 //add email to client
@@ -247,16 +247,16 @@ namespace Canvas.CommonLibrary
 
                 // A negative Save result is failure; a closed submission type sets the fourth Save
                 // flag.
-                lbool = currentResponse.Save(true, true, true, AppEnvironment.SubmissionType == Common.ApplicationEnums.SubmissionTypes.Closed, IsSyncSubmission) < 0 ? false : true;
+                isSaved = currentResponse.Save(true, true, true, AppEnvironment.SubmissionType == Common.ApplicationEnums.SubmissionTypes.Closed, IsSyncSubmission) < 0 ? false : true;
                 // Clearing the auto-save marker shows the response has been saved explicitly.
-                if (lbool)
+                if (isSaved)
                     AppEnvironment.AutoSaved = string.Empty;
             }
             catch (Exception)
             {
-                lbool = false;
+                isSaved = false;
             }
-            return lbool;
+            return isSaved;
         }
 
         /// <summary>

@@ -396,8 +396,6 @@ namespace Canvas.CommonLibrary
             try
             {
                 ucSync.SyncRequests = new ArrayList();
-                bool isSync = true;
-                AppFunctions.Sync funcSync = new AppFunctions.Sync();
                 ucSync.SyncRequests.Add(AppFunctions.Sync.CreateReq(REQUEST_TYPE.SUBMISSION, null));
                 // The photo content follows its submission, as in the full sync.
                 ucSync.SyncRequests.Add(AppFunctions.Sync.CreateReq(REQUEST_TYPE.UPLOAD_CONTENT, null));
@@ -419,8 +417,7 @@ namespace Canvas.CommonLibrary
                     ucSync.SyncRequests.Add(AppFunctions.Sync.CreateReq(REQUEST_TYPE.USER_ROLES, null));
                     ucSync.SyncRequests.Add(AppFunctions.Sync.CreateReq(REQUEST_TYPE.UPDATE_CLIENT_INFO, null));
                 }
-                isSync = AppFunctions.Sync.SyncUploadSubmission(ucSync);
-                return isSync;
+                return AppFunctions.Sync.SyncUploadSubmission(ucSync);
             }
             catch (Exception exc)
             {
@@ -439,7 +436,6 @@ namespace Canvas.CommonLibrary
         /// </summary>
         private static CanvasFieldBase LoadControl(VMSheet sheet, Canvas.Common.ApplicationEnums.LayoutStyle sheetStyle, VMEntry itemEntry, Canvas.BusinessLayer.Model.ResponseDataViewModel parentResponseData)
         {
-            CanvasFieldBase controlCollection = null;
             string parentResponseID = parentResponseData != null ? parentResponseData.RespDataID : string.Empty;
             //fetch response for user entry
             ResponseDataViewModel response = BusinessLayer.Services.ResponseManager.CurrentResponse.GetTreeResponseForEntryID(itemEntry.ID, parentResponseID);
@@ -449,9 +445,7 @@ namespace Canvas.CommonLibrary
                 response = BusinessLayer.Services.ResponseManager.InitializeResponseData(itemEntry, parentResponseData);
             }
             bool isEditable = BusinessLayer.Services.ResponseManager.CurrentResponse.SheetEditable(sheet.SheetID);
-            controlCollection = CanvasFieldFactory.GetControl(sheetStyle, itemEntry, response, isEditable);
-
-            return controlCollection;
+            return CanvasFieldFactory.GetControl(sheetStyle, itemEntry, response, isEditable);
         }
 
         /// <summary>
@@ -516,7 +510,6 @@ namespace Canvas.CommonLibrary
 
                 ucSync.SyncRequests = new ArrayList();
 
-                AppFunctions.Sync funcSync = new AppFunctions.Sync();
                 ucSync.SyncRequests.Add(AppFunctions.Sync.CreateReq(REQUEST_TYPE.SUBMISSION, null));
                 ucSync.SyncRequests.Add(AppFunctions.Sync.CreateReq(REQUEST_TYPE.DOWNLOAD_IMAGES, null));
                 AppFunctions.Sync.SyncUploadSubmission(ucSync);

@@ -273,7 +273,7 @@ namespace Canvas.CommonLibrary
             {
                 for (int index = currentSectionIndex + 1; index < UserForm.SectionList.Count; index++)
                 {
-                    if (UserForm.SectionList[index].SecTypeID == 0)
+                    if (UserForm.SectionList[index].SecTypeID == Convert.ToInt32(SECTION_TYPE.STANDARD))
                     {
                         section = UserForm.SectionList[index];
                         break;
@@ -295,7 +295,7 @@ namespace Canvas.CommonLibrary
             {
                 for (int index = currentSectionIndex - 1; index >= 0; index--)
                 {
-                    if (UserForm.SectionList[index].SecTypeID == 0)
+                    if (UserForm.SectionList[index].SecTypeID == Convert.ToInt32(SECTION_TYPE.STANDARD))
                     {
                         section = UserForm.SectionList[index];
                         break;
@@ -481,7 +481,7 @@ namespace Canvas.CommonLibrary
             {
                 foreach (VMSection section in sections)
                 {
-                    if (section.SecTypeID == 0)
+                    if (section.SecTypeID == Convert.ToInt32(SECTION_TYPE.STANDARD))
                     {
                         foreach (VMSheet sheet in section.SheetList)
                         {

@@ -644,7 +644,7 @@ namespace Canvas.CommonLibrary
         /// </summary>
         private static bool ExistValidHandOff(VMForm form)
         {
-            bool toReturn = true;
+            bool isValid = true;
             if (ResponseManager.CurrentResponse.ResponseHandOffID != 0)
             {
                 bool exist = false;
@@ -670,8 +670,8 @@ namespace Canvas.CommonLibrary
                                 {
                                     if (vmSheet.SheetID > startSheetID)
                                     {
-                                        bool result = BusinessLayer.Services.FormUtility.IsConditionsMet(vmSheet.ConditionList, null);
-                                        if (!result)
+                                        bool isMet = BusinessLayer.Services.FormUtility.IsConditionsMet(vmSheet.ConditionList, null);
+                                        if (!isMet)
                                         {
                                             // The first sheet after the start decides the outcome;
                                             // if its conditions fail, this section is abandoned.
@@ -694,10 +694,10 @@ namespace Canvas.CommonLibrary
                 else
                 {
                     // An already-positioned response only needs the workflow to be loaded.
-                    toReturn = form.Workflow != null;
+                    isValid = form.Workflow != null;
                 }
             }
-            return toReturn;
+            return isValid;
         }
 
         

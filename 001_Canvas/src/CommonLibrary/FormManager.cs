@@ -616,7 +616,7 @@ namespace Canvas.CommonLibrary
                 // Admin edits skip the workflow checks. Otherwise a valid handoff and loaded
                 // workflow data are required, or the new response is deleted.
                 if (Helper.IsAdminEdit() || (ExistValidHandOff(form) && 
-                    (form.WorkFlowID <= 0 || form.Workflow != null || ResponseManager.CurrentResponse.WorkFlow != null) && true))
+                    (form.WorkFlowID <= 0 || form.Workflow != null || ResponseManager.CurrentResponse.WorkFlow != null)))
                 {
                     Application.Current.Dispatcher.Invoke(new Action(delegate {
                         oUCCanvasAppViewer = new ucCanvasAppViewer(form, null, 0, 0, false, 0);

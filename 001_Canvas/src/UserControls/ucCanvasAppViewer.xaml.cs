@@ -317,28 +317,28 @@ namespace Canvas.UserControls
         /// <param name="e"></param>
         void InputBox_InputFormClose(object sender, RoutedEventArgs e)
         {
-            InputBoxEventArgs eb = e as InputBoxEventArgs;
+            InputBoxEventArgs inputBoxArgs = e as InputBoxEventArgs;
             CommonLibrary.AppEnvironment.IsSubmUploadedOrCompleted = false;
-            IsResponseSaved = eb.IsSaveChanges;
-            IsCanvasWindowClosed = eb.IsClosed;
+            IsResponseSaved = inputBoxArgs.IsSaveChanges;
+            IsCanvasWindowClosed = inputBoxArgs.IsClosed;
 
-            if (eb.IsSaveChanges)
+            if (inputBoxArgs.IsSaveChanges)
             {
                 // When editing a submission, nothing more runs here: no rename, no save and no
                 // closing event.
                 if (Helper.IsEditSubmission()) return;
 
-                ResponseManager.CurrentResponse.ResponseName = eb.SubmissionName;
+                ResponseManager.CurrentResponse.ResponseName = inputBoxArgs.SubmissionName;
                 // The copy is made only when the viewer stays open.
-                SaveCurrentSubmission(!eb.IsClosed);
+                SaveCurrentSubmission(!inputBoxArgs.IsClosed);
             }
-            if (eb.IsClosed)
+            if (inputBoxArgs.IsClosed)
             {
                 AppClosingEventArga args = new AppClosingEventArga(AppClosingEvent);
-                args.IsDiscardResponse = eb.IsDiscardResponse;
+                args.IsDiscardResponse = inputBoxArgs.IsDiscardResponse;
                 this.RaiseEvent(args);
             }
-            else if (eb.IsSaveChanges && !eb.IsClosed)
+            else if (inputBoxArgs.IsSaveChanges && !inputBoxArgs.IsClosed)
             {                
                     // The list is rebuilt so it shows the saved rows.
                     if (ListControl != null && ResponseManager.CurrentResponse != null)
@@ -691,10 +691,10 @@ namespace Canvas.UserControls
         private void item_ImageDownload(object sender, RoutedEventArgs e)
         {
             CommonLibrary.AppEnvironment.GetMainWindow.IsShowProgress(true);
-            ImageDownloadEventArgs eb = e as ImageDownloadEventArgs;
-            CommonLibrary.AppEnvironment.ImageIDToDownload = eb.ImageID;
-            CommonLibrary.AppEnvironment.ImageIndexesToDownload = eb.ImageIndexes;
-            CommonLibrary.FormManager.ImageDownloadRequest(eb, item_ImageDownload);
+            ImageDownloadEventArgs downloadArgs = e as ImageDownloadEventArgs;
+            CommonLibrary.AppEnvironment.ImageIDToDownload = downloadArgs.ImageID;
+            CommonLibrary.AppEnvironment.ImageIndexesToDownload = downloadArgs.ImageIndexes;
+            CommonLibrary.FormManager.ImageDownloadRequest(downloadArgs, item_ImageDownload);
 
         }
         ResponseDataViewModel cellResponseData = null;
@@ -795,11 +795,11 @@ namespace Canvas.UserControls
             }
         }
 
-        public void SetCollumnMargins(double p, double centerMargin)
+        public void SetCollumnMargins(double sideMargin, double centerMargin)
         {
             ColumnCenterMargin.Width = new GridLength(centerMargin, GridUnitType.Star);
-            SideMarginLeft.Width = new GridLength(p, GridUnitType.Star);
-            SideMarginRight.Width = new GridLength(p, GridUnitType.Star);
+            SideMarginLeft.Width = new GridLength(sideMargin, GridUnitType.Star);
+            SideMarginRight.Width = new GridLength(sideMargin, GridUnitType.Star);
         }
         #region Update Controls
         /// <summary>

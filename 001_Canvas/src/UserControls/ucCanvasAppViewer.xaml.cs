@@ -420,7 +420,7 @@ namespace Canvas.UserControls
             }
             ucSimpleListControl listControl = new ucSimpleListControl(CommonLibrary.AppEnvironment.GetMainWindow.ActualWidth, parentResponseData, editable: editable,
                                                                vmSheet: sheet, vmSection: detailSection,
-                                                               parentWindow: (Window)CommonLibrary.AppEnvironment.GetMainWindow,
+                                                               parentWindow: CommonLibrary.AppEnvironment.GetMainWindow,
                                                                imageDownLoadAction: ImageDownloadAction);
 
 
@@ -951,7 +951,7 @@ namespace Canvas.UserControls
         {
             // The button caption serves as the submit-mode flag. It is set to "Submit" by
             // OpenSubmitScreen and by the handoff screen.
-            if (this.ucCompleteSubmission != null && ((string)tbNext.Text).Equals("Submit"))
+            if (this.ucCompleteSubmission != null && tbNext.Text.Equals("Submit"))
             {
                 // Only text still typed in the email search box is checked. An invalid address
                 // blocks submitting.

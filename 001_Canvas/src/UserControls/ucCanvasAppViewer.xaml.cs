@@ -418,13 +418,10 @@ namespace Canvas.UserControls
             {
                 detailSection = FindDetailSection(sheet.MultiSectionID);
             }
-            ucSimpleListControl listControl = new ucSimpleListControl(CommonLibrary.AppEnvironment.GetMainWindow.ActualWidth, parentResponseData, editable: editable,
+            return new ucSimpleListControl(CommonLibrary.AppEnvironment.GetMainWindow.ActualWidth, parentResponseData, editable: editable,
                                                                vmSheet: sheet, vmSection: detailSection,
                                                                parentWindow: CommonLibrary.AppEnvironment.GetMainWindow,
                                                                imageDownLoadAction: ImageDownloadAction);
-
-
-            return listControl;
         }
 
         /// <summary>

@@ -178,7 +178,7 @@ namespace Canvas.CommonLibrary
         public static bool SaveResponse(VMForm form, List<CanvasFieldBase> ControlList, ResponseViewModel CurrentResponse, Canvas.BusinessLayer.Model.ResponseDataViewModel keyResponse)
         {
             Logging.LogMessage("ucCanvasAppViewer", "GetNextSheet", "Save start", Common.ApplicationEnums.LOG_LEVEL.DEBUG);
-            bool lbool = true;
+            bool isSaved = true;
             try
             {
                 //save response
@@ -199,12 +199,12 @@ namespace Canvas.CommonLibrary
                     }
                     // Only a return of 1 counts as success; section/sheet progress and recall
                     // values update only then.
-                    lbool = Canvas.BusinessLayer.Model.ResponseDataViewModel.SaveResponses(responses) == 1;
-                    if (lbool)
+                    isSaved = Canvas.BusinessLayer.Model.ResponseDataViewModel.SaveResponses(responses) == 1;
+                    if (isSaved)
                     {
                         CurrentResponse.UpdateSectionAndSheet();
                     }
-                    if (lbool)
+                    if (isSaved)
                     {
                         // The inner ForEach already covers every control, so recall values are
                         // saved once for each control in the list.
@@ -217,10 +217,10 @@ namespace Canvas.CommonLibrary
             }
             catch (Exception)
             {
-                lbool = false;
+                isSaved = false;
             }
             Logging.LogMessage("ucCanvasAppViewer", "GetNextSheet", "Save end", Common.ApplicationEnums.LOG_LEVEL.DEBUG);
-            return lbool;
+            return isSaved;
         }
 
         /// <summary>
@@ -231,7 +231,7 @@ namespace Canvas.CommonLibrary
         /// <returns>bool</returns>
         public static bool SaveResponse(VMForm CompletedForm, ResponseViewModel currentResponse)
         {
-            bool lbool = true;
+            bool isSaved = true;
             try
             {
                 //add email to client
@@ -247,16 +247,16 @@ namespace Canvas.CommonLibrary
 
                 // A negative Save result is failure; a closed submission type sets the fourth Save
                 // flag.
-                lbool = currentResponse.Save(true, true, true, AppEnvironment.SubmissionType == Common.ApplicationEnums.SubmissionTypes.Closed, IsSyncSubmission) < 0 ? false : true;
+                isSaved = currentResponse.Save(true, true, true, AppEnvironment.SubmissionType == Common.ApplicationEnums.SubmissionTypes.Closed, IsSyncSubmission) < 0 ? false : true;
                 // Clearing the auto-save marker shows the response has been saved explicitly.
-                if (lbool)
+                if (isSaved)
                     AppEnvironment.AutoSaved = string.Empty;
             }
             catch (Exception)
             {
-                lbool = false;
+                isSaved = false;
             }
-            return lbool;
+            return isSaved;
         }
 
         /// <summary>
@@ -273,7 +273,7 @@ namespace Canvas.CommonLibrary
             {
                 for (int index = currentSectionIndex + 1; index < UserForm.SectionList.Count; index++)
                 {
-                    if (UserForm.SectionList[index].SecTypeID == 0)
+                    if (UserForm.SectionList[index].SecTypeID == Convert.ToInt32(SECTION_TYPE.STANDARD))
                     {
                         section = UserForm.SectionList[index];
                         break;
@@ -295,7 +295,7 @@ namespace Canvas.CommonLibrary
             {
                 for (int index = currentSectionIndex - 1; index >= 0; index--)
                 {
-                    if (UserForm.SectionList[index].SecTypeID == 0)
+                    if (UserForm.SectionList[index].SecTypeID == Convert.ToInt32(SECTION_TYPE.STANDARD))
                     {
                         section = UserForm.SectionList[index];
                         break;
@@ -396,8 +396,6 @@ namespace Canvas.CommonLibrary
             try
             {
                 ucSync.SyncRequests = new ArrayList();
-                bool isSync = true;
-                AppFunctions.Sync funcSync = new AppFunctions.Sync();
                 ucSync.SyncRequests.Add(AppFunctions.Sync.CreateReq(REQUEST_TYPE.SUBMISSION, null));
                 // The photo content follows its submission, as in the full sync.
                 ucSync.SyncRequests.Add(AppFunctions.Sync.CreateReq(REQUEST_TYPE.UPLOAD_CONTENT, null));
@@ -419,8 +417,7 @@ namespace Canvas.CommonLibrary
                     ucSync.SyncRequests.Add(AppFunctions.Sync.CreateReq(REQUEST_TYPE.USER_ROLES, null));
                     ucSync.SyncRequests.Add(AppFunctions.Sync.CreateReq(REQUEST_TYPE.UPDATE_CLIENT_INFO, null));
                 }
-                isSync = AppFunctions.Sync.SyncUploadSubmission(ucSync);
-                return isSync;
+                return AppFunctions.Sync.SyncUploadSubmission(ucSync);
             }
             catch (Exception exc)
             {
@@ -439,7 +436,6 @@ namespace Canvas.CommonLibrary
         /// </summary>
         private static CanvasFieldBase LoadControl(VMSheet sheet, Canvas.Common.ApplicationEnums.LayoutStyle sheetStyle, VMEntry itemEntry, Canvas.BusinessLayer.Model.ResponseDataViewModel parentResponseData)
         {
-            CanvasFieldBase controlCollection = null;
             string parentResponseID = parentResponseData != null ? parentResponseData.RespDataID : string.Empty;
             //fetch response for user entry
             ResponseDataViewModel response = BusinessLayer.Services.ResponseManager.CurrentResponse.GetTreeResponseForEntryID(itemEntry.ID, parentResponseID);
@@ -449,9 +445,7 @@ namespace Canvas.CommonLibrary
                 response = BusinessLayer.Services.ResponseManager.InitializeResponseData(itemEntry, parentResponseData);
             }
             bool isEditable = BusinessLayer.Services.ResponseManager.CurrentResponse.SheetEditable(sheet.SheetID);
-            controlCollection = CanvasFieldFactory.GetControl(sheetStyle, itemEntry, response, isEditable);
-
-            return controlCollection;
+            return CanvasFieldFactory.GetControl(sheetStyle, itemEntry, response, isEditable);
         }
 
         /// <summary>
@@ -487,7 +481,7 @@ namespace Canvas.CommonLibrary
             {
                 foreach (VMSection section in sections)
                 {
-                    if (section.SecTypeID == 0)
+                    if (section.SecTypeID == Convert.ToInt32(SECTION_TYPE.STANDARD))
                     {
                         foreach (VMSheet sheet in section.SheetList)
                         {
@@ -516,7 +510,6 @@ namespace Canvas.CommonLibrary
 
                 ucSync.SyncRequests = new ArrayList();
 
-                AppFunctions.Sync funcSync = new AppFunctions.Sync();
                 ucSync.SyncRequests.Add(AppFunctions.Sync.CreateReq(REQUEST_TYPE.SUBMISSION, null));
                 ucSync.SyncRequests.Add(AppFunctions.Sync.CreateReq(REQUEST_TYPE.DOWNLOAD_IMAGES, null));
                 AppFunctions.Sync.SyncUploadSubmission(ucSync);
@@ -623,7 +616,7 @@ namespace Canvas.CommonLibrary
                 // Admin edits skip the workflow checks. Otherwise a valid handoff and loaded
                 // workflow data are required, or the new response is deleted.
                 if (Helper.IsAdminEdit() || (ExistValidHandOff(form) && 
-                    (form.WorkFlowID <= 0 || form.Workflow != null || ResponseManager.CurrentResponse.WorkFlow != null) && true))
+                    (form.WorkFlowID <= 0 || form.Workflow != null || ResponseManager.CurrentResponse.WorkFlow != null)))
                 {
                     Application.Current.Dispatcher.Invoke(new Action(delegate {
                         oUCCanvasAppViewer = new ucCanvasAppViewer(form, null, 0, 0, false, 0);
@@ -651,7 +644,7 @@ namespace Canvas.CommonLibrary
         /// </summary>
         private static bool ExistValidHandOff(VMForm form)
         {
-            bool toReturn = true;
+            bool isValid = true;
             if (ResponseManager.CurrentResponse.ResponseHandOffID != 0)
             {
                 bool exist = false;
@@ -677,8 +670,8 @@ namespace Canvas.CommonLibrary
                                 {
                                     if (vmSheet.SheetID > startSheetID)
                                     {
-                                        bool result = BusinessLayer.Services.FormUtility.IsConditionsMet(vmSheet.ConditionList, null);
-                                        if (!result)
+                                        bool isMet = BusinessLayer.Services.FormUtility.IsConditionsMet(vmSheet.ConditionList, null);
+                                        if (!isMet)
                                         {
                                             // The first sheet after the start decides the outcome;
                                             // if its conditions fail, this section is abandoned.
@@ -701,10 +694,10 @@ namespace Canvas.CommonLibrary
                 else
                 {
                     // An already-positioned response only needs the workflow to be loaded.
-                    toReturn = form.Workflow != null;
+                    isValid = form.Workflow != null;
                 }
             }
-            return toReturn;
+            return isValid;
         }
 
         

@@ -317,28 +317,28 @@ namespace Canvas.UserControls
         /// <param name="e"></param>
         void InputBox_InputFormClose(object sender, RoutedEventArgs e)
         {
-            InputBoxEventArgs eb = e as InputBoxEventArgs;
+            InputBoxEventArgs inputBoxArgs = e as InputBoxEventArgs;
             CommonLibrary.AppEnvironment.IsSubmUploadedOrCompleted = false;
-            IsResponseSaved = eb.IsSaveChanges;
-            IsCanvasWindowClosed = eb.IsClosed;
+            IsResponseSaved = inputBoxArgs.IsSaveChanges;
+            IsCanvasWindowClosed = inputBoxArgs.IsClosed;
 
-            if (eb.IsSaveChanges)
+            if (inputBoxArgs.IsSaveChanges)
             {
                 // When editing a submission, nothing more runs here: no rename, no save and no
                 // closing event.
                 if (Helper.IsEditSubmission()) return;
 
-                ResponseManager.CurrentResponse.ResponseName = eb.SubmissionName;
+                ResponseManager.CurrentResponse.ResponseName = inputBoxArgs.SubmissionName;
                 // The copy is made only when the viewer stays open.
-                SaveCurrentSubmission(!eb.IsClosed);
+                SaveCurrentSubmission(!inputBoxArgs.IsClosed);
             }
-            if (eb.IsClosed)
+            if (inputBoxArgs.IsClosed)
             {
                 AppClosingEventArga args = new AppClosingEventArga(AppClosingEvent);
-                args.IsDiscardResponse = eb.IsDiscardResponse;
+                args.IsDiscardResponse = inputBoxArgs.IsDiscardResponse;
                 this.RaiseEvent(args);
             }
-            else if (eb.IsSaveChanges && !eb.IsClosed)
+            else if (inputBoxArgs.IsSaveChanges && !inputBoxArgs.IsClosed)
             {                
                     // The list is rebuilt so it shows the saved rows.
                     if (ListControl != null && ResponseManager.CurrentResponse != null)
@@ -418,13 +418,10 @@ namespace Canvas.UserControls
             {
                 detailSection = FindDetailSection(sheet.MultiSectionID);
             }
-            ucSimpleListControl listControl = new ucSimpleListControl(CommonLibrary.AppEnvironment.GetMainWindow.ActualWidth, parentResponseData, editable: editable,
+            return new ucSimpleListControl(CommonLibrary.AppEnvironment.GetMainWindow.ActualWidth, parentResponseData, editable: editable,
                                                                vmSheet: sheet, vmSection: detailSection,
-                                                               parentWindow: (Window)CommonLibrary.AppEnvironment.GetMainWindow,
+                                                               parentWindow: CommonLibrary.AppEnvironment.GetMainWindow,
                                                                imageDownLoadAction: ImageDownloadAction);
-
-
-            return listControl;
         }
 
         /// <summary>
@@ -691,10 +688,10 @@ namespace Canvas.UserControls
         private void item_ImageDownload(object sender, RoutedEventArgs e)
         {
             CommonLibrary.AppEnvironment.GetMainWindow.IsShowProgress(true);
-            ImageDownloadEventArgs eb = e as ImageDownloadEventArgs;
-            CommonLibrary.AppEnvironment.ImageIDToDownload = eb.ImageID;
-            CommonLibrary.AppEnvironment.ImageIndexesToDownload = eb.ImageIndexes;
-            CommonLibrary.FormManager.ImageDownloadRequest(eb, item_ImageDownload);
+            ImageDownloadEventArgs downloadArgs = e as ImageDownloadEventArgs;
+            CommonLibrary.AppEnvironment.ImageIDToDownload = downloadArgs.ImageID;
+            CommonLibrary.AppEnvironment.ImageIndexesToDownload = downloadArgs.ImageIndexes;
+            CommonLibrary.FormManager.ImageDownloadRequest(downloadArgs, item_ImageDownload);
 
         }
         ResponseDataViewModel cellResponseData = null;
@@ -795,11 +792,11 @@ namespace Canvas.UserControls
             }
         }
 
-        public void SetCollumnMargins(double p, double centerMargin)
+        public void SetCollumnMargins(double sideMargin, double centerMargin)
         {
             ColumnCenterMargin.Width = new GridLength(centerMargin, GridUnitType.Star);
-            SideMarginLeft.Width = new GridLength(p, GridUnitType.Star);
-            SideMarginRight.Width = new GridLength(p, GridUnitType.Star);
+            SideMarginLeft.Width = new GridLength(sideMargin, GridUnitType.Star);
+            SideMarginRight.Width = new GridLength(sideMargin, GridUnitType.Star);
         }
         #region Update Controls
         /// <summary>
@@ -951,7 +948,7 @@ namespace Canvas.UserControls
         {
             // The button caption serves as the submit-mode flag. It is set to "Submit" by
             // OpenSubmitScreen and by the handoff screen.
-            if (this.ucCompleteSubmission != null && ((string)tbNext.Text).Equals("Submit"))
+            if (this.ucCompleteSubmission != null && tbNext.Text.Equals("Submit"))
             {
                 // Only text still typed in the email search box is checked. An invalid address
                 // blocks submitting.

@@ -700,13 +700,13 @@ namespace Canvas.CommonLibrary
             }
         }
 
-        private static bool _isLoginSuccess = true;
+        private static bool _isSyncSuccess = true;
 
         public static bool IsSyncSuccess
         {
             // Defaults to true, so it reads as success before any sync has run.
-            get { return _isLoginSuccess; }
-            set { _isLoginSuccess = value; }
+            get { return _isSyncSuccess; }
+            set { _isSyncSuccess = value; }
         }
 
         private static string syncErrorMessage = string.Empty;

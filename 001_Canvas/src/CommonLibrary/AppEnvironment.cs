@@ -165,8 +165,8 @@ namespace Canvas.CommonLibrary
 
         public static int SubmissionListTotalPage
         {
-            get { return __submissionListTotalPage; }
-            set { __submissionListTotalPage = value; }
+            get { return _submissionListTotalPage; }
+            set { _submissionListTotalPage = value; }
         }
 
         /// <summary>
@@ -541,7 +541,7 @@ namespace Canvas.CommonLibrary
         private static string _searchValueForAppScreen = string.Empty;
 
         private static int _submissionListCurrentPage = 1;
-        private static int __submissionListTotalPage = 0;
+        private static int _submissionListTotalPage = 0;
 
         public static string SearchValueForAppScreen
         {

@@ -212,7 +212,7 @@ namespace Canvas.CommonLibrary
         /// <summary>
         /// This is a string, not a bool, and defaults to the configured value in AppSettings.
         /// </summary>
-        static string _bShowImagePrompt = AppSettings.APP_CONFIG_IMAGEPROMPT_DEFAULT;
+        static string _strShowImagePrompt = AppSettings.APP_CONFIG_IMAGEPROMPT_DEFAULT;
         static bool _bReStartApp = false;
 
         static DateTime _dtFormat = DateTime.MinValue;
@@ -448,8 +448,8 @@ namespace Canvas.CommonLibrary
         /// </summary>
         public static string ShowImagePrompt
         {
-            get { return _bShowImagePrompt; }
-            set { _bShowImagePrompt = value; }
+            get { return _strShowImagePrompt; }
+            set { _strShowImagePrompt = value; }
         }
 
         /// <summary>

@@ -212,7 +212,7 @@ namespace Canvas.CommonLibrary
                      {
                          // Stored as a number: "1" gives true and "0" gives false. A stored "True"
                          // makes ToInt16 throw, which ends loading through the catch.
-                         AppEnvironment.ICameraAccessAllowed = Convert.ToBoolean(Convert.ToInt16(settings["IsCameraAccessAllowed"]));
+                         AppEnvironment.IsCameraAccessAllowed = Convert.ToBoolean(Convert.ToInt16(settings["IsCameraAccessAllowed"]));
                      }
                      #endregion
 

@@ -125,15 +125,15 @@ namespace Canvas.CommonLibrary
             }
         }
 
-        public static bool ICameraAccessAllowed
+        public static bool IsCameraAccessAllowed
         {
             get
             {
-                return _iCameraAccessAllowed;
+                return _isCameraAccessAllowed;
             }
             set
             {
-                _iCameraAccessAllowed = value;
+                _isCameraAccessAllowed = value;
             }
         }
         /// <summary>
@@ -217,7 +217,7 @@ namespace Canvas.CommonLibrary
 
         static DateTime _dtFormat = DateTime.MinValue;
         static List<VMSubmissionHistory> _alSubmissionList = new List<VMSubmissionHistory>();
-        static bool _iCameraAccessAllowed = false;
+        static bool _isCameraAccessAllowed = false;
         /// <summary>
         /// Both StringBuilders are null until assigned.
         /// </summary>

@@ -432,8 +432,8 @@ namespace Canvas.CommonLibrary
         /// </summary>
         public static void SetValue(string key, string value)
         {
-            var credentials = new VMSettings();
-            credentials.Update(key, value);
+            var config = new VMSettings();
+            config.Update(key, value);
         }
 
         /// <summary>
@@ -442,11 +442,11 @@ namespace Canvas.CommonLibrary
         /// </summary>
         public static string GetValue(string key)
         {
-            VMSettings credentials = new VMSettings();
-            var dic = credentials.Fetch(key);
-            if (dic.Contains(key))
+            VMSettings config = new VMSettings();
+            var settings = config.Fetch(key);
+            if (settings.Contains(key))
             {
-                return dic[key].ToString();
+                return settings[key].ToString();
             }
             else
                 return string.Empty;

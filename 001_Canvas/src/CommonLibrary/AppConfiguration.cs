@@ -72,7 +72,7 @@ namespace Canvas.CommonLibrary
                     }
                      #endregion
 
-                    #region GGETTIGUSERNAME
+                    #region GETTING_USERNAME
                      if (settings["USERNAME"] != null)
                      {
                          Common.Common.AppEnv.UserName = settings["USERNAME"].ToString();
@@ -294,7 +294,7 @@ namespace Canvas.CommonLibrary
                      }
                      #endregion
 
-                    #region Gettin_Gallery_Location
+                    #region GETTING_GALLERY_LOCATION
                      if (settings.Contains("GalleryLocation"))
                      {
                          Common.Common.AppEnv.CurrentBrowsePathForImage = settings["GalleryLocation"].ToString();

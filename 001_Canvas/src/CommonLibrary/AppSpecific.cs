@@ -29,17 +29,17 @@ namespace Canvas.CommonLibrary
         /// </summary>
         public static String GetDeviceInfo()
         {
-            String sb = "";
+            String deviceInfo = "";
 
-            sb = sb + "Windows,";
-            sb = sb + AppSettings.VERSION + ",";
-            sb = sb + Environment.OSVersion.VersionString + ",";
-            sb = sb + ",";
-            sb = sb + ",";
-            sb = sb + ",";
-            sb = sb + ",";
-            sb = sb + Environment.OSVersion.Platform.ToString() + ",";
-            return sb;
+            deviceInfo = deviceInfo + "Windows,";
+            deviceInfo = deviceInfo + AppSettings.VERSION + ",";
+            deviceInfo = deviceInfo + Environment.OSVersion.VersionString + ",";
+            deviceInfo = deviceInfo + ",";
+            deviceInfo = deviceInfo + ",";
+            deviceInfo = deviceInfo + ",";
+            deviceInfo = deviceInfo + ",";
+            deviceInfo = deviceInfo + Environment.OSVersion.Platform.ToString() + ",";
+            return deviceInfo;
         }
 
         #endregion Device Type

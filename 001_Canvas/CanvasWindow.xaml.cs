@@ -564,7 +564,7 @@ namespace Canvas
             int appCount;
             // An empty text lets folders show again, and the folder row unless the settings hide it.
             ucAppList.FilterApps(txtSearch.Text.Length > 0 ? txtSearch.Text : null, out appCount);
-            ucAppList.IsFoldersVisible = txtSearch.Text.Length > 0 || AppEnvironment.User.IsAppFolderVisible == 1 ? Visibility.Collapsed : Visibility.Visible;
+            ucAppList.IsFoldersVisible = txtSearch.Text.Length > 0 || AppEnvironment.User.IsAppFolderHidden == 1 ? Visibility.Collapsed : Visibility.Visible;
         }
 
         private void btnSearch_Click(object sender, RoutedEventArgs e)

@@ -219,7 +219,7 @@ namespace Canvas.CommonLibrary
                     #region GETTING_APP_FOLDER_VISIBILITY
                      if (settings.Contains("IsHideAppFolder") && !String.IsNullOrEmpty(settings["IsHideAppFolder"].ToString()))
                      {
-                         AppEnvironment.User.IsAppFolderVisible = Convert.ToInt32(Convert.ToInt16(settings["IsHideAppFolder"]));
+                         AppEnvironment.User.IsAppFolderHidden = Convert.ToInt32(Convert.ToInt16(settings["IsHideAppFolder"]));
                      }
                      #endregion
                     

@@ -835,15 +835,15 @@ namespace Canvas.CommonLibrary
             /// <summary>
             /// An int flag that defaults to 0.
             /// </summary>
-            public static int IsAppFolderVisible
+            public static int IsAppFolderHidden
             {
                 get
                 {
-                    return isAppFolderVisible;
+                    return isAppFolderHidden;
                 }
                 set
                 {
-                    isAppFolderVisible = value;
+                    isAppFolderHidden = value;
                 }
             }
 
@@ -955,7 +955,7 @@ namespace Canvas.CommonLibrary
             }
 
 
-            private static int isAppFolderVisible = 0;
+            private static int isAppFolderHidden = 0;
 
 
             private static string _strCurrentUser = string.Empty;

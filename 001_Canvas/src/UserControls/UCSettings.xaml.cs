@@ -47,7 +47,7 @@ namespace Canvas.UserControls
         /// </summary>
         public void LoadSettings()
         {
-            chkHideFolders.IsChecked = AppEnvironment.User.IsAppFolderVisible == 1 ? true : false;
+            chkHideFolders.IsChecked = AppEnvironment.User.IsAppFolderHidden == 1 ? true : false;
             if (AppEnvironment.ReStartApp)
                 chkRestartApp.IsChecked = true;
             else
@@ -242,7 +242,7 @@ namespace Canvas.UserControls
         private void chkHideFolders_Checked(object sender, RoutedEventArgs e)
         {
             // Stored as 1 when checked and 0 otherwise; LoadSettings treats exactly 1 as checked.
-            AppEnvironment.User.IsAppFolderVisible = chkHideFolders.IsChecked.Value ? 1 : 0;
+            AppEnvironment.User.IsAppFolderHidden = chkHideFolders.IsChecked.Value ? 1 : 0;
             IsAppFolderHiding();
         }
 
@@ -250,13 +250,13 @@ namespace Canvas.UserControls
         {
             VMSettings settingsVM = new VMSettings();
             Hashtable value = new Hashtable();
-            value.Add("IsHideAppFolder", AppEnvironment.User.IsAppFolderVisible);
+            value.Add("IsHideAppFolder", AppEnvironment.User.IsAppFolderHidden);
             settingsVM.Save(value);
         }
 
         private void chkHideFolders_Unchecked(object sender, RoutedEventArgs e)
         {
-            AppEnvironment.User.IsAppFolderVisible = chkHideFolders.IsChecked.Value ? 1 : 0;
+            AppEnvironment.User.IsAppFolderHidden = chkHideFolders.IsChecked.Value ? 1 : 0;
             IsAppFolderHiding();
         }
 

@@ -207,7 +207,7 @@ namespace Canvas.UserControls
         {
             // The data query runs on the calling thread; only the UI updates are dispatched.
             appList = VMForm.GetLocalAppList();
-            if (AppEnvironment.User.IsAppFolderVisible == 1)
+            if (AppEnvironment.User.IsAppFolderHidden == 1)
             {
                 Dispatcher.Invoke(new Action(() =>
                 {

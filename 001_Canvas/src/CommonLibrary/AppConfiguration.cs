@@ -72,7 +72,7 @@ namespace Canvas.CommonLibrary
                     }
                      #endregion
 
-                    #region GGETTIGUSERNAME
+                    #region GETTING_USERNAME
                      if (settings["USERNAME"] != null)
                      {
                          Common.Common.AppEnv.UserName = settings["USERNAME"].ToString();
@@ -212,14 +212,14 @@ namespace Canvas.CommonLibrary
                      {
                          // Stored as a number: "1" gives true and "0" gives false. A stored "True"
                          // makes ToInt16 throw, which ends loading through the catch.
-                         AppEnvironment.ICameraAccessAllowed = Convert.ToBoolean(Convert.ToInt16(settings["IsCameraAccessAllowed"]));
+                         AppEnvironment.IsCameraAccessAllowed = Convert.ToBoolean(Convert.ToInt16(settings["IsCameraAccessAllowed"]));
                      }
                      #endregion
 
                     #region GETTING_APP_FOLDER_VISIBILITY
                      if (settings.Contains("IsHideAppFolder") && !String.IsNullOrEmpty(settings["IsHideAppFolder"].ToString()))
                      {
-                         AppEnvironment.User.IsAppFolderVisible = Convert.ToInt32((Convert.ToInt16(settings["IsHideAppFolder"])));
+                         AppEnvironment.User.IsAppFolderHidden = Convert.ToInt32(Convert.ToInt16(settings["IsHideAppFolder"]));
                      }
                      #endregion
                     
@@ -294,7 +294,7 @@ namespace Canvas.CommonLibrary
                      }
                      #endregion
 
-                    #region Gettin_Gallery_Location
+                    #region GETTING_GALLERY_LOCATION
                      if (settings.Contains("GalleryLocation"))
                      {
                          Common.Common.AppEnv.CurrentBrowsePathForImage = settings["GalleryLocation"].ToString();
@@ -432,8 +432,8 @@ namespace Canvas.CommonLibrary
         /// </summary>
         public static void SetValue(string key, string value)
         {
-            var credentials = new VMSettings();
-            credentials.Update(key, value);
+            var config = new VMSettings();
+            config.Update(key, value);
         }
 
         /// <summary>
@@ -442,11 +442,11 @@ namespace Canvas.CommonLibrary
         /// </summary>
         public static string GetValue(string key)
         {
-            VMSettings credentials = new VMSettings();
-            var dic = credentials.Fetch(key);
-            if (dic.Contains(key))
+            VMSettings config = new VMSettings();
+            var settings = config.Fetch(key);
+            if (settings.Contains(key))
             {
-                return dic[key].ToString();
+                return settings[key].ToString();
             }
             else
                 return string.Empty;

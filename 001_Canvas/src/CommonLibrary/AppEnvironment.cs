@@ -125,15 +125,15 @@ namespace Canvas.CommonLibrary
             }
         }
 
-        public static bool ICameraAccessAllowed
+        public static bool IsCameraAccessAllowed
         {
             get
             {
-                return _iCameraAccessAllowed;
+                return _isCameraAccessAllowed;
             }
             set
             {
-                _iCameraAccessAllowed = value;
+                _isCameraAccessAllowed = value;
             }
         }
         /// <summary>
@@ -165,8 +165,8 @@ namespace Canvas.CommonLibrary
 
         public static int SubmissionListTotalPage
         {
-            get { return __submissionListTotalPage; }
-            set { __submissionListTotalPage = value; }
+            get { return _submissionListTotalPage; }
+            set { _submissionListTotalPage = value; }
         }
 
         /// <summary>
@@ -212,12 +212,12 @@ namespace Canvas.CommonLibrary
         /// <summary>
         /// This is a string, not a bool, and defaults to the configured value in AppSettings.
         /// </summary>
-        static string _bShowImagePrompt = AppSettings.APP_CONFIG_IMAGEPROMPT_DEFAULT;
+        static string _strShowImagePrompt = AppSettings.APP_CONFIG_IMAGEPROMPT_DEFAULT;
         static bool _bReStartApp = false;
 
         static DateTime _dtFormat = DateTime.MinValue;
         static List<VMSubmissionHistory> _alSubmissionList = new List<VMSubmissionHistory>();
-        static bool _iCameraAccessAllowed = false;
+        static bool _isCameraAccessAllowed = false;
         /// <summary>
         /// Both StringBuilders are null until assigned.
         /// </summary>
@@ -448,8 +448,8 @@ namespace Canvas.CommonLibrary
         /// </summary>
         public static string ShowImagePrompt
         {
-            get { return _bShowImagePrompt; }
-            set { _bShowImagePrompt = value; }
+            get { return _strShowImagePrompt; }
+            set { _strShowImagePrompt = value; }
         }
 
         /// <summary>
@@ -541,7 +541,7 @@ namespace Canvas.CommonLibrary
         private static string _searchValueForAppScreen = string.Empty;
 
         private static int _submissionListCurrentPage = 1;
-        private static int __submissionListTotalPage = 0;
+        private static int _submissionListTotalPage = 0;
 
         public static string SearchValueForAppScreen
         {
@@ -700,13 +700,13 @@ namespace Canvas.CommonLibrary
             }
         }
 
-        private static bool _isLoginSuccess = true;
+        private static bool _isSyncSuccess = true;
 
         public static bool IsSyncSuccess
         {
             // Defaults to true, so it reads as success before any sync has run.
-            get { return _isLoginSuccess; }
-            set { _isLoginSuccess = value; }
+            get { return _isSyncSuccess; }
+            set { _isSyncSuccess = value; }
         }
 
         private static string syncErrorMessage = string.Empty;
@@ -835,15 +835,15 @@ namespace Canvas.CommonLibrary
             /// <summary>
             /// An int flag that defaults to 0.
             /// </summary>
-            public static int IsAppFolderVisible
+            public static int IsAppFolderHidden
             {
                 get
                 {
-                    return isAppFolderVisible;
+                    return isAppFolderHidden;
                 }
                 set
                 {
-                    isAppFolderVisible = value;
+                    isAppFolderHidden = value;
                 }
             }
 
@@ -955,7 +955,7 @@ namespace Canvas.CommonLibrary
             }
 
 
-            private static int isAppFolderVisible = 0;
+            private static int isAppFolderHidden = 0;
 
 
             private static string _strCurrentUser = string.Empty;

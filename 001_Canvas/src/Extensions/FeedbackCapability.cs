@@ -12,7 +12,6 @@ namespace Canvas.Extensions
         public static void SubmitFeedbackCapability(ucSynchronizeProgress ucSync)
         {
             ArrayList alRequests = new ArrayList();
-            Sync obj = new Sync();
             // FORMS is added before USERFEEDBACK. Both go in one SyncRequest call, and progress is
             // reported to ucSync.
             alRequests.Add(Sync.CreateReq(REQUEST_TYPE.FORMS, null));

@@ -149,7 +149,6 @@ namespace Canvas.Extensions
 						// FormList is emptied before the batch is sent, so the sync starts from an
 						// empty list.
 						AppEnvironment.FormList.Clear();
-						Sync _sync = new Sync();
 
 						req.Add(Sync.CreateReq(REQUEST_TYPE.VERSION, null));
 
@@ -181,7 +180,6 @@ namespace Canvas.Extensions
 				{
 						ArrayList req = new ArrayList();
 						AppEnvironment.FormList.Clear();
-						Sync _sync = new Sync();
 						req.Add(Sync.CreateReq(REQUEST_TYPE.VERIFY_SSO, null));
 						Sync.SyncReq(req, false, ucSync);
 				}
@@ -310,7 +308,6 @@ namespace Canvas.Extensions
 				{
 						ArrayList req = new ArrayList();
 						AppEnvironment.FormList.Clear();
-						Sync _sync = new Sync();
 						req.Add(Sync.CreateReq(REQUEST_TYPE.UPDATE_INDIVIDUAL_PLAN, null));
 						Sync.SyncReq(req, false, ucSynchronize);
 				}

@@ -28,8 +28,6 @@ namespace Canvas.Extensions
         { 
             ArrayList req = new ArrayList() ;
 
-            Sync sync = new Sync();
-
 
             req.Add(Sync.CreateReq(REQUEST_TYPE.COLLECTION_TIMESTAMP));
             req.Add(Sync.CreateReq(REQUEST_TYPE.SUBMISSION_HISTORY));
@@ -124,8 +122,6 @@ namespace Canvas.Extensions
         {
 
             ArrayList req = new ArrayList();
-
-            Sync sync = new Sync();
 
             req.Add(Sync.CreateReq(REQUEST_TYPE.COLLECTION_TIMESTAMP));
 

@@ -92,8 +92,6 @@ namespace Canvas.Extensions
 
                 ArrayList req = new ArrayList();
 
-                Sync sync = new Sync();
-
                 req.Add(Sync.CreateReq(REQUEST_TYPE.COLLECTION_TIMESTAMP));
 
                 req.Add(Sync.CreateReq(REQUEST_TYPE.WORKFLOW_HISTORY));

@@ -40,8 +40,7 @@ namespace Canvas.Services
 								string replacedString = SyncData.Replace("Password=\"" + AppEnvironment.User.Password + "\"", "Password=\"[REMOVED]\"");
 
 								Logging.LogMessage("Sync", "SendtoServer", replacedString, LOG_LEVEL.DEBUG);
-								string sSyncDataToPost = SyncData;
-								byte[] sbARG = Encoding.UTF8.GetBytes(sSyncDataToPost);
+								byte[] sbARG = Encoding.UTF8.GetBytes(SyncData);
 								request.ContentType = "text/xml";
 								// The length is the UTF-8 byte count, not the character count. For
 								// example, "é" adds 2.

@@ -21,7 +21,7 @@ namespace Canvas.Services
 						bool status = false;
 						try
 						{
-								string tempx = string.Empty;
+								string stackTrace = string.Empty;
 								// This setting applies to the whole process, so every later
 								// request is limited to TLS 1.2.
 								ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
@@ -40,18 +40,18 @@ namespace Canvas.Services
 								string replacedString = SyncData.Replace("Password=\"" + AppEnvironment.User.Password + "\"", "Password=\"[REMOVED]\"");
 
 								Logging.LogMessage("Sync", "SendtoServer", replacedString, LOG_LEVEL.DEBUG);
-								byte[] sbARG = Encoding.UTF8.GetBytes(SyncData);
+								byte[] requestBytes = Encoding.UTF8.GetBytes(SyncData);
 								request.ContentType = "text/xml";
 								// The length is the UTF-8 byte count, not the character count. For
 								// example, "é" adds 2.
-								request.ContentLength = sbARG.Length;
+								request.ContentLength = requestBytes.Length;
 								// Set timeout in miliseconds
 								request.Timeout = 100000;
 								request.Method = "POST";
 
 								using (Stream stream = request.GetRequestStream())
 								{
-										stream.Write(sbARG, 0, sbARG.Length);
+										stream.Write(requestBytes, 0, requestBytes.Length);
 										stream.Close();
 								}
 								HttpWebResponse response = null;
@@ -68,7 +68,7 @@ namespace Canvas.Services
 														// Disposed also when reading or writing throws, so the
 														// temporary file is not left open.
 														using (StreamReader reader = new StreamReader(responseStream))
-														using (StreamWriter errorData = File.CreateText(AppEnvironment.TemporaryFile))
+														using (StreamWriter writer = File.CreateText(AppEnvironment.TemporaryFile))
 														{
 																int read = reader.Read();
 																while (read >= 0)
@@ -77,7 +77,7 @@ namespace Canvas.Services
 																		// copy, so the send reports failure.
 																		try
 																		{
-																				errorData.Write((char)read);
+																				writer.Write((char)read);
 																		}
 																		catch (Exception ex)
 																		{
@@ -86,9 +86,9 @@ namespace Canvas.Services
 																		}
 																		read = reader.Read();
 																}
-																errorData.Close();
+																writer.Close();
 																reader.Close();
-																errorData.Close();
+																writer.Close();
 														}
 														// Invoking an empty action at Background priority
 														// waits until higher-priority dispatcher work has
@@ -115,20 +115,20 @@ namespace Canvas.Services
 								}
 								catch (WebException ex)
 								{
-										tempx = ex.StackTrace;
+										stackTrace = ex.StackTrace;
 										Logging.LogMessage("In Response TRY", "SendtoServer", string.Format("Web service URL: {0}; Error Message: {1}", AppFunctions.WebServiceURL, ex.Message), LOG_LEVEL.ERROR);
 								}
 								catch (Exception ex)
 								{
-										tempx = ex.StackTrace;
+										stackTrace = ex.StackTrace;
 										Logging.LogMessage("In Response TRY", "SendtoServer", string.Format("Web service URL: {0}; Error Message: {1}", AppFunctions.WebServiceURL, ex.Message), LOG_LEVEL.ERROR);
 								}
 								finally
 								{
-										// tempx holds the stack trace of an exception in the
+										// stackTrace holds the stack trace of an exception in the
 										// response stage and is empty otherwise. It is logged in
 										// every case.
-										Logging.LogMessage("WebServer", "SendtoServer", tempx, LOG_LEVEL.INFO);
+										Logging.LogMessage("WebServer", "SendtoServer", stackTrace, LOG_LEVEL.INFO);
 										if (response != null)
 												response.Close();
 								}

@@ -196,9 +196,9 @@ namespace Canvas.Extensions
 						return uiApps;
 				}
 
-				internal static ObservableCollection<UI_AppListModel> GetFolderApps(string p)
+				internal static ObservableCollection<UI_AppListModel> GetFolderApps(string folderName)
 				{
-						ObservableCollection<UI_AppListModel> folderApps = VMForm.GetAppListByFolderName(p);
+						ObservableCollection<UI_AppListModel> folderApps = VMForm.GetAppListByFolderName(folderName);
 						foreach (UI_AppListModel app in folderApps)
 						{
 								// An ImageID of zero or below means there is no stored image, so
@@ -233,13 +233,13 @@ namespace Canvas.Extensions
 										{
 												if (!hasData && !string.IsNullOrEmpty(item.RespDataValue) || !string.IsNullOrEmpty(item.RespDataContentGUID))
 														hasData = true;
-												ReviewContentModel p = AssignValueByEntry(item, currentSheet);
-												if (p == null)
+												ReviewContentModel reviewItem = AssignValueByEntry(item, currentSheet);
+												if (reviewItem == null)
 														continue;
-												p.FieldResponseData = new List<ResponseDataViewModel>();
+												reviewItem.FieldResponseData = new List<ResponseDataViewModel>();
 
-												p.FieldResponseData.Add(item);
-												reviewContent.Add(p);
+												reviewItem.FieldResponseData.Add(item);
+												reviewContent.Add(reviewItem);
 										}
 								}
 						}
@@ -249,12 +249,12 @@ namespace Canvas.Extensions
 								{
 										if (!hasData && !string.IsNullOrEmpty(rsp[0].RespDataValue) || !string.IsNullOrEmpty(rsp[0].RespDataContentGUID))
 												hasData = true;
-										ReviewContentModel r = AssignValueByEntry(rsp[0], currentSheet);
-										if (r != null)
+										ReviewContentModel reviewItem = AssignValueByEntry(rsp[0], currentSheet);
+										if (reviewItem != null)
 										{
-												r.FieldResponseData = new List<ResponseDataViewModel>();
-												r.FieldResponseData.Add(rsp[0]);
-												reviewContent.Add(r);
+												reviewItem.FieldResponseData = new List<ResponseDataViewModel>();
+												reviewItem.FieldResponseData.Add(rsp[0]);
+												reviewContent.Add(reviewItem);
 										}
 								}
 						}

@@ -36,12 +36,12 @@ namespace Canvas.Extensions
         }
 
 
-        public static ObservableCollection<VMSubmissionHistory> LoadSubmitHistory(ObservableCollection<VMSubmissionHistory> lstTempData = null )
+        public static ObservableCollection<VMSubmissionHistory> LoadSubmitHistory(ObservableCollection<VMSubmissionHistory> submissionHistoryData = null )
         {
 
-            if (lstTempData == null)
+            if (submissionHistoryData == null)
             {
-                lstTempData = new ObservableCollection<VMSubmissionHistory>();
+                submissionHistoryData = new ObservableCollection<VMSubmissionHistory>();
             }
             bool canEdit ;
 
@@ -66,7 +66,7 @@ namespace Canvas.Extensions
                 // identifier.
                 string subNum = String.IsNullOrEmpty(item.Num) ? item.SubmGuid.ToString() : item.Num.ToString();
 
-                lstTempData.Add(new VMSubmissionHistory()
+                submissionHistoryData.Add(new VMSubmissionHistory()
                 {
                     SubmDisplayNum = subNum,
                     SubmGuid = item.SubmGuid,
@@ -84,7 +84,7 @@ namespace Canvas.Extensions
             }
 
 
-            return  lstTempData;
+            return  submissionHistoryData;
 
         }
 
@@ -104,9 +104,9 @@ namespace Canvas.Extensions
             {
                 // Versions compare without their sign, so -2 against 1 compares as 2 against 1
                 // and returns positive.
-                var vid = Math.Abs(n1.Version.GetInt());
-                int vid2 = Math.Abs(n2.Version.GetInt());
-                retVal = vid.CompareTo(vid2);
+                var version1 = Math.Abs(n1.Version.GetInt());
+                int version2 = Math.Abs(n2.Version.GetInt());
+                retVal = version1.CompareTo(version2);
 
             }
 

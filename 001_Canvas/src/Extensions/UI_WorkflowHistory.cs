@@ -237,11 +237,11 @@ namespace Canvas.Extensions
             }
             public static Workflow GetWorkflowForGUID(string GUID)
             {
-                Workflow obj;
+                Workflow workflow;
                 // Returns null when the GUID has not been seen on any loaded page.
-                WorkflowCollectionAgainstGUIDForAllPages.TryGetValue(GUID, out obj);
+                WorkflowCollectionAgainstGUIDForAllPages.TryGetValue(GUID, out workflow);
 
-                return obj;
+                return workflow;
             }
 
             private static bool IsRejected(string rejected)

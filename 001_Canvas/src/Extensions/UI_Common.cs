@@ -98,8 +98,7 @@ namespace Canvas.Extensions
 												{
 														// One hour reads "an hour ago" and three hours read
 														// "3 hours ago".
-														string p = ts.Hours == 1 ? "an hour ago" : ts.Hours.ToString() + " hours ago";
-														sbValue.Append(p);
+														sbValue.Append(ts.Hours == 1 ? "an hour ago" : ts.Hours.ToString() + " hours ago");
 												}
 												else if (ts.Minutes > 0)
 												{

@@ -43,8 +43,6 @@ namespace Canvas.Extensions
             {
                 submissionHistoryData = new ObservableCollection<VMSubmissionHistory>();
             }
-            bool canEdit ;
-
             // Starts at the first row of the current page, 25 rows per page (page 3 starts at
             // index 50), and runs to the end of the whole list, so later pages are included too. A
             // current page of 0 gives a negative start and an out-of-range index.
@@ -58,8 +56,6 @@ namespace Canvas.Extensions
                 {
                     AppIcon = CommonLibrary.AppEnvironment.AppDefaultIconSource;
                 }
-
-                canEdit = item.CanEdit;
 
                 string subName = String.IsNullOrEmpty(item.Name) ? item.FormName : item.Name;
                 // A missing number falls back to the submission GUID so every row still shows an
@@ -76,7 +72,7 @@ namespace Canvas.Extensions
                     SubmAppVersion = "(version " + item.Version.ToString() + ")",
                     SubmIsSumbitted = true,
                     SubmTimeAgo = item.SubmTimeAgo,
-                    CanEdit = canEdit,
+                    CanEdit = item.CanEdit,
                     CanView = item.CanView,
                     SubmBy = item.SubmBy
                 });

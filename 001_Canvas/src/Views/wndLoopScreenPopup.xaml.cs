@@ -330,7 +330,6 @@ namespace Canvas.Views
         /// <param name="args">The <see cref="LoopResponseArgs"/> instance containing the event data.</param>
         private void ResponseCompleted(LoopResponseArgs args, bool isDelete = false)
         {
-            LoopResponseArgs oArg = args;
             // Pops the finished screen; if another remains it becomes the current one and its list
             // is refreshed with the result.
             grdSheet.Children.Remove(oucCanvasAppViewer);
@@ -341,17 +340,17 @@ namespace Canvas.Views
                 {
                     btnClose.Visibility = IsResponseEdit ? Visibility.Collapsed : Visibility.Visible;
                     ToolBarButtonsState(oucCanvasAppViewer.currentSheet);
-                    if (oArg.IsKeyAdded)
-                        oucCanvasAppViewer.RefreshList(oArg.KeyResponseData, isDelete);
+                    if (args.IsKeyAdded)
+                        oucCanvasAppViewer.RefreshList(args.KeyResponseData, isDelete);
                 }
             }
             else
             {
-                if (oArg.IsKeyAdded)
+                if (args.IsKeyAdded)
                 {
                     // With the last screen gone, the result is kept only when a key was added;
                     // otherwise the new root row is discarded.
-                    keyResponseData = oArg.KeyResponseData;
+                    keyResponseData = args.KeyResponseData;
                 }
                 else
                 {

@@ -186,13 +186,13 @@ namespace Canvas.Views
             if (grdSheet.Children != null)
             {
                 // grdSheet works as a stack of screens; only the topmost child is checked.
-                var oucAddNewRowToList = grdSheet.Children[grdSheet.Children.Count - 1] as ucAddNewRowToList;
-                if (oucAddNewRowToList != null)
+                var addNewRowControl = grdSheet.Children[grdSheet.Children.Count - 1] as ucAddNewRowToList;
+                if (addNewRowControl != null)
                 {
                     // Leaving the add-row screen discards its entries, then the list screen
                     // beneath is shown again.
-                    oucAddNewRowToList.ClearResponseOnCloseClick();
-                    grdSheet.Children.Remove(oucAddNewRowToList);
+                    addNewRowControl.ClearResponseOnCloseClick();
+                    grdSheet.Children.Remove(addNewRowControl);
                     if (grdSheet.Children != null && grdSheet.Children.Count > 0)
                     {
                         var userControl = grdSheet.Children[grdSheet.Children.Count - 1] as ucCanvasAppViewer;

@@ -12,7 +12,7 @@ namespace Canvas.Views
     public partial class wndImageViewer : Window
     {
         string path;
-        Window oWindow = null;
+        Window backgroundWindow = null;
 
         public wndImageViewer(string path)
         {
@@ -25,8 +25,8 @@ namespace Canvas.Views
 
             // The grayed background window is shown for the lifetime of this viewer and closed
             // with it.
-            oWindow = Helper.GetGrayedWindowForBackground();
-            oWindow.Show();
+            backgroundWindow = Helper.GetGrayedWindowForBackground();
+            backgroundWindow.Show();
             Topmost = true;
 
             this.Closing += new System.ComponentModel.CancelEventHandler(wndImageViewer_Closing);
@@ -38,8 +38,8 @@ namespace Canvas.Views
             // copy they no longer need.
             if(File.Exists(path))
                 File.Delete(path);
-            if (oWindow != null)
-                oWindow.Close();
+            if (backgroundWindow != null)
+                backgroundWindow.Close();
         }
     }// end class
 }// end namespace

@@ -52,7 +52,7 @@ namespace Canvas.Views
         private void PopulateReviewContentObject()
         {
             VMSheet vmSheet = null;
-            List<List<ResponseDataViewModel>> responseAL = null;
+            List<List<ResponseDataViewModel>> entryResponses = null;
             foreach (var section in currentFormObject.SectionList)
             {
                 if (section.Type == Canvas.Common.Enumeration.SECTION_TYPE.DEFAULT && section.SecIndex <= _currentSectionIndex)
@@ -63,7 +63,7 @@ namespace Canvas.Views
 
                         if (sheet.IsConditionMet)
                         {
-                            responseAL = new List<List<ResponseDataViewModel>>();
+                            entryResponses = new List<List<ResponseDataViewModel>>();
                             vmSheet = sheet;
                             // Sheets past the current sheet of the current section are still passed
                             // on, but with no answers; earlier sections show all their answers.
@@ -88,7 +88,7 @@ namespace Canvas.Views
                                         }
                                         if (responseList != null && responseList.Count> 0)
                                         {
-                                            responseAL.Add(responseList);
+                                            entryResponses.Add(responseList);
                                         }
                                     }
                                 }
@@ -96,7 +96,7 @@ namespace Canvas.Views
 
                             // Each qualifying sheet gets a fresh list, so answers never carry
                             // across sheets; no control is added when the returned model is null.
-                            List<ReviewContentModel> reviewContentObject = UI_Common.CreateReviewContentObject(responseAL, vmSheet);
+                            List<ReviewContentModel> reviewContentObject = UI_Common.CreateReviewContentObject(entryResponses, vmSheet);
                             if (reviewContentObject != null)
                             {
                                 ucReviewContent review = new ucReviewContent(reviewContentObject, vmSheet,0,currentFormObject);

@@ -49,8 +49,8 @@ namespace Canvas.Providers
             bool isVisible = false;
             if (hWnd != IntPtr.Zero)
             {
-                uint n = GetWindowLong(hWnd, TouchKeyboardProvider.GWL_STYLE);
-                isVisible = (!((n & TouchKeyboardProvider.WS_DISABLED) == TouchKeyboardProvider.WS_DISABLED));
+                uint style = GetWindowLong(hWnd, TouchKeyboardProvider.GWL_STYLE);
+                isVisible = (!((style & TouchKeyboardProvider.WS_DISABLED) == TouchKeyboardProvider.WS_DISABLED));
             }
             return isVisible;
         }

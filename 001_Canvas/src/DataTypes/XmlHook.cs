@@ -78,7 +78,7 @@ namespace Canvas.DataTypes
             // Created with an empty namespace URI.
             XmlAttribute attr = (XmlAttribute)XMLDom.CreateNode(XmlNodeType.Attribute, Name, "");
 
-            if ((!valueOnly) && (XmlHook.RequestType == Name.ToString().ToUpper()))
+            if ((!valueOnly) && (XmlHook.RequestType == Name.ToUpper()))
             {
                 var type = (int)Enum.Parse(typeof(REQUEST_TYPE), Value);
                 attr.Value = Convert.ToString(type);

@@ -98,8 +98,7 @@ namespace Canvas.Extensions
 												{
 														// One hour reads "an hour ago" and three hours read
 														// "3 hours ago".
-														string p = ts.Hours == 1 ? "an hour ago" : ts.Hours.ToString() + " hours ago";
-														sbValue.Append(p);
+														sbValue.Append(ts.Hours == 1 ? "an hour ago" : ts.Hours.ToString() + " hours ago");
 												}
 												else if (ts.Minutes > 0)
 												{
@@ -149,7 +148,6 @@ namespace Canvas.Extensions
 						// FormList is emptied before the batch is sent, so the sync starts from an
 						// empty list.
 						AppEnvironment.FormList.Clear();
-						Sync _sync = new Sync();
 
 						req.Add(Sync.CreateReq(REQUEST_TYPE.VERSION, null));
 
@@ -181,7 +179,6 @@ namespace Canvas.Extensions
 				{
 						ArrayList req = new ArrayList();
 						AppEnvironment.FormList.Clear();
-						Sync _sync = new Sync();
 						req.Add(Sync.CreateReq(REQUEST_TYPE.VERIFY_SSO, null));
 						Sync.SyncReq(req, false, ucSync);
 				}
@@ -198,9 +195,9 @@ namespace Canvas.Extensions
 						return uiApps;
 				}
 
-				internal static ObservableCollection<UI_AppListModel> GetFolderApps(string p)
+				internal static ObservableCollection<UI_AppListModel> GetFolderApps(string folderName)
 				{
-						ObservableCollection<UI_AppListModel> folderApps = VMForm.GetAppListByFolderName(p);
+						ObservableCollection<UI_AppListModel> folderApps = VMForm.GetAppListByFolderName(folderName);
 						foreach (UI_AppListModel app in folderApps)
 						{
 								// An ImageID of zero or below means there is no stored image, so
@@ -235,13 +232,13 @@ namespace Canvas.Extensions
 										{
 												if (!hasData && !string.IsNullOrEmpty(item.RespDataValue) || !string.IsNullOrEmpty(item.RespDataContentGUID))
 														hasData = true;
-												ReviewContentModel p = AssignValueByEntry(item, currentSheet);
-												if (p == null)
+												ReviewContentModel reviewItem = AssignValueByEntry(item, currentSheet);
+												if (reviewItem == null)
 														continue;
-												p.FieldResponseData = new List<ResponseDataViewModel>();
+												reviewItem.FieldResponseData = new List<ResponseDataViewModel>();
 
-												p.FieldResponseData.Add(item);
-												reviewContent.Add(p);
+												reviewItem.FieldResponseData.Add(item);
+												reviewContent.Add(reviewItem);
 										}
 								}
 						}
@@ -251,12 +248,12 @@ namespace Canvas.Extensions
 								{
 										if (!hasData && !string.IsNullOrEmpty(rsp[0].RespDataValue) || !string.IsNullOrEmpty(rsp[0].RespDataContentGUID))
 												hasData = true;
-										ReviewContentModel r = AssignValueByEntry(rsp[0], currentSheet);
-										if (r != null)
+										ReviewContentModel reviewItem = AssignValueByEntry(rsp[0], currentSheet);
+										if (reviewItem != null)
 										{
-												r.FieldResponseData = new List<ResponseDataViewModel>();
-												r.FieldResponseData.Add(rsp[0]);
-												reviewContent.Add(r);
+												reviewItem.FieldResponseData = new List<ResponseDataViewModel>();
+												reviewItem.FieldResponseData.Add(rsp[0]);
+												reviewContent.Add(reviewItem);
 										}
 								}
 						}
@@ -310,7 +307,6 @@ namespace Canvas.Extensions
 				{
 						ArrayList req = new ArrayList();
 						AppEnvironment.FormList.Clear();
-						Sync _sync = new Sync();
 						req.Add(Sync.CreateReq(REQUEST_TYPE.UPDATE_INDIVIDUAL_PLAN, null));
 						Sync.SyncReq(req, false, ucSynchronize);
 				}

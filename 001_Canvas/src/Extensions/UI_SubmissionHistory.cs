@@ -28,8 +28,6 @@ namespace Canvas.Extensions
         { 
             ArrayList req = new ArrayList() ;
 
-            Sync sync = new Sync();
-
 
             req.Add(Sync.CreateReq(REQUEST_TYPE.COLLECTION_TIMESTAMP));
             req.Add(Sync.CreateReq(REQUEST_TYPE.SUBMISSION_HISTORY));
@@ -38,15 +36,13 @@ namespace Canvas.Extensions
         }
 
 
-        public static ObservableCollection<VMSubmissionHistory> LoadSubmitHistory(ObservableCollection<VMSubmissionHistory> lstTempData = null )
+        public static ObservableCollection<VMSubmissionHistory> LoadSubmitHistory(ObservableCollection<VMSubmissionHistory> submissionHistoryData = null )
         {
 
-            if (lstTempData == null)
+            if (submissionHistoryData == null)
             {
-                lstTempData = new ObservableCollection<VMSubmissionHistory>();
+                submissionHistoryData = new ObservableCollection<VMSubmissionHistory>();
             }
-            bool canEdit ;
-
             // Starts at the first row of the current page, 25 rows per page (page 3 starts at
             // index 50), and runs to the end of the whole list, so later pages are included too. A
             // current page of 0 gives a negative start and an out-of-range index.
@@ -61,14 +57,12 @@ namespace Canvas.Extensions
                     AppIcon = CommonLibrary.AppEnvironment.AppDefaultIconSource;
                 }
 
-                canEdit = item.CanEdit;
-
                 string subName = String.IsNullOrEmpty(item.Name) ? item.FormName : item.Name;
                 // A missing number falls back to the submission GUID so every row still shows an
                 // identifier.
                 string subNum = String.IsNullOrEmpty(item.Num) ? item.SubmGuid.ToString() : item.Num.ToString();
 
-                lstTempData.Add(new VMSubmissionHistory()
+                submissionHistoryData.Add(new VMSubmissionHistory()
                 {
                     SubmDisplayNum = subNum,
                     SubmGuid = item.SubmGuid,
@@ -78,7 +72,7 @@ namespace Canvas.Extensions
                     SubmAppVersion = "(version " + item.Version.ToString() + ")",
                     SubmIsSumbitted = true,
                     SubmTimeAgo = item.SubmTimeAgo,
-                    CanEdit = canEdit,
+                    CanEdit = item.CanEdit,
                     CanView = item.CanView,
                     SubmBy = item.SubmBy
                 });
@@ -86,7 +80,7 @@ namespace Canvas.Extensions
             }
 
 
-            return  lstTempData;
+            return  submissionHistoryData;
 
         }
 
@@ -106,9 +100,9 @@ namespace Canvas.Extensions
             {
                 // Versions compare without their sign, so -2 against 1 compares as 2 against 1
                 // and returns positive.
-                var vid = Math.Abs(n1.Version.GetInt());
-                int vid2 = Math.Abs(n2.Version.GetInt());
-                retVal = vid.CompareTo(vid2);
+                var version1 = Math.Abs(n1.Version.GetInt());
+                int version2 = Math.Abs(n2.Version.GetInt());
+                retVal = version1.CompareTo(version2);
 
             }
 
@@ -124,8 +118,6 @@ namespace Canvas.Extensions
         {
 
             ArrayList req = new ArrayList();
-
-            Sync sync = new Sync();
 
             req.Add(Sync.CreateReq(REQUEST_TYPE.COLLECTION_TIMESTAMP));
 

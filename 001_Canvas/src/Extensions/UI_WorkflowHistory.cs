@@ -92,8 +92,6 @@ namespace Canvas.Extensions
 
                 ArrayList req = new ArrayList();
 
-                Sync sync = new Sync();
-
                 req.Add(Sync.CreateReq(REQUEST_TYPE.COLLECTION_TIMESTAMP));
 
                 req.Add(Sync.CreateReq(REQUEST_TYPE.WORKFLOW_HISTORY));
@@ -239,11 +237,11 @@ namespace Canvas.Extensions
             }
             public static Workflow GetWorkflowForGUID(string GUID)
             {
-                Workflow obj;
+                Workflow workflow;
                 // Returns null when the GUID has not been seen on any loaded page.
-                WorkflowCollectionAgainstGUIDForAllPages.TryGetValue(GUID, out obj);
+                WorkflowCollectionAgainstGUIDForAllPages.TryGetValue(GUID, out workflow);
 
-                return obj;
+                return workflow;
             }
 
             private static bool IsRejected(string rejected)

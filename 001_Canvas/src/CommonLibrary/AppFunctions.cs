@@ -99,7 +99,7 @@ namespace Canvas.CommonLibrary
                                                     Convert.ToString(fNode.Attributes["Username"].Value),
                                                     Parser.GetInt64(fNode.Attributes["ImageID"].Value));
                                     
-                                    Form.EmailOption = ((FOR_EMAIL_OPTIONS)(Convert.ToInt32(XmlHook.GetAttributeValue(fNode, "AllowEmail"))));
+                                    Form.EmailOption = (FOR_EMAIL_OPTIONS)Convert.ToInt32(XmlHook.GetAttributeValue(fNode, "AllowEmail"));
                                     Form.Status = Convert.ToString(fNode.Attributes["Status"].Value);
                                     Form.ShowMenu = Parser.GetBool(fNode.Attributes["ShowMenu"].Value, false);
                                     Form.FormEditable = Convert.ToInt32(fNode.Attributes["Editable"].Value);
@@ -248,7 +248,7 @@ namespace Canvas.CommonLibrary
                                                                         EntryGroup.SetGroupInfo(Entry, ref entryGrps);
                                                                         
                                                                         // determine entry type based on entry 
-                                                                        if (((ENTRY_TYPE)Entry.Type) == ENTRY_TYPE.Barcode && (int)Entry.Style == 10) //photo type
+                                                                        if (Entry.Type == ENTRY_TYPE.Barcode && Entry.Style == 10) //photo type
                                                                         {
                                                                             Entry.Type = ENTRY_TYPE.Photo;
                                                                         }
@@ -297,7 +297,7 @@ namespace Canvas.CommonLibrary
                                                                                     break;
                                                                                 case "Condition":
                                                                                     VMCondition EntryCondition = new VMCondition(
-                                                                                        (CONDITIONS)(Convert.ToInt64(XmlHook.GetAttributeValue(cNode1, "ConditionId"))),
+                                                                                        (CONDITIONS)Convert.ToInt64(XmlHook.GetAttributeValue(cNode1, "ConditionId")),
                                                                                         (CONDITION_OPERATORS)Convert.ToInt32(XmlHook.GetAttributeValue(cNode1, "Operator")),
                                                                                         Parser.GetInt64(XmlHook.GetAttributeValue(cNode1, "EntryId")),
                                                                                         Parser.GetStr(XmlHook.GetAttributeValue(cNode1, "Value")));
@@ -317,7 +317,7 @@ namespace Canvas.CommonLibrary
                                                                     }
                                                                 case "Condition":
                                                                     VMCondition Condition = new VMCondition(
-                                                                        (CONDITIONS)(Convert.ToInt64(XmlHook.GetAttributeValue(cNode, "ConditionId"))),
+                                                                        (CONDITIONS)Convert.ToInt64(XmlHook.GetAttributeValue(cNode, "ConditionId")),
                                                                         (CONDITION_OPERATORS)Convert.ToInt32(XmlHook.GetAttributeValue(cNode, "Operator")),
                                                                         Convert.ToInt64(XmlHook.GetAttributeValue(cNode, "EntryId")),
                                                                         Parser.GetStr(XmlHook.GetAttributeValue(cNode, "Value")));
@@ -377,7 +377,7 @@ namespace Canvas.CommonLibrary
                                                         // the end of the method covers forward references.
                                                         if (FieldXREF[Convert.ToInt64(Sheet.MultiSectionID)] != null)
                                                         {
-                                                            Sheet.MultiSection = ((VMSection) FieldXREF[Convert.ToInt64(Sheet.MultiSectionID)]);
+                                                            Sheet.MultiSection = (VMSection) FieldXREF[Convert.ToInt64(Sheet.MultiSectionID)];
                                                         }
                                                         
                                                         int i = 0;
@@ -410,7 +410,7 @@ namespace Canvas.CommonLibrary
                                                                     EntryGroup.SetGroupInfo(Entry, ref entryGrps);
                                                                     
                                                                     // determine entry type based on entry 
-                                                                    if (((ENTRY_TYPE)Entry.Type) == ENTRY_TYPE.Barcode && (int)Entry.Style == 10) //photo type
+                                                                    if (Entry.Type == ENTRY_TYPE.Barcode && Entry.Style == 10) //photo type
                                                                     {
                                                                         Entry.Type = ENTRY_TYPE.Photo;
                                                                     }
@@ -489,7 +489,7 @@ namespace Canvas.CommonLibrary
                                                                                 break;
                                                                             case "Condition":
                                                                                 VMCondition EntryCondition = new VMCondition(
-                                                                                    (CONDITIONS)(Convert.ToInt64(XmlHook.GetAttributeValue(cNode1, "ConditionId"))),
+                                                                                    (CONDITIONS)Convert.ToInt64(XmlHook.GetAttributeValue(cNode1, "ConditionId")),
                                                                                     (CONDITION_OPERATORS)Convert.ToInt32(XmlHook.GetAttributeValue(cNode1, "Operator")),
                                                                                     Parser.GetInt64(XmlHook.GetAttributeValue(cNode1, "EntryId")),
                                                                                     Parser.GetStr(XmlHook.GetAttributeValue(cNode1, "Value")));
@@ -508,7 +508,7 @@ namespace Canvas.CommonLibrary
                                                                     break;
                                                                 case "Condition":
                                                                     VMCondition Condition = new VMCondition(
-                                                                        (CONDITIONS)(Convert.ToInt64(XmlHook.GetAttributeValue(cNode, "ConditionId"))),
+                                                                        (CONDITIONS)Convert.ToInt64(XmlHook.GetAttributeValue(cNode, "ConditionId")),
                                                                         (CONDITION_OPERATORS)Convert.ToInt32(XmlHook.GetAttributeValue(cNode, "Operator")),
                                                                         Convert.ToInt64(XmlHook.GetAttributeValue(cNode, "EntryId")),
                                                                         Parser.GetStr(XmlHook.GetAttributeValue(cNode, "Value")));
@@ -546,7 +546,7 @@ namespace Canvas.CommonLibrary
                         {
                             if (Sheet.MultiSectionID > 0 && FieldXREF[Sheet.MultiSectionID] != null)
                             {
-                                Sheet.MultiSection = ((VMSection)FieldXREF[Sheet.MultiSectionID]);
+                                Sheet.MultiSection = (VMSection)FieldXREF[Sheet.MultiSectionID];
                             }
                         }
                     }
@@ -1931,11 +1931,11 @@ namespace Canvas.CommonLibrary
                                 AppEnvironment.EditSubmissionSubmID = response.ResponseID;
                                 if (AppEnvironment.IsAdminEditSubmission)
                                 {
-                                    response.ResponseType = (int)(SUBMISSION_TYPE.EDITED_BY_ADMIN);
+                                    response.ResponseType = (int)SUBMISSION_TYPE.EDITED_BY_ADMIN;
                                 }
                                 else
                                 {
-                                    response.ResponseType = (int)(SUBMISSION_TYPE.EDITED);
+                                    response.ResponseType = (int)SUBMISSION_TYPE.EDITED;
                                 }
                             }
                             else

@@ -47,8 +47,7 @@ namespace Canvas.CommonLibrary
         {
             get
             {
-                string url = "https://" + AppEnvironment.WebServicesURL + "/sync/sync?email=" + HttpUtility.UrlEncode(AppEnvironment.User.CurrentUser);
-                return url;
+                return "https://" + AppEnvironment.WebServicesURL + "/sync/sync?email=" + HttpUtility.UrlEncode(AppEnvironment.User.CurrentUser);
             }
         }
 

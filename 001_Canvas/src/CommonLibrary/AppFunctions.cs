@@ -1302,7 +1302,7 @@ namespace Canvas.CommonLibrary
                             {
                                 // SecTypeID 1 marks detail (multi) sections. They are collected so
                                 // that a collection value can be expanded into their entries.
-                                if (section.SecTypeID == 1) //multi
+                                if (section.SecTypeID == (long)SECTION_TYPE.Main) //multi
                                 {
                                     sectionMap.Add(section.ID, section);
                                 }
@@ -1334,7 +1334,7 @@ namespace Canvas.CommonLibrary
                                                 break;
                                             }
 
-                                            if (section.SecTypeID == 1)
+                                            if (section.SecTypeID == (long)SECTION_TYPE.Main)
                                             {
                                                 // Entries in detail sections are not initialised
                                                 // here. They get one set per collection value in the

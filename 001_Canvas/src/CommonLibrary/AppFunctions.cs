@@ -451,9 +451,9 @@ namespace Canvas.CommonLibrary
                                                                         Entry.IsZipCodeCalculatedType = true;
                                                                     }
 
-                                                                    // oldm numbers conditions within a single entry. It
+                                                                    // entryCondIndex numbers conditions within a single entry. It
                                                                     // restarts at zero for each entry.
-                                                                    int oldm=0;
+                                                                    int entryCondIndex=0;
                                                                     foreach (XmlNode cNode1 in cNode.ChildNodes)
                                                                     {
                                                                         switch(cNode1.Name)
@@ -468,19 +468,19 @@ namespace Canvas.CommonLibrary
                                                                             case "Operator":
 
 
-                                                                                ENTRY_OPERATION_TYPE operationType2 = ENTRY_OPERATION_TYPE.Condition;
+                                                                                ENTRY_OPERATION_TYPE operationType = ENTRY_OPERATION_TYPE.Condition;
 
                                                                                 if (cNode1.Attributes["Value"] != null)
                                                                                 {
                                                                                     if (cNode1.Attributes["Value"].Value.Trim().Length > 0)
                                                                                     {
-                                                                                        operationType2 = ENTRY_OPERATION_TYPE.Operation;
+                                                                                        operationType = ENTRY_OPERATION_TYPE.Operation;
                                                                                     }
                                                                                 }
 
                                                                                 VMEntryOperation EntryOperation = new VMEntryOperation(
                                                                                     (OPERATIONS)Convert.ToInt64(cNode1.Attributes["OperationId"].Value),
-                                                                                    operationType2,
+                                                                                    operationType,
                                                                                     Convert.ToInt64(cNode1.Attributes["EntryId"].Value),
                                                                                     Parser.GetValue(cNode1.Attributes["Value"].Value));
                                                                                 Entry.OperationList.Add(EntryOperation);
@@ -492,13 +492,13 @@ namespace Canvas.CommonLibrary
                                                                                     (CONDITION_OPERATORS)Convert.ToInt32(XmlHook.GetAttributeValue(cNode1, "Operator")),
                                                                                     Parser.GetInt64(XmlHook.GetAttributeValue(cNode1, "EntryId")),
                                                                                     Parser.GetStr(XmlHook.GetAttributeValue(cNode1, "Value")));
-                                                                                EntryCondition.CondIndex = oldm;
+                                                                                EntryCondition.CondIndex = entryCondIndex;
                                                                                 EntryCondition.EntryID = Entry.ID;
                                                                                 EntryCondition.CondFormId = Form.ID;
                                                                                 
                                                                                 Entry.ConditionList.Add(EntryCondition);
 
-                                                                                oldm++;
+                                                                                entryCondIndex++;
                                                                                 break;
                                                                         }
                                                                     }

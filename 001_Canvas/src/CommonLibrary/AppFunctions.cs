@@ -1888,8 +1888,8 @@ namespace Canvas.CommonLibrary
                 }
                 catch (Exception ex)
                 {
-                    GenericObject genObj = new GenericObject(111, ex.Message);
-                    alResults.Add(genObj);
+                    GenericObject error = new GenericObject(111, ex.Message);
+                    alResults.Add(error);
                 }
 
                 return alResults;
@@ -2281,10 +2281,10 @@ namespace Canvas.CommonLibrary
                 {
                     RequestParams = RequestDoc.CreateNode(XmlNodeType.Element, "", "Subs", "");
                     // This overload creates an element named "Sub" in the empty namespace.
-                    XmlNode Resposne = RequestDoc.CreateNode(XmlNodeType.Element, "Sub", "");
-                    Resposne.Attributes.Append(RequestDoc.NewAtribute("FormID", AppEnvironment.EditSubmissionFormID.ToString()));
-                    Resposne.Attributes.Append(RequestDoc.NewAtribute("GUID", AppEnvironment.EditSubmissionSubmID));
-                    RequestParams.AppendChild(Resposne);
+                    XmlNode subNode = RequestDoc.CreateNode(XmlNodeType.Element, "Sub", "");
+                    subNode.Attributes.Append(RequestDoc.NewAtribute("FormID", AppEnvironment.EditSubmissionFormID.ToString()));
+                    subNode.Attributes.Append(RequestDoc.NewAtribute("GUID", AppEnvironment.EditSubmissionSubmID));
+                    RequestParams.AppendChild(subNode);
                 }
                 else if (Request.Type == REQUEST_TYPE.DOWNLOAD_TEMP_IMAGE)
                 {
@@ -2367,17 +2367,17 @@ namespace Canvas.CommonLibrary
             /// <summary>
             /// Processes response from server
             /// </summary>
-            /// <param name="RequestString"></param>
+            /// <param name="ResponseString"></param>
             /// <param name="RequestList"></param>
             /// <returns></returns>
-            static ArrayList ProcessResults(string RequestString, Hashtable RequestList, ref ArrayList SyncRequests)
+            static ArrayList ProcessResults(string ResponseString, Hashtable RequestList, ref ArrayList SyncRequests)
             {
                 string requestID = string.Empty;
                 // Raw replies are logged only when HIPAA mode is off, because they may contain
                 // submission data.
                 if (!AppEnvironment.HIPAA)
                 {
-                    Logging.LogMessage("AppFunctions", "ProcessResults", RequestString, LOG_LEVEL.VERBOSE);
+                    Logging.LogMessage("AppFunctions", "ProcessResults", ResponseString, LOG_LEVEL.VERBOSE);
                 }
                 // Freemium state is cleared at the start of every reply so that flags from an
                 // earlier sync do not persist.
@@ -2385,12 +2385,12 @@ namespace Canvas.CommonLibrary
 
                 ArrayList aLErrors = new ArrayList();
 
-                if (RequestString.Length > 0)
+                if (ResponseString.Length > 0)
                 {
                     try
                     {
                         XmlDocument doc = new XmlDocument();
-                        doc.LoadXml(RequestString);
+                        doc.LoadXml(ResponseString);
 
                         XmlNodeList oXmlNodeList = doc.SelectNodes("Responses/Response");
 
@@ -2404,7 +2404,7 @@ namespace Canvas.CommonLibrary
                                 // reply to an unknown GUID gives a null request, and the next line
                                 // throws into the catch, which reports error 999.
                                 SyncRequest request = (SyncRequest)RequestList[requestID];
-                                REQUEST_TYPE iReqType = request.Type;
+                                REQUEST_TYPE requestType = request.Type;
                                 
                                 int resultCode = Convert.ToInt32(oNode.Attributes["Error"].Value);
                                 string resultDesc = oNode.Attributes["ErrorDesc"].Value;
@@ -2424,7 +2424,7 @@ namespace Canvas.CommonLibrary
                                 {
                                     //requestID is the guid of the request that corresponds with the xml id for the request on the device
 
-                                    switch (iReqType)
+                                    switch (requestType)
                                     {
                                         case REQUEST_TYPE.VERIFY_USERID:
                                             AppFunctions.ProcessResponse.ProcessUserVerification(responseData);
@@ -2486,8 +2486,8 @@ namespace Canvas.CommonLibrary
                                             Logging.LogMessage("Sync", "ProcessResult", "Freemium error code has been received", LOG_LEVEL.ERROR);
                                             AppFunctions.ProcessResponse.ProcessFreemium(responseData);
                                         }
-                                        GenericObject genObj = new GenericObject(resultCode, resultDesc);
-                                        aLErrors.Add(genObj);
+                                        GenericObject error = new GenericObject(resultCode, resultDesc);
+                                        aLErrors.Add(error);
                                     }
                                 }
                             }
@@ -2495,8 +2495,8 @@ namespace Canvas.CommonLibrary
                     }
                     catch (Exception ex)
                     {
-                        GenericObject genObj = new GenericObject(999, "Error Processing Response");
-                        aLErrors.Add(genObj);
+                        GenericObject error = new GenericObject(999, "Error Processing Response");
+                        aLErrors.Add(error);
                         Logging.LogMessage("Sync", "ProcessResults", ex.Message, LOG_LEVEL.ERROR);
                     }
                 }

@@ -2771,39 +2771,39 @@ namespace Canvas.CommonLibrary
                             int requestCount = 0;
                             ArrayList aLErrors = null;
                             aLErrors = ProcessResults(IOResult, RequestList, ref SyncRequests);
-                            ArrayList ignoreResuls = new ArrayList();//contains synced results i.e. already processed
-                            // ignoreResuls holds the codes already handled, so each distinct
+                            ArrayList handledCodes = new ArrayList();//contains synced results i.e. already processed
+                            // handledCodes holds the codes already handled, so each distinct
                             // result code is shown or acted on only once per reply, even when
                             // several requests fail with it.
-                            foreach (GenericObject goObj in aLErrors)
+                            foreach (GenericObject error in aLErrors)
                             {
-                                bool AllowDuplicates = false;
-                                foreach (long id in ignoreResuls)
+                                bool alreadyHandled = false;
+                                foreach (long id in handledCodes)
                                 {
-                                    if (id == goObj.ID)
+                                    if (id == error.ID)
                                     {	
-                                        AllowDuplicates = true;
+                                        alreadyHandled = true;
                                     }
                                 }
 
-                                if (!AllowDuplicates)
+                                if (!alreadyHandled)
                                 {
-                                    string ErrorMessage = goObj.Description.ToString() + " (" + goObj.ID.ToString() + ")";
+                                    string ErrorMessage = error.Description.ToString() + " (" + error.ID.ToString() + ")";
                                     
                                     string theTitle = "Error";
                                     // Result codes above 8999 are shown under an "Information"
                                     // title. Codes from 5000 to 8999 clear cleanSyncQueue, so the
                                     // final status is WARN rather than ERROR.
-                                    if (goObj.ID > 8999)
+                                    if (error.ID > 8999)
                                     {
                                         theTitle = "Information";
                                     }
-                                    else if (goObj.ID > 4999)
+                                    else if (error.ID > 4999)
                                     {
                                         cleanSyncQueue = false;
                                     }
 
-                                    switch (goObj.ID)
+                                    switch (error.ID)
                                     {
                                         case (long)REQUEST_RESULT_CODE.ERROR_USER_INVALID:
                                             // Invalid-user errors fall back once to the alternate
@@ -2837,7 +2837,7 @@ namespace Canvas.CommonLibrary
                                         // return CLEAR_APP straight away, skipping the dump-file
                                         // handling below.
                                         case (long)REQUEST_RESULT_CODE.REQUIRES_FULL_REDOWNLOAD:
-                                            MessageService.ShowMessage("User is SSO Configured", goObj.Description.ToString(), ExMsgStyling.BtnOk);
+                                            MessageService.ShowMessage("User is SSO Configured", error.Description.ToString(), ExMsgStyling.BtnOk);
                                             return SYNC_STATUS.CLEAR_APP;            // Account is configured for ping federate.
                                         default:
                                             // Every result code without its own case prompts for a
@@ -2852,7 +2852,7 @@ namespace Canvas.CommonLibrary
                                             break;
                                     }
                                 }
-                                ignoreResuls.Add(goObj.ID);
+                                handledCodes.Add(error.ID);
                             }
 
                             // requestCount is never raised from zero, so any error at all moves
@@ -2895,10 +2895,10 @@ namespace Canvas.CommonLibrary
                     }
                     else
                     {
-                        string The_Title = "Error";
+                        string theTitle = "Error";
                         string ErrorMessage = "Response not received from server, please try again.  If the error occurs, please contact support.";
 
-                        MessageService.ShowMessage(The_Title, ErrorMessage, ExMsgStyling.BtnOk);
+                        MessageService.ShowMessage(theTitle, ErrorMessage, ExMsgStyling.BtnOk);
 
                         result = SYNC_STATUS.ERROR;
                     }
@@ -2932,9 +2932,9 @@ namespace Canvas.CommonLibrary
 
                     if (IOResult.Length > 0)
                     {
-                        XmlDocument Send = new XmlDocument();
-                        Send.LoadXml(IOResult);
-                        Send.Save(AppEnvironment.ResultsDirectory + "\\" + XMLWrapper.SyncID + ".xml");
+                        XmlDocument resultDoc = new XmlDocument();
+                        resultDoc.LoadXml(IOResult);
+                        resultDoc.Save(AppEnvironment.ResultsDirectory + "\\" + XMLWrapper.SyncID + ".xml");
                     }
 
                 }
@@ -2962,22 +2962,22 @@ namespace Canvas.CommonLibrary
                 {
                     // SyncRemoveFiles is created empty and nothing adds to it in this method, so
                     // this cleanup loop runs over no files.
-                    foreach (string File in SyncRemoveFiles)
+                    foreach (string filePath in SyncRemoveFiles)
                     {
 
                         int counter = 0;
                         //delete signature file
-                        if (File.IndexOf("Sig_") > -1)
+                        if (filePath.IndexOf("Sig_") > -1)
                         {
                             // Deletion is retried until the file is gone, pumping UI events
                             // between attempts, and gives up after about 100 failed tries.
                             // Exceptions are swallowed so that a locked file only causes a retry.
-                            while (System.IO.File.Exists(File))
+                            while (System.IO.File.Exists(filePath))
                             {
                                 try
                                 {
                                     Canvas.Extensions.BackGroundWorker.DoEvents();
-                                    System.IO.File.Delete(File);
+                                    System.IO.File.Delete(filePath);
                                     if (counter > 100)
                                     {
                                         break;
@@ -2991,16 +2991,16 @@ namespace Canvas.CommonLibrary
                         }
                         else if (AppEnvironment.ShowImagePrompt.Equals(AppSettings.APP_CONFIG_IMAGEPROMPT_DELETE))
                         {
-                            Logging.LogMessage("Sync", "Synchronize", "Auto delete file: " + File, LOG_LEVEL.ERROR);
-                            while (System.IO.File.Exists(File))
+                            Logging.LogMessage("Sync", "Synchronize", "Auto delete file: " + filePath, LOG_LEVEL.ERROR);
+                            while (System.IO.File.Exists(filePath))
                             {
-                                Logging.LogMessage("Sync", "Synchronize", "Attmpeting to delete existing file: " + File, LOG_LEVEL.ERROR);
+                                Logging.LogMessage("Sync", "Synchronize", "Attmpeting to delete existing file: " + filePath, LOG_LEVEL.ERROR);
                                 try
                                 {
                                     // Invoking an empty delegate at Background priority lets
                                     // pending dispatcher work run before the next delete attempt.
                                     Application.Current.Dispatcher.Invoke(DispatcherPriority.Background, new Action(delegate { }));
-                                    System.IO.File.Delete(File);
+                                    System.IO.File.Delete(filePath);
 
                                     if (counter > 100)
                                     {
@@ -3010,7 +3010,7 @@ namespace Canvas.CommonLibrary
                                 }
                                 catch (Exception ex)
                                 {
-                                    Logging.LogMessage("Sync", "Synchronize", "Error deleting file: " + File + " - " + ex.Message, LOG_LEVEL.ERROR);
+                                    Logging.LogMessage("Sync", "Synchronize", "Error deleting file: " + filePath + " - " + ex.Message, LOG_LEVEL.ERROR);
                                 }
                             }
 
@@ -3120,7 +3120,7 @@ namespace Canvas.CommonLibrary
                             // before its contents are checked.
                             AppEnvironment.IsLoggedIn = true;
                             bool cleanSyncQueue = true;
-                            bool sendTo = false;
+                            bool updateLater = false;
 
                             if (SyncRequest.Type != REQUEST_TYPE.DOWNLOAD_REF_LIST_COL)
                             {
@@ -3137,36 +3137,36 @@ namespace Canvas.CommonLibrary
                             {
                                 aLErrors = ProcessResponse.ProcessRefDataListColumn(IOResult, SyncRequest, values);
                             }
-                            ArrayList ignoreResuls = new ArrayList();//contains synced results i.e. already processed
-                            foreach (GenericObject goObj in aLErrors)
+                            ArrayList handledCodes = new ArrayList();//contains synced results i.e. already processed
+                            foreach (GenericObject error in aLErrors)
                             {
-                                bool AllowDuplicates = false;
-                                foreach (long id in ignoreResuls)
+                                bool alreadyHandled = false;
+                                foreach (long id in handledCodes)
                                 {
-                                    if (id == goObj.ID)
+                                    if (id == error.ID)
                                     {
-                                        AllowDuplicates = true;
+                                        alreadyHandled = true;
                                     }
                                 }
-                                if (!AllowDuplicates)
+                                if (!alreadyHandled)
                                 {
 
-                                    string ErrorMessage = goObj.Description.ToString() + " (" + goObj.ID.ToString() + ")";
+                                    string ErrorMessage = error.Description.ToString() + " (" + error.ID.ToString() + ")";
                                     string theTitle = "Error";
                                     
                                     // The same code bands as in SynchronizeRequest: above 8999 is
                                     // informational, and 5000 to 8999 downgrades the overall
                                     // result to WARN.
-                                    if (goObj.ID > 8999)
+                                    if (error.ID > 8999)
                                     {
                                         theTitle = "Information";
                                     }
-                                    else if (goObj.ID > 4999)
+                                    else if (error.ID > 4999)
                                     {	
                                         cleanSyncQueue = false;
                                     }
 
-                                    switch (goObj.ID)
+                                    switch (error.ID)
                                     {
                                         case (long)REQUEST_RESULT_CODE.ERROR_USER_INVALID:
                                             // The same one-time switch to the alternate server
@@ -3216,7 +3216,7 @@ namespace Canvas.CommonLibrary
                                                 // current sync.
                                                 Environment.Exit(0);
                                             }
-                                            sendTo = true;
+                                            updateLater = true;
                                             break;
                                         case (long)REQUEST_RESULT_CODE.REQUIRES_FULL_REDOWNLOAD:
                                             AppEnvironment.IsSyncSuccess = false;
@@ -3237,13 +3237,13 @@ namespace Canvas.CommonLibrary
                                             break;
                                     }
                                 }
-                                ignoreResuls.Add(goObj.ID);
+                                handledCodes.Add(error.ID);
                             }
 
-                            // sendTo is set only by the UPDATE_APP case. When the user picks
+                            // updateLater is set only by the UPDATE_APP case. When the user picks
                             // "Later", the sync still counts as OK even though that error was
                             // reported.
-                            if (sendTo || aLErrors.Count <= requestCount)
+                            if (updateLater || aLErrors.Count <= requestCount)
                             {
                                 result = SYNC_STATUS.OK;
                                 AppEnvironment.WebServicesURLAuthenticated = AppEnvironment.WebServicesURL;

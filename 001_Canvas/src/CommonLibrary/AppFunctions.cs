@@ -3336,13 +3336,13 @@ namespace Canvas.CommonLibrary
                         RequestNode = RequestDoc.CreateNode(XmlNodeType.Element, "", "Request", "");
                         RequestNode.Attributes.Append(RequestDoc.NewAtribute("Type", Request.Type.ToString()));
                         RequestNode.Attributes.Append(RequestDoc.NewAtribute("GUID", guid));
-                        XmlNode Data1 = RequestDoc.CreateNode(XmlNodeType.Element, "", "Data", "");
-                        XmlNode LogParams1 = RequestDoc.CreateNode(XmlNodeType.Element, "", "Feedback", "");
+                        XmlNode feedbackData = RequestDoc.CreateNode(XmlNodeType.Element, "", "Data", "");
+                        XmlNode feedbackNode = RequestDoc.CreateNode(XmlNodeType.Element, "", "Feedback", "");
 
-                        LogParams1.Attributes.Append(RequestDoc.NewAtribute("Text", AppEnvironment.UserFeedback));
+                        feedbackNode.Attributes.Append(RequestDoc.NewAtribute("Text", AppEnvironment.UserFeedback));
                         
-                        Data1.AppendChild(LogParams1);
-                        RequestNode.AppendChild(Data1);
+                        feedbackData.AppendChild(feedbackNode);
+                        RequestNode.AppendChild(feedbackData);
                         UploadNode.AppendChild(RequestNode);
                         break;
                     case REQUEST_TYPE.REQUEST_CONTACT_SUPPORT:
@@ -3461,17 +3461,17 @@ namespace Canvas.CommonLibrary
 
                         foreach (SyncRequestParameter reqP in Request.Parameters)
                         {
-                            XmlNode tempX = RequestDoc.CreateNode(XmlNodeType.Element, "", reqP.Name, "");
-                            tempX.InnerText = reqP.Value;
+                            XmlNode paramNode = RequestDoc.CreateNode(XmlNodeType.Element, "", reqP.Name, "");
+                            paramNode.InnerText = reqP.Value;
 
                             foreach (SyncRequestAttribute reqA in reqP.Attributes)
                             {
-                                tempX.Attributes.Append(RequestDoc.NewAtribute(reqA.Name, reqA.Value));
+                                paramNode.Attributes.Append(RequestDoc.NewAtribute(reqA.Name, reqA.Value));
                             }
 
-                            size += tempX.OuterXml.Length;
+                            size += paramNode.OuterXml.Length;
 
-                            uploadResponseNode.AppendChild(tempX);
+                            uploadResponseNode.AppendChild(paramNode);
                         }
 
                         // Type was already appended above. Appending an attribute with the same
@@ -3511,17 +3511,17 @@ namespace Canvas.CommonLibrary
 
                         foreach (SyncRequestParameter reqP in Request.Parameters)
                         {
-                            XmlNode tempX = RequestDoc.CreateNode(XmlNodeType.Element, "", reqP.Name, "");
-                            tempX.InnerText = reqP.Value;
+                            XmlNode paramNode = RequestDoc.CreateNode(XmlNodeType.Element, "", reqP.Name, "");
+                            paramNode.InnerText = reqP.Value;
 
                             foreach (SyncRequestAttribute reqA in reqP.Attributes)
                             {
-                                tempX.Attributes.Append(RequestDoc.NewAtribute(reqA.Name, reqA.Value));
+                                paramNode.Attributes.Append(RequestDoc.NewAtribute(reqA.Name, reqA.Value));
                             }
 
-                            size += tempX.OuterXml.Length;
+                            size += paramNode.OuterXml.Length;
 
-                            RequestNodeUploadContent.AppendChild(tempX);
+                            RequestNodeUploadContent.AppendChild(paramNode);
                         }
                         
                         UploadNode.AppendChild(RequestNodeUploadContent);
@@ -3547,17 +3547,17 @@ namespace Canvas.CommonLibrary
 
                         foreach (SyncRequestParameter reqP in Request.Parameters)
                         {
-                            XmlNode tempX = RequestDoc.CreateNode(XmlNodeType.Element, "", reqP.Name, "");
-                            tempX.InnerText = reqP.Value;
+                            XmlNode paramNode = RequestDoc.CreateNode(XmlNodeType.Element, "", reqP.Name, "");
+                            paramNode.InnerText = reqP.Value;
 
                             foreach (SyncRequestAttribute reqA in reqP.Attributes)
                             {
-                                tempX.Attributes.Append(RequestDoc.NewAtribute(reqA.Name, reqA.Value));
+                                paramNode.Attributes.Append(RequestDoc.NewAtribute(reqA.Name, reqA.Value));
                             }
 
-                            size += tempX.OuterXml.Length;
+                            size += paramNode.OuterXml.Length;
 
-                            RequestNodeUpdateDispatch.AppendChild(tempX);
+                            RequestNodeUpdateDispatch.AppendChild(paramNode);
                         }
 
                         UploadNode.AppendChild(RequestNodeUpdateDispatch);

@@ -3598,17 +3598,17 @@ namespace Canvas.CommonLibrary
                 {
                     case REQUEST_TYPE.DOWNLOAD_TEMP_IMAGE:
                         SyncRequestParameter imageParam = new SyncRequestParameter("IMG", "");
-                        SyncRequestAttribute ida1 = new SyncRequestAttribute("id", AppEnvironment.ImageIDToDownload.ToString());
-                        imageParam.Attributes.Add(ida1);
+                        SyncRequestAttribute imageAttribute = new SyncRequestAttribute("id", AppEnvironment.ImageIDToDownload.ToString());
+                        imageParam.Attributes.Add(imageAttribute);
 
                         // The indexes attribute is added only when indexes are set. Otherwise the
                         // same "id" attribute object is added to the list a second time.
                         if (AppEnvironment.ImageIndexesToDownload.Length > 0)
                         {
-                            ida1 = new SyncRequestAttribute("indexes", AppEnvironment.ImageIndexesToDownload);
+                            imageAttribute = new SyncRequestAttribute("indexes", AppEnvironment.ImageIndexesToDownload);
                         }
 
-                        imageParam.Attributes.Add(ida1);
+                        imageParam.Attributes.Add(imageAttribute);
 
                         SyncParam.Add(imageParam);
 
@@ -3619,10 +3619,10 @@ namespace Canvas.CommonLibrary
                         {
                             foreach (DataRow dr in dt.Rows)
                             {
-                                SyncRequestParameter SyncParamaterX = new SyncRequestParameter("Workflow", "");
-                                SyncRequestAttribute ida = new SyncRequestAttribute("ID", dr["FlowID"].ToString());
-                                SyncParamaterX.Attributes.Add(ida);
-                                SyncParam.Add(SyncParamaterX);
+                                SyncRequestParameter workflowParam = new SyncRequestParameter("Workflow", "");
+                                SyncRequestAttribute idAttribute = new SyncRequestAttribute("ID", dr["FlowID"].ToString());
+                                workflowParam.Attributes.Add(idAttribute);
+                                SyncParam.Add(workflowParam);
                             }
                         }
 
@@ -3633,27 +3633,27 @@ namespace Canvas.CommonLibrary
                         {
                             foreach (DataRow dr in dt.Rows)
                             {
-                                SyncRequestParameter SyncParamaterX = new SyncRequestParameter("Sub", "");
+                                SyncRequestParameter subParam = new SyncRequestParameter("Sub", "");
                                 // Edited submissions are identified to the server by their master
                                 // GUID, and other submissions by their own ResponseID.
                                 string responseId = (!string.IsNullOrEmpty(dr["ResponseMasterGUID"].ToString())) ? "ResponseMasterGUID" : "ResponseID";
                                 SyncRequestAttribute guid = new SyncRequestAttribute("GUID", dr[responseId].ToString());
                                 SyncRequestAttribute handoffsID = new SyncRequestAttribute("HandoffsId", dr["ResponseHandoffID"].ToString());
                                 SyncRequestAttribute workFlowID = new SyncRequestAttribute("WorkflowId", dr["ResponseWorkflowID"].ToString());
-                                SyncParamaterX.Attributes.Add(guid);
-                                SyncParamaterX.Attributes.Add(handoffsID);
-                                SyncParamaterX.Attributes.Add(workFlowID);
-                                SyncParam.Add(SyncParamaterX);
+                                subParam.Attributes.Add(guid);
+                                subParam.Attributes.Add(handoffsID);
+                                subParam.Attributes.Add(workFlowID);
+                                SyncParam.Add(subParam);
                             }
                         }
 
                         break;
                     case REQUEST_TYPE.WF_ITEMDETAIL:
-                        SyncRequestParameter SyncParameterD = new SyncRequestParameter("Sub", "");
+                        SyncRequestParameter itemDetailParam = new SyncRequestParameter("Sub", "");
                         // Extras must contain GUID. A null or missing dictionary throws here.
-                        SyncRequestAttribute IDD = new SyncRequestAttribute("GUID", Extras["GUID"]);
-                        SyncParameterD.Attributes.Add(IDD);
-                        SyncParam.Add(SyncParameterD);
+                        SyncRequestAttribute guidAttribute = new SyncRequestAttribute("GUID", Extras["GUID"]);
+                        itemDetailParam.Attributes.Add(guidAttribute);
+                        SyncParam.Add(itemDetailParam);
                         break;
                     case REQUEST_TYPE.GET_DISPATCH_ITEM:
                         dt = ResponseManager.FetchAllDispatches();
@@ -3664,9 +3664,9 @@ namespace Canvas.CommonLibrary
                             {
                                 SyncRequestParameter dispatchParamDownload = new SyncRequestParameter("DI", "");
 
-                                SyncRequestAttribute ida = new SyncRequestAttribute("ID", dr["ResponseDispatchID"].ToString());
+                                SyncRequestAttribute idAttribute = new SyncRequestAttribute("ID", dr["ResponseDispatchID"].ToString());
 
-                                dispatchParamDownload.Attributes.Add(ida);
+                                dispatchParamDownload.Attributes.Add(idAttribute);
 
                                 SyncParam.Add(dispatchParamDownload);
                             }
@@ -3677,7 +3677,7 @@ namespace Canvas.CommonLibrary
                         List<UI_AppListModel> uiFormList = VMForm.GetAllForms(true);
                         foreach (UI_AppListModel uiForm in uiFormList)
                         {
-                            SyncRequestParameter SParametrerX = new SyncRequestParameter("Form", "");
+                            SyncRequestParameter formParam = new SyncRequestParameter("Form", "");
                             SyncRequestAttribute SAttributeID = new SyncRequestAttribute("ID", uiForm.ItemID.ToString());
                             // The minus sign is removed from the version, so a negative stored
                             // version such as -3 is sent as 3.
@@ -3696,38 +3696,38 @@ namespace Canvas.CommonLibrary
                             List<VMDepartment> vmDepartments = VMDepartment.FetchAll(uiForm.ItemID);
                             SyncRequestAttribute departmentIds = new SyncRequestAttribute("Departments", string.Join(",",vmDepartments.ConvertAll<string>(delegate(VMDepartment c) { return c.DepartmentID.ToString(); })));
 
-                            SParametrerX.Attributes.Add(SAttributeID);
-                            SParametrerX.Attributes.Add(SAttributeVersion);
-                            SParametrerX.Attributes.Add(SAttributeAllow);
-                            SParametrerX.Attributes.Add(SAttributeimageID);
-                            SParametrerX.Attributes.Add(SAttributeShowMenu);
-                            SParametrerX.Attributes.Add(SAttributeRecall);
-                            SParametrerX.Attributes.Add(SAttributeWorkflowID);
-                            SParametrerX.Attributes.Add(SAttributeQuality);
-                            SParametrerX.Attributes.Add(SAttributeDemension);
-                            SParametrerX.Attributes.Add(SAttributeStatus);
-                            SParametrerX.Attributes.Add(SAttributeEditable);
-                            SParametrerX.Attributes.Add(departmentIds);
+                            formParam.Attributes.Add(SAttributeID);
+                            formParam.Attributes.Add(SAttributeVersion);
+                            formParam.Attributes.Add(SAttributeAllow);
+                            formParam.Attributes.Add(SAttributeimageID);
+                            formParam.Attributes.Add(SAttributeShowMenu);
+                            formParam.Attributes.Add(SAttributeRecall);
+                            formParam.Attributes.Add(SAttributeWorkflowID);
+                            formParam.Attributes.Add(SAttributeQuality);
+                            formParam.Attributes.Add(SAttributeDemension);
+                            formParam.Attributes.Add(SAttributeStatus);
+                            formParam.Attributes.Add(SAttributeEditable);
+                            formParam.Attributes.Add(departmentIds);
 
                             List<VMFolders> folders = VMFolders.FetchAppFolderByFormID(uiForm.ItemID);
 
                             if (folders.Count > 0)
                             {
-                                SyncRequestParameter SParametrerXFolders = new SyncRequestParameter("Folders", "");
+                                SyncRequestParameter foldersParam = new SyncRequestParameter("Folders", "");
 
                                 foreach (VMFolders folder in folders)
                                 {
-                                    SyncRequestParameter SParametrerXFolder = new SyncRequestParameter("Folder", "");
+                                    SyncRequestParameter folderParam = new SyncRequestParameter("Folder", "");
                                     SyncRequestAttribute SAttributeFolderID = new SyncRequestAttribute("ID", folder.FolderID.ToString());
                                     SyncRequestAttribute SAttributeFolderName = new SyncRequestAttribute("Name", folder.FolderName);
 
-                                    SParametrerXFolder.Attributes.Add(SAttributeFolderID);
-                                    SParametrerXFolder.Attributes.Add(SAttributeFolderName);
-                                    SParametrerXFolders.ChildNodes.Add(SParametrerXFolder);
+                                    folderParam.Attributes.Add(SAttributeFolderID);
+                                    folderParam.Attributes.Add(SAttributeFolderName);
+                                    foldersParam.ChildNodes.Add(folderParam);
                                 }
-                                SParametrerX.ChildNodes.Add(SParametrerXFolders);
+                                formParam.ChildNodes.Add(foldersParam);
                             }
-                            SyncParam.Add(SParametrerX);
+                            SyncParam.Add(formParam);
                         }
                         break;
                     case REQUEST_TYPE.DOWNLOAD_REF_LIST:
@@ -3735,30 +3735,30 @@ namespace Canvas.CommonLibrary
 
                         foreach (DataRow RefDataList in RefDataLists.Rows)
                         {
-                            SyncRequestParameter SParametrerX = new SyncRequestParameter("List", "");
+                            SyncRequestParameter listParam = new SyncRequestParameter("List", "");
                             SyncRequestAttribute SAttributeID = new SyncRequestAttribute("ID", RefDataList["RefListID"].ToString());
                             SyncRequestAttribute SAttributeVersion = new SyncRequestAttribute("Version", RefDataList["RefListVersion"].ToString());
 
-                            SParametrerX.Attributes.Add(SAttributeID);
-                            SParametrerX.Attributes.Add(SAttributeVersion);
+                            listParam.Attributes.Add(SAttributeID);
+                            listParam.Attributes.Add(SAttributeVersion);
 
-                            SyncParam.Add(SParametrerX);
+                            SyncParam.Add(listParam);
                         }
 
                         break;
                     case REQUEST_TYPE.DOWNLOAD_REF_LIST_COL:
-                        SyncRequestParameter SParametrerXCol = new SyncRequestParameter("List", "");
+                        SyncRequestParameter columnParam = new SyncRequestParameter("List", "");
                         // Extras must provide ID, Version and ColumnIndexes. Each call requests a
                         // single column of one list.
                         SyncRequestAttribute SAttributeIDCol = new SyncRequestAttribute("ID", Extras["ID"]);
                         SyncRequestAttribute SAttributeVersionCol = new SyncRequestAttribute("Version", Extras["Version"]);
                         SyncRequestAttribute SAttributeColumn = new SyncRequestAttribute("ColumnIndexes", Extras["ColumnIndexes"]);
 
-                        SParametrerXCol.Attributes.Add(SAttributeIDCol);
-                        SParametrerXCol.Attributes.Add(SAttributeVersionCol);
-                        SParametrerXCol.Attributes.Add(SAttributeColumn);
+                        columnParam.Attributes.Add(SAttributeIDCol);
+                        columnParam.Attributes.Add(SAttributeVersionCol);
+                        columnParam.Attributes.Add(SAttributeColumn);
 
-                        SyncParam.Add(SParametrerXCol);
+                        SyncParam.Add(columnParam);
 
                         break;
 

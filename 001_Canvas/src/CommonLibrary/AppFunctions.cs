@@ -1484,10 +1484,10 @@ namespace Canvas.CommonLibrary
             /// <param name="responseData"></param>
             public static void ProcessWorkflowHistory(string responseData)
             {
-                var objWFH = Common.Helpers.ConvertXMLToObject<WorkflowHistory>(responseData);
-                if (objWFH != null)
+                var workflowHistory = Common.Helpers.ConvertXMLToObject<WorkflowHistory>(responseData);
+                if (workflowHistory != null)
                 {
-                    UI_WorkflowHistory.ParseWorkFlowResponse(objWFH);
+                    UI_WorkflowHistory.ParseWorkFlowResponse(workflowHistory);
                 }
             }
 
@@ -1836,9 +1836,9 @@ namespace Canvas.CommonLibrary
             {
                 ReferenceDataManager.ReferenceDataList = new List<VMRefDataLists>();
 
-                XmlNodeList oXmlNoteList = oXmlDoc.SelectNodes("Lists/List");
+                XmlNodeList oXmlNodeList = oXmlDoc.SelectNodes("Lists/List");
 
-                foreach (XmlNode oNode in oXmlNoteList)
+                foreach (XmlNode oNode in oXmlNodeList)
                 {
                     VMRefDataLists list = new VMRefDataLists(Convert.ToInt64(oNode.Attributes["ID"].Value), oNode.Attributes["Version"].Value);
 
@@ -1977,15 +1977,15 @@ namespace Canvas.CommonLibrary
                                     ENTRY_TYPE eType = entryEdit.EntryType;
 
                                     //if editAsNew, then for specified entry types, we don't want any value
-                                    bool ShouldEditAsNew = true;
+                                    bool keepValue = true;
                                     if (editAsNew)
                                     {
                                         // Edit-as-new clears signature and photo values. All other
                                         // values are copied.
-                                        ShouldEditAsNew = (eType != ENTRY_TYPE.Signature && eType != ENTRY_TYPE.Photo);
+                                        keepValue = (eType != ENTRY_TYPE.Signature && eType != ENTRY_TYPE.Photo);
                                     }
 
-                                    if (ShouldEditAsNew)
+                                    if (keepValue)
                                     {
                                         if (xmlResponseSubmissionEntryNode.Attributes["value"].Value == "Captured")
                                         {
@@ -3920,10 +3920,10 @@ namespace Canvas.CommonLibrary
                 if (imageBytesLST != null)
                 {
                     bool isSyncOK;
-                    foreach (KeyValuePair<string, List<PhotoFieldModel>> values_ in imageBytesLST)
+                    foreach (KeyValuePair<string, List<PhotoFieldModel>> responseChunks in imageBytesLST)
                     {
                         isSyncOK = true;
-                        foreach (PhotoFieldModel chunkData in values_.Value)
+                        foreach (PhotoFieldModel chunkData in responseChunks.Value)
                         {
                             if (chunkData != null && chunkData.ImageChunks.Count > 0)
                             {
@@ -3959,7 +3959,7 @@ namespace Canvas.CommonLibrary
 
                         if (isSyncOK)
                         {
-                            ResponseViewModel syncedResponse = ResponseManager.GetResponseByID(values_.Key, false);
+                            ResponseViewModel syncedResponse = ResponseManager.GetResponseByID(responseChunks.Key, false);
                             if (syncedResponse.ResponseStatus == (int)RESPONSE_STATUS.SYNCED)
                             {
                                 syncedResponse.Delete();

@@ -270,12 +270,12 @@ namespace Canvas.CommonLibrary
                                                                         {
                                                                             Entry.IsZipCodeCalculatedType = true;
                                                                         }
-                                                                        foreach (XmlNode cNode1 in cNode.ChildNodes)
+                                                                        foreach (XmlNode entryChildNode in cNode.ChildNodes)
                                                                         {
-                                                                            switch (cNode1.Name)
+                                                                            switch (entryChildNode.Name)
                                                                             {
                                                                                 case "Value":
-                                                                                    VMEntryValue EntryValue = new VMEntryValue(Parser.GetStr(cNode1.Attributes["Value"].Value));
+                                                                                    VMEntryValue EntryValue = new VMEntryValue(Parser.GetStr(entryChildNode.Attributes["Value"].Value));
                                                                                     EntryValue.ValueEntryID = Entry.ID;
                                                                                     Entry.ValueList.Add(EntryValue);
                                                                                     break;
@@ -283,23 +283,23 @@ namespace Canvas.CommonLibrary
                                                                                     ENTRY_OPERATION_TYPE operationType = ENTRY_OPERATION_TYPE.Condition;
                                                                                     // An Operator with non-empty Value is an Operation.
                                                                                     // A blank value makes it a Condition-type operator.
-                                                                                    if (cNode1.Attributes["Value"].Value.Trim().Length > 0)
+                                                                                    if (entryChildNode.Attributes["Value"].Value.Trim().Length > 0)
                                                                                     {
                                                                                         operationType = ENTRY_OPERATION_TYPE.Operation;
                                                                                     }
                                                                                     VMEntryOperation EntryOperation = new VMEntryOperation(
-                                                                                        (OPERATIONS)Convert.ToInt64(cNode1.Attributes["OperationId"].Value),
+                                                                                        (OPERATIONS)Convert.ToInt64(entryChildNode.Attributes["OperationId"].Value),
                                                                                         operationType,
-                                                                                        Convert.ToInt64(cNode1.Attributes["EntryId"].Value),
-                                                                                        Parser.GetValue(cNode1.Attributes["Value"].Value));
+                                                                                        Convert.ToInt64(entryChildNode.Attributes["EntryId"].Value),
+                                                                                        Parser.GetValue(entryChildNode.Attributes["Value"].Value));
                                                                                     Entry.OperationList.Add(EntryOperation);
                                                                                     break;
                                                                                 case "Condition":
                                                                                     VMCondition EntryCondition = new VMCondition(
-                                                                                        (CONDITIONS)Convert.ToInt64(XmlHook.GetAttributeValue(cNode1, "ConditionId")),
-                                                                                        (CONDITION_OPERATORS)Convert.ToInt32(XmlHook.GetAttributeValue(cNode1, "Operator")),
-                                                                                        Parser.GetInt64(XmlHook.GetAttributeValue(cNode1, "EntryId")),
-                                                                                        Parser.GetStr(XmlHook.GetAttributeValue(cNode1, "Value")));
+                                                                                        (CONDITIONS)Convert.ToInt64(XmlHook.GetAttributeValue(entryChildNode, "ConditionId")),
+                                                                                        (CONDITION_OPERATORS)Convert.ToInt32(XmlHook.GetAttributeValue(entryChildNode, "Operator")),
+                                                                                        Parser.GetInt64(XmlHook.GetAttributeValue(entryChildNode, "EntryId")),
+                                                                                        Parser.GetStr(XmlHook.GetAttributeValue(entryChildNode, "Value")));
                                                                                     EntryCondition.CondIndex = n;
                                                                                     EntryCondition.EntryID = Entry.ID;
                                                                                     EntryCondition.CondFormId = Form.ID;
@@ -454,13 +454,13 @@ namespace Canvas.CommonLibrary
                                                                     // entryCondIndex numbers conditions within a single entry. It
                                                                     // restarts at zero for each entry.
                                                                     int entryCondIndex=0;
-                                                                    foreach (XmlNode cNode1 in cNode.ChildNodes)
+                                                                    foreach (XmlNode entryChildNode in cNode.ChildNodes)
                                                                     {
-                                                                        switch(cNode1.Name)
+                                                                        switch(entryChildNode.Name)
                                                                         {
                                                                             case "Value":
                                                                                 VMEntryValue EntryValue = new VMEntryValue(
-                                                                                    Parser.GetStr(cNode1.Attributes["Value"].Value));
+                                                                                    Parser.GetStr(entryChildNode.Attributes["Value"].Value));
                                                                                 EntryValue.ValueEntryID = Entry.ID;
                                                                                 Entry.ValueList.Add(EntryValue);
 
@@ -470,28 +470,28 @@ namespace Canvas.CommonLibrary
 
                                                                                 ENTRY_OPERATION_TYPE operationType = ENTRY_OPERATION_TYPE.Condition;
 
-                                                                                if (cNode1.Attributes["Value"] != null)
+                                                                                if (entryChildNode.Attributes["Value"] != null)
                                                                                 {
-                                                                                    if (cNode1.Attributes["Value"].Value.Trim().Length > 0)
+                                                                                    if (entryChildNode.Attributes["Value"].Value.Trim().Length > 0)
                                                                                     {
                                                                                         operationType = ENTRY_OPERATION_TYPE.Operation;
                                                                                     }
                                                                                 }
 
                                                                                 VMEntryOperation EntryOperation = new VMEntryOperation(
-                                                                                    (OPERATIONS)Convert.ToInt64(cNode1.Attributes["OperationId"].Value),
+                                                                                    (OPERATIONS)Convert.ToInt64(entryChildNode.Attributes["OperationId"].Value),
                                                                                     operationType,
-                                                                                    Convert.ToInt64(cNode1.Attributes["EntryId"].Value),
-                                                                                    Parser.GetValue(cNode1.Attributes["Value"].Value));
+                                                                                    Convert.ToInt64(entryChildNode.Attributes["EntryId"].Value),
+                                                                                    Parser.GetValue(entryChildNode.Attributes["Value"].Value));
                                                                                 Entry.OperationList.Add(EntryOperation);
 
                                                                                 break;
                                                                             case "Condition":
                                                                                 VMCondition EntryCondition = new VMCondition(
-                                                                                    (CONDITIONS)Convert.ToInt64(XmlHook.GetAttributeValue(cNode1, "ConditionId")),
-                                                                                    (CONDITION_OPERATORS)Convert.ToInt32(XmlHook.GetAttributeValue(cNode1, "Operator")),
-                                                                                    Parser.GetInt64(XmlHook.GetAttributeValue(cNode1, "EntryId")),
-                                                                                    Parser.GetStr(XmlHook.GetAttributeValue(cNode1, "Value")));
+                                                                                    (CONDITIONS)Convert.ToInt64(XmlHook.GetAttributeValue(entryChildNode, "ConditionId")),
+                                                                                    (CONDITION_OPERATORS)Convert.ToInt32(XmlHook.GetAttributeValue(entryChildNode, "Operator")),
+                                                                                    Parser.GetInt64(XmlHook.GetAttributeValue(entryChildNode, "EntryId")),
+                                                                                    Parser.GetStr(XmlHook.GetAttributeValue(entryChildNode, "Value")));
                                                                                 EntryCondition.CondIndex = entryCondIndex;
                                                                                 EntryCondition.EntryID = Entry.ID;
                                                                                 EntryCondition.CondFormId = Form.ID;

@@ -47,8 +47,7 @@ namespace Canvas.CommonLibrary
         {
             get
             {
-                string url = "https://" + AppEnvironment.WebServicesURL + "/sync/sync?email=" + HttpUtility.UrlEncode(AppEnvironment.User.CurrentUser);
-                return url;
+                return "https://" + AppEnvironment.WebServicesURL + "/sync/sync?email=" + HttpUtility.UrlEncode(AppEnvironment.User.CurrentUser);
             }
         }
 
@@ -99,7 +98,7 @@ namespace Canvas.CommonLibrary
                                                     Convert.ToString(fNode.Attributes["Username"].Value),
                                                     Parser.GetInt64(fNode.Attributes["ImageID"].Value));
                                     
-                                    Form.EmailOption = ((FOR_EMAIL_OPTIONS)(Convert.ToInt32(XmlHook.GetAttributeValue(fNode, "AllowEmail"))));
+                                    Form.EmailOption = (FOR_EMAIL_OPTIONS)Convert.ToInt32(XmlHook.GetAttributeValue(fNode, "AllowEmail"));
                                     Form.Status = Convert.ToString(fNode.Attributes["Status"].Value);
                                     Form.ShowMenu = Parser.GetBool(fNode.Attributes["ShowMenu"].Value, false);
                                     Form.FormEditable = Convert.ToInt32(fNode.Attributes["Editable"].Value);
@@ -248,7 +247,7 @@ namespace Canvas.CommonLibrary
                                                                         EntryGroup.SetGroupInfo(Entry, ref entryGrps);
                                                                         
                                                                         // determine entry type based on entry 
-                                                                        if (((ENTRY_TYPE)Entry.Type) == ENTRY_TYPE.Barcode && (int)Entry.Style == 10) //photo type
+                                                                        if (Entry.Type == ENTRY_TYPE.Barcode && Entry.Style == 10) //photo type
                                                                         {
                                                                             Entry.Type = ENTRY_TYPE.Photo;
                                                                         }
@@ -271,12 +270,12 @@ namespace Canvas.CommonLibrary
                                                                         {
                                                                             Entry.IsZipCodeCalculatedType = true;
                                                                         }
-                                                                        foreach (XmlNode cNode1 in cNode.ChildNodes)
+                                                                        foreach (XmlNode entryChildNode in cNode.ChildNodes)
                                                                         {
-                                                                            switch (cNode1.Name)
+                                                                            switch (entryChildNode.Name)
                                                                             {
                                                                                 case "Value":
-                                                                                    VMEntryValue EntryValue = new VMEntryValue(Parser.GetStr(cNode1.Attributes["Value"].Value));
+                                                                                    VMEntryValue EntryValue = new VMEntryValue(Parser.GetStr(entryChildNode.Attributes["Value"].Value));
                                                                                     EntryValue.ValueEntryID = Entry.ID;
                                                                                     Entry.ValueList.Add(EntryValue);
                                                                                     break;
@@ -284,23 +283,23 @@ namespace Canvas.CommonLibrary
                                                                                     ENTRY_OPERATION_TYPE operationType = ENTRY_OPERATION_TYPE.Condition;
                                                                                     // An Operator with non-empty Value is an Operation.
                                                                                     // A blank value makes it a Condition-type operator.
-                                                                                    if (cNode1.Attributes["Value"].Value.Trim().Length > 0)
+                                                                                    if (entryChildNode.Attributes["Value"].Value.Trim().Length > 0)
                                                                                     {
                                                                                         operationType = ENTRY_OPERATION_TYPE.Operation;
                                                                                     }
                                                                                     VMEntryOperation EntryOperation = new VMEntryOperation(
-                                                                                        (OPERATIONS)Convert.ToInt64(cNode1.Attributes["OperationId"].Value),
+                                                                                        (OPERATIONS)Convert.ToInt64(entryChildNode.Attributes["OperationId"].Value),
                                                                                         operationType,
-                                                                                        Convert.ToInt64(cNode1.Attributes["EntryId"].Value),
-                                                                                        Parser.GetValue(cNode1.Attributes["Value"].Value));
+                                                                                        Convert.ToInt64(entryChildNode.Attributes["EntryId"].Value),
+                                                                                        Parser.GetValue(entryChildNode.Attributes["Value"].Value));
                                                                                     Entry.OperationList.Add(EntryOperation);
                                                                                     break;
                                                                                 case "Condition":
                                                                                     VMCondition EntryCondition = new VMCondition(
-                                                                                        (CONDITIONS)(Convert.ToInt64(XmlHook.GetAttributeValue(cNode1, "ConditionId"))),
-                                                                                        (CONDITION_OPERATORS)Convert.ToInt32(XmlHook.GetAttributeValue(cNode1, "Operator")),
-                                                                                        Parser.GetInt64(XmlHook.GetAttributeValue(cNode1, "EntryId")),
-                                                                                        Parser.GetStr(XmlHook.GetAttributeValue(cNode1, "Value")));
+                                                                                        (CONDITIONS)Convert.ToInt64(XmlHook.GetAttributeValue(entryChildNode, "ConditionId")),
+                                                                                        (CONDITION_OPERATORS)Convert.ToInt32(XmlHook.GetAttributeValue(entryChildNode, "Operator")),
+                                                                                        Parser.GetInt64(XmlHook.GetAttributeValue(entryChildNode, "EntryId")),
+                                                                                        Parser.GetStr(XmlHook.GetAttributeValue(entryChildNode, "Value")));
                                                                                     EntryCondition.CondIndex = n;
                                                                                     EntryCondition.EntryID = Entry.ID;
                                                                                     EntryCondition.CondFormId = Form.ID;
@@ -317,7 +316,7 @@ namespace Canvas.CommonLibrary
                                                                     }
                                                                 case "Condition":
                                                                     VMCondition Condition = new VMCondition(
-                                                                        (CONDITIONS)(Convert.ToInt64(XmlHook.GetAttributeValue(cNode, "ConditionId"))),
+                                                                        (CONDITIONS)Convert.ToInt64(XmlHook.GetAttributeValue(cNode, "ConditionId")),
                                                                         (CONDITION_OPERATORS)Convert.ToInt32(XmlHook.GetAttributeValue(cNode, "Operator")),
                                                                         Convert.ToInt64(XmlHook.GetAttributeValue(cNode, "EntryId")),
                                                                         Parser.GetStr(XmlHook.GetAttributeValue(cNode, "Value")));
@@ -377,7 +376,7 @@ namespace Canvas.CommonLibrary
                                                         // the end of the method covers forward references.
                                                         if (FieldXREF[Convert.ToInt64(Sheet.MultiSectionID)] != null)
                                                         {
-                                                            Sheet.MultiSection = ((VMSection) FieldXREF[Convert.ToInt64(Sheet.MultiSectionID)]);
+                                                            Sheet.MultiSection = (VMSection) FieldXREF[Convert.ToInt64(Sheet.MultiSectionID)];
                                                         }
                                                         
                                                         int i = 0;
@@ -410,7 +409,7 @@ namespace Canvas.CommonLibrary
                                                                     EntryGroup.SetGroupInfo(Entry, ref entryGrps);
                                                                     
                                                                     // determine entry type based on entry 
-                                                                    if (((ENTRY_TYPE)Entry.Type) == ENTRY_TYPE.Barcode && (int)Entry.Style == 10) //photo type
+                                                                    if (Entry.Type == ENTRY_TYPE.Barcode && Entry.Style == 10) //photo type
                                                                     {
                                                                         Entry.Type = ENTRY_TYPE.Photo;
                                                                     }
@@ -452,16 +451,16 @@ namespace Canvas.CommonLibrary
                                                                         Entry.IsZipCodeCalculatedType = true;
                                                                     }
 
-                                                                    // oldm numbers conditions within a single entry. It
+                                                                    // entryCondIndex numbers conditions within a single entry. It
                                                                     // restarts at zero for each entry.
-                                                                    int oldm=0;
-                                                                    foreach (XmlNode cNode1 in cNode.ChildNodes)
+                                                                    int entryCondIndex=0;
+                                                                    foreach (XmlNode entryChildNode in cNode.ChildNodes)
                                                                     {
-                                                                        switch(cNode1.Name)
+                                                                        switch(entryChildNode.Name)
                                                                         {
                                                                             case "Value":
                                                                                 VMEntryValue EntryValue = new VMEntryValue(
-                                                                                    Parser.GetStr(cNode1.Attributes["Value"].Value));
+                                                                                    Parser.GetStr(entryChildNode.Attributes["Value"].Value));
                                                                                 EntryValue.ValueEntryID = Entry.ID;
                                                                                 Entry.ValueList.Add(EntryValue);
 
@@ -469,37 +468,37 @@ namespace Canvas.CommonLibrary
                                                                             case "Operator":
 
 
-                                                                                ENTRY_OPERATION_TYPE operationType2 = ENTRY_OPERATION_TYPE.Condition;
+                                                                                ENTRY_OPERATION_TYPE operationType = ENTRY_OPERATION_TYPE.Condition;
 
-                                                                                if (cNode1.Attributes["Value"] != null)
+                                                                                if (entryChildNode.Attributes["Value"] != null)
                                                                                 {
-                                                                                    if (cNode1.Attributes["Value"].Value.Trim().Length > 0)
+                                                                                    if (entryChildNode.Attributes["Value"].Value.Trim().Length > 0)
                                                                                     {
-                                                                                        operationType2 = ENTRY_OPERATION_TYPE.Operation;
+                                                                                        operationType = ENTRY_OPERATION_TYPE.Operation;
                                                                                     }
                                                                                 }
 
                                                                                 VMEntryOperation EntryOperation = new VMEntryOperation(
-                                                                                    (OPERATIONS)Convert.ToInt64(cNode1.Attributes["OperationId"].Value),
-                                                                                    operationType2,
-                                                                                    Convert.ToInt64(cNode1.Attributes["EntryId"].Value),
-                                                                                    Parser.GetValue(cNode1.Attributes["Value"].Value));
+                                                                                    (OPERATIONS)Convert.ToInt64(entryChildNode.Attributes["OperationId"].Value),
+                                                                                    operationType,
+                                                                                    Convert.ToInt64(entryChildNode.Attributes["EntryId"].Value),
+                                                                                    Parser.GetValue(entryChildNode.Attributes["Value"].Value));
                                                                                 Entry.OperationList.Add(EntryOperation);
 
                                                                                 break;
                                                                             case "Condition":
                                                                                 VMCondition EntryCondition = new VMCondition(
-                                                                                    (CONDITIONS)(Convert.ToInt64(XmlHook.GetAttributeValue(cNode1, "ConditionId"))),
-                                                                                    (CONDITION_OPERATORS)Convert.ToInt32(XmlHook.GetAttributeValue(cNode1, "Operator")),
-                                                                                    Parser.GetInt64(XmlHook.GetAttributeValue(cNode1, "EntryId")),
-                                                                                    Parser.GetStr(XmlHook.GetAttributeValue(cNode1, "Value")));
-                                                                                EntryCondition.CondIndex = oldm;
+                                                                                    (CONDITIONS)Convert.ToInt64(XmlHook.GetAttributeValue(entryChildNode, "ConditionId")),
+                                                                                    (CONDITION_OPERATORS)Convert.ToInt32(XmlHook.GetAttributeValue(entryChildNode, "Operator")),
+                                                                                    Parser.GetInt64(XmlHook.GetAttributeValue(entryChildNode, "EntryId")),
+                                                                                    Parser.GetStr(XmlHook.GetAttributeValue(entryChildNode, "Value")));
+                                                                                EntryCondition.CondIndex = entryCondIndex;
                                                                                 EntryCondition.EntryID = Entry.ID;
                                                                                 EntryCondition.CondFormId = Form.ID;
                                                                                 
                                                                                 Entry.ConditionList.Add(EntryCondition);
 
-                                                                                oldm++;
+                                                                                entryCondIndex++;
                                                                                 break;
                                                                         }
                                                                     }
@@ -508,7 +507,7 @@ namespace Canvas.CommonLibrary
                                                                     break;
                                                                 case "Condition":
                                                                     VMCondition Condition = new VMCondition(
-                                                                        (CONDITIONS)(Convert.ToInt64(XmlHook.GetAttributeValue(cNode, "ConditionId"))),
+                                                                        (CONDITIONS)Convert.ToInt64(XmlHook.GetAttributeValue(cNode, "ConditionId")),
                                                                         (CONDITION_OPERATORS)Convert.ToInt32(XmlHook.GetAttributeValue(cNode, "Operator")),
                                                                         Convert.ToInt64(XmlHook.GetAttributeValue(cNode, "EntryId")),
                                                                         Parser.GetStr(XmlHook.GetAttributeValue(cNode, "Value")));
@@ -546,7 +545,7 @@ namespace Canvas.CommonLibrary
                         {
                             if (Sheet.MultiSectionID > 0 && FieldXREF[Sheet.MultiSectionID] != null)
                             {
-                                Sheet.MultiSection = ((VMSection)FieldXREF[Sheet.MultiSectionID]);
+                                Sheet.MultiSection = (VMSection)FieldXREF[Sheet.MultiSectionID];
                             }
                         }
                     }
@@ -1303,7 +1302,7 @@ namespace Canvas.CommonLibrary
                             {
                                 // SecTypeID 1 marks detail (multi) sections. They are collected so
                                 // that a collection value can be expanded into their entries.
-                                if (section.SecTypeID == 1) //multi
+                                if (section.SecTypeID == (long)SECTION_TYPE.Main) //multi
                                 {
                                     sectionMap.Add(section.ID, section);
                                 }
@@ -1335,7 +1334,7 @@ namespace Canvas.CommonLibrary
                                                 break;
                                             }
 
-                                            if (section.SecTypeID == 1)
+                                            if (section.SecTypeID == (long)SECTION_TYPE.Main)
                                             {
                                                 // Entries in detail sections are not initialised
                                                 // here. They get one set per collection value in the
@@ -1485,10 +1484,10 @@ namespace Canvas.CommonLibrary
             /// <param name="responseData"></param>
             public static void ProcessWorkflowHistory(string responseData)
             {
-                var objWFH = Common.Helpers.ConvertXMLToObject<WorkflowHistory>(responseData);
-                if (objWFH != null)
+                var workflowHistory = Common.Helpers.ConvertXMLToObject<WorkflowHistory>(responseData);
+                if (workflowHistory != null)
                 {
-                    UI_WorkflowHistory.ParseWorkFlowResponse(objWFH);
+                    UI_WorkflowHistory.ParseWorkFlowResponse(workflowHistory);
                 }
             }
 
@@ -1837,9 +1836,9 @@ namespace Canvas.CommonLibrary
             {
                 ReferenceDataManager.ReferenceDataList = new List<VMRefDataLists>();
 
-                XmlNodeList oXmlNoteList = oXmlDoc.SelectNodes("Lists/List");
+                XmlNodeList oXmlNodeList = oXmlDoc.SelectNodes("Lists/List");
 
-                foreach (XmlNode oNode in oXmlNoteList)
+                foreach (XmlNode oNode in oXmlNodeList)
                 {
                     VMRefDataLists list = new VMRefDataLists(Convert.ToInt64(oNode.Attributes["ID"].Value), oNode.Attributes["Version"].Value);
 
@@ -1889,8 +1888,8 @@ namespace Canvas.CommonLibrary
                 }
                 catch (Exception ex)
                 {
-                    GenericObject genObj = new GenericObject(111, ex.Message);
-                    alResults.Add(genObj);
+                    GenericObject error = new GenericObject(111, ex.Message);
+                    alResults.Add(error);
                 }
 
                 return alResults;
@@ -1931,11 +1930,11 @@ namespace Canvas.CommonLibrary
                                 AppEnvironment.EditSubmissionSubmID = response.ResponseID;
                                 if (AppEnvironment.IsAdminEditSubmission)
                                 {
-                                    response.ResponseType = (int)(SUBMISSION_TYPE.EDITED_BY_ADMIN);
+                                    response.ResponseType = (int)SUBMISSION_TYPE.EDITED_BY_ADMIN;
                                 }
                                 else
                                 {
-                                    response.ResponseType = (int)(SUBMISSION_TYPE.EDITED);
+                                    response.ResponseType = (int)SUBMISSION_TYPE.EDITED;
                                 }
                             }
                             else
@@ -1978,15 +1977,15 @@ namespace Canvas.CommonLibrary
                                     ENTRY_TYPE eType = entryEdit.EntryType;
 
                                     //if editAsNew, then for specified entry types, we don't want any value
-                                    bool ShouldEditAsNew = true;
+                                    bool keepValue = true;
                                     if (editAsNew)
                                     {
                                         // Edit-as-new clears signature and photo values. All other
                                         // values are copied.
-                                        ShouldEditAsNew = (eType != ENTRY_TYPE.Signature && eType != ENTRY_TYPE.Photo);
+                                        keepValue = (eType != ENTRY_TYPE.Signature && eType != ENTRY_TYPE.Photo);
                                     }
 
-                                    if (ShouldEditAsNew)
+                                    if (keepValue)
                                     {
                                         if (xmlResponseSubmissionEntryNode.Attributes["value"].Value == "Captured")
                                         {
@@ -2282,10 +2281,10 @@ namespace Canvas.CommonLibrary
                 {
                     RequestParams = RequestDoc.CreateNode(XmlNodeType.Element, "", "Subs", "");
                     // This overload creates an element named "Sub" in the empty namespace.
-                    XmlNode Resposne = RequestDoc.CreateNode(XmlNodeType.Element, "Sub", "");
-                    Resposne.Attributes.Append(RequestDoc.NewAtribute("FormID", AppEnvironment.EditSubmissionFormID.ToString()));
-                    Resposne.Attributes.Append(RequestDoc.NewAtribute("GUID", AppEnvironment.EditSubmissionSubmID));
-                    RequestParams.AppendChild(Resposne);
+                    XmlNode subNode = RequestDoc.CreateNode(XmlNodeType.Element, "Sub", "");
+                    subNode.Attributes.Append(RequestDoc.NewAtribute("FormID", AppEnvironment.EditSubmissionFormID.ToString()));
+                    subNode.Attributes.Append(RequestDoc.NewAtribute("GUID", AppEnvironment.EditSubmissionSubmID));
+                    RequestParams.AppendChild(subNode);
                 }
                 else if (Request.Type == REQUEST_TYPE.DOWNLOAD_TEMP_IMAGE)
                 {
@@ -2368,17 +2367,17 @@ namespace Canvas.CommonLibrary
             /// <summary>
             /// Processes response from server
             /// </summary>
-            /// <param name="RequestString"></param>
+            /// <param name="ResponseString"></param>
             /// <param name="RequestList"></param>
             /// <returns></returns>
-            static ArrayList ProcessResults(string RequestString, Hashtable RequestList, ref ArrayList SyncRequests)
+            static ArrayList ProcessResults(string ResponseString, Hashtable RequestList, ref ArrayList SyncRequests)
             {
                 string requestID = string.Empty;
                 // Raw replies are logged only when HIPAA mode is off, because they may contain
                 // submission data.
                 if (!AppEnvironment.HIPAA)
                 {
-                    Logging.LogMessage("AppFunctions", "ProcessResults", RequestString, LOG_LEVEL.VERBOSE);
+                    Logging.LogMessage("AppFunctions", "ProcessResults", ResponseString, LOG_LEVEL.VERBOSE);
                 }
                 // Freemium state is cleared at the start of every reply so that flags from an
                 // earlier sync do not persist.
@@ -2386,12 +2385,12 @@ namespace Canvas.CommonLibrary
 
                 ArrayList aLErrors = new ArrayList();
 
-                if (RequestString.Length > 0)
+                if (ResponseString.Length > 0)
                 {
                     try
                     {
                         XmlDocument doc = new XmlDocument();
-                        doc.LoadXml(RequestString);
+                        doc.LoadXml(ResponseString);
 
                         XmlNodeList oXmlNodeList = doc.SelectNodes("Responses/Response");
 
@@ -2405,7 +2404,7 @@ namespace Canvas.CommonLibrary
                                 // reply to an unknown GUID gives a null request, and the next line
                                 // throws into the catch, which reports error 999.
                                 SyncRequest request = (SyncRequest)RequestList[requestID];
-                                REQUEST_TYPE iReqType = request.Type;
+                                REQUEST_TYPE requestType = request.Type;
                                 
                                 int resultCode = Convert.ToInt32(oNode.Attributes["Error"].Value);
                                 string resultDesc = oNode.Attributes["ErrorDesc"].Value;
@@ -2425,7 +2424,7 @@ namespace Canvas.CommonLibrary
                                 {
                                     //requestID is the guid of the request that corresponds with the xml id for the request on the device
 
-                                    switch (iReqType)
+                                    switch (requestType)
                                     {
                                         case REQUEST_TYPE.VERIFY_USERID:
                                             AppFunctions.ProcessResponse.ProcessUserVerification(responseData);
@@ -2487,8 +2486,8 @@ namespace Canvas.CommonLibrary
                                             Logging.LogMessage("Sync", "ProcessResult", "Freemium error code has been received", LOG_LEVEL.ERROR);
                                             AppFunctions.ProcessResponse.ProcessFreemium(responseData);
                                         }
-                                        GenericObject genObj = new GenericObject(resultCode, resultDesc);
-                                        aLErrors.Add(genObj);
+                                        GenericObject error = new GenericObject(resultCode, resultDesc);
+                                        aLErrors.Add(error);
                                     }
                                 }
                             }
@@ -2496,8 +2495,8 @@ namespace Canvas.CommonLibrary
                     }
                     catch (Exception ex)
                     {
-                        GenericObject genObj = new GenericObject(999, "Error Processing Response");
-                        aLErrors.Add(genObj);
+                        GenericObject error = new GenericObject(999, "Error Processing Response");
+                        aLErrors.Add(error);
                         Logging.LogMessage("Sync", "ProcessResults", ex.Message, LOG_LEVEL.ERROR);
                     }
                 }
@@ -2772,39 +2771,39 @@ namespace Canvas.CommonLibrary
                             int requestCount = 0;
                             ArrayList aLErrors = null;
                             aLErrors = ProcessResults(IOResult, RequestList, ref SyncRequests);
-                            ArrayList ignoreResuls = new ArrayList();//contains synced results i.e. already processed
-                            // ignoreResuls holds the codes already handled, so each distinct
+                            ArrayList handledCodes = new ArrayList();//contains synced results i.e. already processed
+                            // handledCodes holds the codes already handled, so each distinct
                             // result code is shown or acted on only once per reply, even when
                             // several requests fail with it.
-                            foreach (GenericObject goObj in aLErrors)
+                            foreach (GenericObject error in aLErrors)
                             {
-                                bool AllowDuplicates = false;
-                                foreach (long id in ignoreResuls)
+                                bool alreadyHandled = false;
+                                foreach (long id in handledCodes)
                                 {
-                                    if (id == goObj.ID)
+                                    if (id == error.ID)
                                     {	
-                                        AllowDuplicates = true;
+                                        alreadyHandled = true;
                                     }
                                 }
 
-                                if (!AllowDuplicates)
+                                if (!alreadyHandled)
                                 {
-                                    string ErrorMessage = goObj.Description.ToString() + " (" + goObj.ID.ToString() + ")";
+                                    string ErrorMessage = error.Description.ToString() + " (" + error.ID.ToString() + ")";
                                     
                                     string theTitle = "Error";
                                     // Result codes above 8999 are shown under an "Information"
                                     // title. Codes from 5000 to 8999 clear cleanSyncQueue, so the
                                     // final status is WARN rather than ERROR.
-                                    if (goObj.ID > 8999)
+                                    if (error.ID > 8999)
                                     {
                                         theTitle = "Information";
                                     }
-                                    else if (goObj.ID > 4999)
+                                    else if (error.ID > 4999)
                                     {
                                         cleanSyncQueue = false;
                                     }
 
-                                    switch (goObj.ID)
+                                    switch (error.ID)
                                     {
                                         case (long)REQUEST_RESULT_CODE.ERROR_USER_INVALID:
                                             // Invalid-user errors fall back once to the alternate
@@ -2838,7 +2837,7 @@ namespace Canvas.CommonLibrary
                                         // return CLEAR_APP straight away, skipping the dump-file
                                         // handling below.
                                         case (long)REQUEST_RESULT_CODE.REQUIRES_FULL_REDOWNLOAD:
-                                            MessageService.ShowMessage("User is SSO Configured", goObj.Description.ToString(), ExMsgStyling.BtnOk);
+                                            MessageService.ShowMessage("User is SSO Configured", error.Description.ToString(), ExMsgStyling.BtnOk);
                                             return SYNC_STATUS.CLEAR_APP;            // Account is configured for ping federate.
                                         default:
                                             // Every result code without its own case prompts for a
@@ -2853,7 +2852,7 @@ namespace Canvas.CommonLibrary
                                             break;
                                     }
                                 }
-                                ignoreResuls.Add(goObj.ID);
+                                handledCodes.Add(error.ID);
                             }
 
                             // requestCount is never raised from zero, so any error at all moves
@@ -2896,10 +2895,10 @@ namespace Canvas.CommonLibrary
                     }
                     else
                     {
-                        string The_Title = "Error";
+                        string theTitle = "Error";
                         string ErrorMessage = "Response not received from server, please try again.  If the error occurs, please contact support.";
 
-                        MessageService.ShowMessage(The_Title, ErrorMessage, ExMsgStyling.BtnOk);
+                        MessageService.ShowMessage(theTitle, ErrorMessage, ExMsgStyling.BtnOk);
 
                         result = SYNC_STATUS.ERROR;
                     }
@@ -2933,9 +2932,9 @@ namespace Canvas.CommonLibrary
 
                     if (IOResult.Length > 0)
                     {
-                        XmlDocument Send = new XmlDocument();
-                        Send.LoadXml(IOResult);
-                        Send.Save(AppEnvironment.ResultsDirectory + "\\" + XMLWrapper.SyncID + ".xml");
+                        XmlDocument resultDoc = new XmlDocument();
+                        resultDoc.LoadXml(IOResult);
+                        resultDoc.Save(AppEnvironment.ResultsDirectory + "\\" + XMLWrapper.SyncID + ".xml");
                     }
 
                 }
@@ -2963,22 +2962,22 @@ namespace Canvas.CommonLibrary
                 {
                     // SyncRemoveFiles is created empty and nothing adds to it in this method, so
                     // this cleanup loop runs over no files.
-                    foreach (string File in SyncRemoveFiles)
+                    foreach (string filePath in SyncRemoveFiles)
                     {
 
                         int counter = 0;
                         //delete signature file
-                        if (File.IndexOf("Sig_") > -1)
+                        if (filePath.IndexOf("Sig_") > -1)
                         {
                             // Deletion is retried until the file is gone, pumping UI events
                             // between attempts, and gives up after about 100 failed tries.
                             // Exceptions are swallowed so that a locked file only causes a retry.
-                            while (System.IO.File.Exists(File))
+                            while (System.IO.File.Exists(filePath))
                             {
                                 try
                                 {
                                     Canvas.Extensions.BackGroundWorker.DoEvents();
-                                    System.IO.File.Delete(File);
+                                    System.IO.File.Delete(filePath);
                                     if (counter > 100)
                                     {
                                         break;
@@ -2992,16 +2991,16 @@ namespace Canvas.CommonLibrary
                         }
                         else if (AppEnvironment.ShowImagePrompt.Equals(AppSettings.APP_CONFIG_IMAGEPROMPT_DELETE))
                         {
-                            Logging.LogMessage("Sync", "Synchronize", "Auto delete file: " + File, LOG_LEVEL.ERROR);
-                            while (System.IO.File.Exists(File))
+                            Logging.LogMessage("Sync", "Synchronize", "Auto delete file: " + filePath, LOG_LEVEL.ERROR);
+                            while (System.IO.File.Exists(filePath))
                             {
-                                Logging.LogMessage("Sync", "Synchronize", "Attmpeting to delete existing file: " + File, LOG_LEVEL.ERROR);
+                                Logging.LogMessage("Sync", "Synchronize", "Attmpeting to delete existing file: " + filePath, LOG_LEVEL.ERROR);
                                 try
                                 {
                                     // Invoking an empty delegate at Background priority lets
                                     // pending dispatcher work run before the next delete attempt.
                                     Application.Current.Dispatcher.Invoke(DispatcherPriority.Background, new Action(delegate { }));
-                                    System.IO.File.Delete(File);
+                                    System.IO.File.Delete(filePath);
 
                                     if (counter > 100)
                                     {
@@ -3011,7 +3010,7 @@ namespace Canvas.CommonLibrary
                                 }
                                 catch (Exception ex)
                                 {
-                                    Logging.LogMessage("Sync", "Synchronize", "Error deleting file: " + File + " - " + ex.Message, LOG_LEVEL.ERROR);
+                                    Logging.LogMessage("Sync", "Synchronize", "Error deleting file: " + filePath + " - " + ex.Message, LOG_LEVEL.ERROR);
                                 }
                             }
 
@@ -3121,7 +3120,7 @@ namespace Canvas.CommonLibrary
                             // before its contents are checked.
                             AppEnvironment.IsLoggedIn = true;
                             bool cleanSyncQueue = true;
-                            bool sendTo = false;
+                            bool updateLater = false;
 
                             if (SyncRequest.Type != REQUEST_TYPE.DOWNLOAD_REF_LIST_COL)
                             {
@@ -3138,36 +3137,36 @@ namespace Canvas.CommonLibrary
                             {
                                 aLErrors = ProcessResponse.ProcessRefDataListColumn(IOResult, SyncRequest, values);
                             }
-                            ArrayList ignoreResuls = new ArrayList();//contains synced results i.e. already processed
-                            foreach (GenericObject goObj in aLErrors)
+                            ArrayList handledCodes = new ArrayList();//contains synced results i.e. already processed
+                            foreach (GenericObject error in aLErrors)
                             {
-                                bool AllowDuplicates = false;
-                                foreach (long id in ignoreResuls)
+                                bool alreadyHandled = false;
+                                foreach (long id in handledCodes)
                                 {
-                                    if (id == goObj.ID)
+                                    if (id == error.ID)
                                     {
-                                        AllowDuplicates = true;
+                                        alreadyHandled = true;
                                     }
                                 }
-                                if (!AllowDuplicates)
+                                if (!alreadyHandled)
                                 {
 
-                                    string ErrorMessage = goObj.Description.ToString() + " (" + goObj.ID.ToString() + ")";
+                                    string ErrorMessage = error.Description.ToString() + " (" + error.ID.ToString() + ")";
                                     string theTitle = "Error";
                                     
                                     // The same code bands as in SynchronizeRequest: above 8999 is
                                     // informational, and 5000 to 8999 downgrades the overall
                                     // result to WARN.
-                                    if (goObj.ID > 8999)
+                                    if (error.ID > 8999)
                                     {
                                         theTitle = "Information";
                                     }
-                                    else if (goObj.ID > 4999)
+                                    else if (error.ID > 4999)
                                     {	
                                         cleanSyncQueue = false;
                                     }
 
-                                    switch (goObj.ID)
+                                    switch (error.ID)
                                     {
                                         case (long)REQUEST_RESULT_CODE.ERROR_USER_INVALID:
                                             // The same one-time switch to the alternate server
@@ -3217,7 +3216,7 @@ namespace Canvas.CommonLibrary
                                                 // current sync.
                                                 Environment.Exit(0);
                                             }
-                                            sendTo = true;
+                                            updateLater = true;
                                             break;
                                         case (long)REQUEST_RESULT_CODE.REQUIRES_FULL_REDOWNLOAD:
                                             AppEnvironment.IsSyncSuccess = false;
@@ -3238,13 +3237,13 @@ namespace Canvas.CommonLibrary
                                             break;
                                     }
                                 }
-                                ignoreResuls.Add(goObj.ID);
+                                handledCodes.Add(error.ID);
                             }
 
-                            // sendTo is set only by the UPDATE_APP case. When the user picks
+                            // updateLater is set only by the UPDATE_APP case. When the user picks
                             // "Later", the sync still counts as OK even though that error was
                             // reported.
-                            if (sendTo || aLErrors.Count <= requestCount)
+                            if (updateLater || aLErrors.Count <= requestCount)
                             {
                                 result = SYNC_STATUS.OK;
                                 AppEnvironment.WebServicesURLAuthenticated = AppEnvironment.WebServicesURL;
@@ -3337,13 +3336,13 @@ namespace Canvas.CommonLibrary
                         RequestNode = RequestDoc.CreateNode(XmlNodeType.Element, "", "Request", "");
                         RequestNode.Attributes.Append(RequestDoc.NewAtribute("Type", Request.Type.ToString()));
                         RequestNode.Attributes.Append(RequestDoc.NewAtribute("GUID", guid));
-                        XmlNode Data1 = RequestDoc.CreateNode(XmlNodeType.Element, "", "Data", "");
-                        XmlNode LogParams1 = RequestDoc.CreateNode(XmlNodeType.Element, "", "Feedback", "");
+                        XmlNode feedbackData = RequestDoc.CreateNode(XmlNodeType.Element, "", "Data", "");
+                        XmlNode feedbackNode = RequestDoc.CreateNode(XmlNodeType.Element, "", "Feedback", "");
 
-                        LogParams1.Attributes.Append(RequestDoc.NewAtribute("Text", AppEnvironment.UserFeedback));
+                        feedbackNode.Attributes.Append(RequestDoc.NewAtribute("Text", AppEnvironment.UserFeedback));
                         
-                        Data1.AppendChild(LogParams1);
-                        RequestNode.AppendChild(Data1);
+                        feedbackData.AppendChild(feedbackNode);
+                        RequestNode.AppendChild(feedbackData);
                         UploadNode.AppendChild(RequestNode);
                         break;
                     case REQUEST_TYPE.REQUEST_CONTACT_SUPPORT:
@@ -3462,17 +3461,17 @@ namespace Canvas.CommonLibrary
 
                         foreach (SyncRequestParameter reqP in Request.Parameters)
                         {
-                            XmlNode tempX = RequestDoc.CreateNode(XmlNodeType.Element, "", reqP.Name, "");
-                            tempX.InnerText = reqP.Value;
+                            XmlNode paramNode = RequestDoc.CreateNode(XmlNodeType.Element, "", reqP.Name, "");
+                            paramNode.InnerText = reqP.Value;
 
                             foreach (SyncRequestAttribute reqA in reqP.Attributes)
                             {
-                                tempX.Attributes.Append(RequestDoc.NewAtribute(reqA.Name, reqA.Value));
+                                paramNode.Attributes.Append(RequestDoc.NewAtribute(reqA.Name, reqA.Value));
                             }
 
-                            size += tempX.OuterXml.Length;
+                            size += paramNode.OuterXml.Length;
 
-                            uploadResponseNode.AppendChild(tempX);
+                            uploadResponseNode.AppendChild(paramNode);
                         }
 
                         // Type was already appended above. Appending an attribute with the same
@@ -3512,17 +3511,17 @@ namespace Canvas.CommonLibrary
 
                         foreach (SyncRequestParameter reqP in Request.Parameters)
                         {
-                            XmlNode tempX = RequestDoc.CreateNode(XmlNodeType.Element, "", reqP.Name, "");
-                            tempX.InnerText = reqP.Value;
+                            XmlNode paramNode = RequestDoc.CreateNode(XmlNodeType.Element, "", reqP.Name, "");
+                            paramNode.InnerText = reqP.Value;
 
                             foreach (SyncRequestAttribute reqA in reqP.Attributes)
                             {
-                                tempX.Attributes.Append(RequestDoc.NewAtribute(reqA.Name, reqA.Value));
+                                paramNode.Attributes.Append(RequestDoc.NewAtribute(reqA.Name, reqA.Value));
                             }
 
-                            size += tempX.OuterXml.Length;
+                            size += paramNode.OuterXml.Length;
 
-                            RequestNodeUploadContent.AppendChild(tempX);
+                            RequestNodeUploadContent.AppendChild(paramNode);
                         }
                         
                         UploadNode.AppendChild(RequestNodeUploadContent);
@@ -3548,17 +3547,17 @@ namespace Canvas.CommonLibrary
 
                         foreach (SyncRequestParameter reqP in Request.Parameters)
                         {
-                            XmlNode tempX = RequestDoc.CreateNode(XmlNodeType.Element, "", reqP.Name, "");
-                            tempX.InnerText = reqP.Value;
+                            XmlNode paramNode = RequestDoc.CreateNode(XmlNodeType.Element, "", reqP.Name, "");
+                            paramNode.InnerText = reqP.Value;
 
                             foreach (SyncRequestAttribute reqA in reqP.Attributes)
                             {
-                                tempX.Attributes.Append(RequestDoc.NewAtribute(reqA.Name, reqA.Value));
+                                paramNode.Attributes.Append(RequestDoc.NewAtribute(reqA.Name, reqA.Value));
                             }
 
-                            size += tempX.OuterXml.Length;
+                            size += paramNode.OuterXml.Length;
 
-                            RequestNodeUpdateDispatch.AppendChild(tempX);
+                            RequestNodeUpdateDispatch.AppendChild(paramNode);
                         }
 
                         UploadNode.AppendChild(RequestNodeUpdateDispatch);
@@ -3599,17 +3598,17 @@ namespace Canvas.CommonLibrary
                 {
                     case REQUEST_TYPE.DOWNLOAD_TEMP_IMAGE:
                         SyncRequestParameter imageParam = new SyncRequestParameter("IMG", "");
-                        SyncRequestAttribute ida1 = new SyncRequestAttribute("id", AppEnvironment.ImageIDToDownload.ToString());
-                        imageParam.Attributes.Add(ida1);
+                        SyncRequestAttribute imageAttribute = new SyncRequestAttribute("id", AppEnvironment.ImageIDToDownload.ToString());
+                        imageParam.Attributes.Add(imageAttribute);
 
                         // The indexes attribute is added only when indexes are set. Otherwise the
                         // same "id" attribute object is added to the list a second time.
                         if (AppEnvironment.ImageIndexesToDownload.Length > 0)
                         {
-                            ida1 = new SyncRequestAttribute("indexes", AppEnvironment.ImageIndexesToDownload);
+                            imageAttribute = new SyncRequestAttribute("indexes", AppEnvironment.ImageIndexesToDownload);
                         }
 
-                        imageParam.Attributes.Add(ida1);
+                        imageParam.Attributes.Add(imageAttribute);
 
                         SyncParam.Add(imageParam);
 
@@ -3620,10 +3619,10 @@ namespace Canvas.CommonLibrary
                         {
                             foreach (DataRow dr in dt.Rows)
                             {
-                                SyncRequestParameter SyncParamaterX = new SyncRequestParameter("Workflow", "");
-                                SyncRequestAttribute ida = new SyncRequestAttribute("ID", dr["FlowID"].ToString());
-                                SyncParamaterX.Attributes.Add(ida);
-                                SyncParam.Add(SyncParamaterX);
+                                SyncRequestParameter workflowParam = new SyncRequestParameter("Workflow", "");
+                                SyncRequestAttribute idAttribute = new SyncRequestAttribute("ID", dr["FlowID"].ToString());
+                                workflowParam.Attributes.Add(idAttribute);
+                                SyncParam.Add(workflowParam);
                             }
                         }
 
@@ -3634,27 +3633,27 @@ namespace Canvas.CommonLibrary
                         {
                             foreach (DataRow dr in dt.Rows)
                             {
-                                SyncRequestParameter SyncParamaterX = new SyncRequestParameter("Sub", "");
+                                SyncRequestParameter subParam = new SyncRequestParameter("Sub", "");
                                 // Edited submissions are identified to the server by their master
                                 // GUID, and other submissions by their own ResponseID.
                                 string responseId = (!string.IsNullOrEmpty(dr["ResponseMasterGUID"].ToString())) ? "ResponseMasterGUID" : "ResponseID";
                                 SyncRequestAttribute guid = new SyncRequestAttribute("GUID", dr[responseId].ToString());
                                 SyncRequestAttribute handoffsID = new SyncRequestAttribute("HandoffsId", dr["ResponseHandoffID"].ToString());
                                 SyncRequestAttribute workFlowID = new SyncRequestAttribute("WorkflowId", dr["ResponseWorkflowID"].ToString());
-                                SyncParamaterX.Attributes.Add(guid);
-                                SyncParamaterX.Attributes.Add(handoffsID);
-                                SyncParamaterX.Attributes.Add(workFlowID);
-                                SyncParam.Add(SyncParamaterX);
+                                subParam.Attributes.Add(guid);
+                                subParam.Attributes.Add(handoffsID);
+                                subParam.Attributes.Add(workFlowID);
+                                SyncParam.Add(subParam);
                             }
                         }
 
                         break;
                     case REQUEST_TYPE.WF_ITEMDETAIL:
-                        SyncRequestParameter SyncParameterD = new SyncRequestParameter("Sub", "");
+                        SyncRequestParameter itemDetailParam = new SyncRequestParameter("Sub", "");
                         // Extras must contain GUID. A null or missing dictionary throws here.
-                        SyncRequestAttribute IDD = new SyncRequestAttribute("GUID", Extras["GUID"]);
-                        SyncParameterD.Attributes.Add(IDD);
-                        SyncParam.Add(SyncParameterD);
+                        SyncRequestAttribute guidAttribute = new SyncRequestAttribute("GUID", Extras["GUID"]);
+                        itemDetailParam.Attributes.Add(guidAttribute);
+                        SyncParam.Add(itemDetailParam);
                         break;
                     case REQUEST_TYPE.GET_DISPATCH_ITEM:
                         dt = ResponseManager.FetchAllDispatches();
@@ -3665,9 +3664,9 @@ namespace Canvas.CommonLibrary
                             {
                                 SyncRequestParameter dispatchParamDownload = new SyncRequestParameter("DI", "");
 
-                                SyncRequestAttribute ida = new SyncRequestAttribute("ID", dr["ResponseDispatchID"].ToString());
+                                SyncRequestAttribute idAttribute = new SyncRequestAttribute("ID", dr["ResponseDispatchID"].ToString());
 
-                                dispatchParamDownload.Attributes.Add(ida);
+                                dispatchParamDownload.Attributes.Add(idAttribute);
 
                                 SyncParam.Add(dispatchParamDownload);
                             }
@@ -3678,7 +3677,7 @@ namespace Canvas.CommonLibrary
                         List<UI_AppListModel> uiFormList = VMForm.GetAllForms(true);
                         foreach (UI_AppListModel uiForm in uiFormList)
                         {
-                            SyncRequestParameter SParametrerX = new SyncRequestParameter("Form", "");
+                            SyncRequestParameter formParam = new SyncRequestParameter("Form", "");
                             SyncRequestAttribute SAttributeID = new SyncRequestAttribute("ID", uiForm.ItemID.ToString());
                             // The minus sign is removed from the version, so a negative stored
                             // version such as -3 is sent as 3.
@@ -3697,38 +3696,38 @@ namespace Canvas.CommonLibrary
                             List<VMDepartment> vmDepartments = VMDepartment.FetchAll(uiForm.ItemID);
                             SyncRequestAttribute departmentIds = new SyncRequestAttribute("Departments", string.Join(",",vmDepartments.ConvertAll<string>(delegate(VMDepartment c) { return c.DepartmentID.ToString(); })));
 
-                            SParametrerX.Attributes.Add(SAttributeID);
-                            SParametrerX.Attributes.Add(SAttributeVersion);
-                            SParametrerX.Attributes.Add(SAttributeAllow);
-                            SParametrerX.Attributes.Add(SAttributeimageID);
-                            SParametrerX.Attributes.Add(SAttributeShowMenu);
-                            SParametrerX.Attributes.Add(SAttributeRecall);
-                            SParametrerX.Attributes.Add(SAttributeWorkflowID);
-                            SParametrerX.Attributes.Add(SAttributeQuality);
-                            SParametrerX.Attributes.Add(SAttributeDemension);
-                            SParametrerX.Attributes.Add(SAttributeStatus);
-                            SParametrerX.Attributes.Add(SAttributeEditable);
-                            SParametrerX.Attributes.Add(departmentIds);
+                            formParam.Attributes.Add(SAttributeID);
+                            formParam.Attributes.Add(SAttributeVersion);
+                            formParam.Attributes.Add(SAttributeAllow);
+                            formParam.Attributes.Add(SAttributeimageID);
+                            formParam.Attributes.Add(SAttributeShowMenu);
+                            formParam.Attributes.Add(SAttributeRecall);
+                            formParam.Attributes.Add(SAttributeWorkflowID);
+                            formParam.Attributes.Add(SAttributeQuality);
+                            formParam.Attributes.Add(SAttributeDemension);
+                            formParam.Attributes.Add(SAttributeStatus);
+                            formParam.Attributes.Add(SAttributeEditable);
+                            formParam.Attributes.Add(departmentIds);
 
                             List<VMFolders> folders = VMFolders.FetchAppFolderByFormID(uiForm.ItemID);
 
                             if (folders.Count > 0)
                             {
-                                SyncRequestParameter SParametrerXFolders = new SyncRequestParameter("Folders", "");
+                                SyncRequestParameter foldersParam = new SyncRequestParameter("Folders", "");
 
                                 foreach (VMFolders folder in folders)
                                 {
-                                    SyncRequestParameter SParametrerXFolder = new SyncRequestParameter("Folder", "");
+                                    SyncRequestParameter folderParam = new SyncRequestParameter("Folder", "");
                                     SyncRequestAttribute SAttributeFolderID = new SyncRequestAttribute("ID", folder.FolderID.ToString());
                                     SyncRequestAttribute SAttributeFolderName = new SyncRequestAttribute("Name", folder.FolderName);
 
-                                    SParametrerXFolder.Attributes.Add(SAttributeFolderID);
-                                    SParametrerXFolder.Attributes.Add(SAttributeFolderName);
-                                    SParametrerXFolders.ChildNodes.Add(SParametrerXFolder);
+                                    folderParam.Attributes.Add(SAttributeFolderID);
+                                    folderParam.Attributes.Add(SAttributeFolderName);
+                                    foldersParam.ChildNodes.Add(folderParam);
                                 }
-                                SParametrerX.ChildNodes.Add(SParametrerXFolders);
+                                formParam.ChildNodes.Add(foldersParam);
                             }
-                            SyncParam.Add(SParametrerX);
+                            SyncParam.Add(formParam);
                         }
                         break;
                     case REQUEST_TYPE.DOWNLOAD_REF_LIST:
@@ -3736,30 +3735,30 @@ namespace Canvas.CommonLibrary
 
                         foreach (DataRow RefDataList in RefDataLists.Rows)
                         {
-                            SyncRequestParameter SParametrerX = new SyncRequestParameter("List", "");
+                            SyncRequestParameter listParam = new SyncRequestParameter("List", "");
                             SyncRequestAttribute SAttributeID = new SyncRequestAttribute("ID", RefDataList["RefListID"].ToString());
                             SyncRequestAttribute SAttributeVersion = new SyncRequestAttribute("Version", RefDataList["RefListVersion"].ToString());
 
-                            SParametrerX.Attributes.Add(SAttributeID);
-                            SParametrerX.Attributes.Add(SAttributeVersion);
+                            listParam.Attributes.Add(SAttributeID);
+                            listParam.Attributes.Add(SAttributeVersion);
 
-                            SyncParam.Add(SParametrerX);
+                            SyncParam.Add(listParam);
                         }
 
                         break;
                     case REQUEST_TYPE.DOWNLOAD_REF_LIST_COL:
-                        SyncRequestParameter SParametrerXCol = new SyncRequestParameter("List", "");
+                        SyncRequestParameter columnParam = new SyncRequestParameter("List", "");
                         // Extras must provide ID, Version and ColumnIndexes. Each call requests a
                         // single column of one list.
                         SyncRequestAttribute SAttributeIDCol = new SyncRequestAttribute("ID", Extras["ID"]);
                         SyncRequestAttribute SAttributeVersionCol = new SyncRequestAttribute("Version", Extras["Version"]);
                         SyncRequestAttribute SAttributeColumn = new SyncRequestAttribute("ColumnIndexes", Extras["ColumnIndexes"]);
 
-                        SParametrerXCol.Attributes.Add(SAttributeIDCol);
-                        SParametrerXCol.Attributes.Add(SAttributeVersionCol);
-                        SParametrerXCol.Attributes.Add(SAttributeColumn);
+                        columnParam.Attributes.Add(SAttributeIDCol);
+                        columnParam.Attributes.Add(SAttributeVersionCol);
+                        columnParam.Attributes.Add(SAttributeColumn);
 
-                        SyncParam.Add(SParametrerXCol);
+                        SyncParam.Add(columnParam);
 
                         break;
 
@@ -3921,10 +3920,10 @@ namespace Canvas.CommonLibrary
                 if (imageBytesLST != null)
                 {
                     bool isSyncOK;
-                    foreach (KeyValuePair<string, List<PhotoFieldModel>> values_ in imageBytesLST)
+                    foreach (KeyValuePair<string, List<PhotoFieldModel>> responseChunks in imageBytesLST)
                     {
                         isSyncOK = true;
-                        foreach (PhotoFieldModel chunkData in values_.Value)
+                        foreach (PhotoFieldModel chunkData in responseChunks.Value)
                         {
                             if (chunkData != null && chunkData.ImageChunks.Count > 0)
                             {
@@ -3960,7 +3959,7 @@ namespace Canvas.CommonLibrary
 
                         if (isSyncOK)
                         {
-                            ResponseViewModel syncedResponse = ResponseManager.GetResponseByID(values_.Key, false);
+                            ResponseViewModel syncedResponse = ResponseManager.GetResponseByID(responseChunks.Key, false);
                             if (syncedResponse.ResponseStatus == (int)RESPONSE_STATUS.SYNCED)
                             {
                                 syncedResponse.Delete();

@@ -3833,7 +3833,6 @@ namespace Canvas.CommonLibrary
                         break;
 
                     case SYNC_STATUS.RESET_PWD:
-                        Sync sync = new Sync();
                         SyncRequests.Clear();
                         SyncRequests.Add(Sync.CreateReq(REQUEST_TYPE.FORGOT_PASSWORD));
 
@@ -3841,7 +3840,6 @@ namespace Canvas.CommonLibrary
                         break;
 
                     case SYNC_STATUS.GET_WORKFLOW:
-                        sync = new Sync();
                         SyncRequests.Clear();
                         // The lists are asked for again: their reply leads SyncRefListData to
                         // the column requests, each made with the list's ID, Version and column.
@@ -4076,8 +4074,6 @@ namespace Canvas.CommonLibrary
                         {
                             result = SYNC_STATUS.OK;
                         }
-
-                        Sync sync = new Sync();
 
                         Dictionary<string, string> Extras = new Dictionary<string, string>();
 

@@ -119,7 +119,6 @@ namespace Canvas.UserControls
             // payload and the address is only available from here.
             AppEnvironment.User.ResetEmailID = txtEmailID.Text.Trim();
             AppEnvironment.GetMainWindow.IsShowProgress(true); 
-            Canvas.CommonLibrary.AppFunctions.Sync syn = new AppFunctions.Sync();
             requestlist.Add(Canvas.CommonLibrary.AppFunctions.Sync.CreateReq(Common.Enumeration.REQUEST_TYPE.RESEST_PASSWORD, null));
             // RunWorkerAsync throws if the worker is still busy. A second click is only blocked
             // while the progress overlay covers the screen.

@@ -194,7 +194,6 @@ namespace Canvas.UserControls
                     {
                         lstUISynchronizeModel[0].ImageSource = Helper.GetLoaderImage();
                         lstUISynchronizeModel[0].TaskName = "Sending reset link to your Email ID...";
-                        AppFunctions.Sync objSyncRequest = new AppFunctions.Sync();
                         ArrayList alUserResetVerification = new ArrayList();
                         // The reset request takes its address from the current username.
                         AppEnvironment.User.ResetEmailID = AppEnvironment.User.Username;

@@ -109,7 +109,6 @@ namespace Canvas.UserControls
             // among them.
             Logging.SaveForUpload();
             System.Collections.ArrayList arrayReq = new System.Collections.ArrayList();
-            Sync oSync = new Sync();
             // The request carries a null payload. The comments and email go through
             // AppEnvironment, which DoWork fills in before it synchronizes.
             arrayReq.Add(Sync.CreateReq(Canvas.Common.Enumeration.REQUEST_TYPE.UPLOAD_LOG_FILE, null));

@@ -120,7 +120,7 @@ namespace Canvas.UserControls
 
         private void txtPassword_PreviewKeyDown(object sender, KeyEventArgs e)
         {
-            if (e.Key == Key.Return || e.Key == Key.Return)
+            if (e.Key == Key.Return)
             {
                 // Calling the handler directly does not consult the button's enabled state.
                 btnLogin_Click(null, null);

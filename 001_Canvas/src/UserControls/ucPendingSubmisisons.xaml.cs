@@ -111,7 +111,6 @@ namespace Canvas.UserControls
 
             foreach (ResponseViewModel currentPendingSubm in pendingSubms)
             {
-                pendingSubmissionModel = new PendingSubmisisonModel();
                 pendingSubmissionModel = MapData(currentPendingSubm);
                 pendingSubmsList.Add(pendingSubmissionModel);
             }
